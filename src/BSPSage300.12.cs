@@ -20,5 +20,19 @@ namespace BrateVex.Platform.BSPSage300
             EnterViewInformation(view, element, sDocumentNumber);
             LogTrace("Exit function EnterOe0706View()");
         }
+
+        /// <summary>
+        /// Process a Shipment Kitting Detail Lot Number (OE0707) node
+        /// </summary>
+        /// <param name="view">A collection of ACCPAC views</param>
+        /// <param name="element">An XML element for a shipment header</param>
+        /// <param name="sDocumentNumber">The ACCPAC order number for the shipment</param>
+        private void EnterOe0707View(Dictionary<string, View> view, XElement element, string sDocumentNumber)
+        {
+            LogTrace("Enter function EnterOe0707View()");
+            // The kitting lot node needs no special handling and goes to the shared view writer.
+            EnterViewInformation(view, element, sDocumentNumber);
+            LogTrace("Exit function EnterOe0707View()");
+        }
     }
 }

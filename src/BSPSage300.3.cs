@@ -107,7 +107,7 @@ namespace BrateVex.Platform.BSPSage300
             #endregion
 
             #region Execute Query and Parse Results
-            View oView = this.BuildSage300QueriewableView<View>(Params);
+            View oView = this.BuildSage300QueriewableView(Params);
             oView.InternalSet(256);
             // Every fetched row becomes a summary. An empty result returns an empty list, not
             // null.

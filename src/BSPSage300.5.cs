@@ -4,10 +4,6 @@ using System.Xml.Linq;
 using System.Net.Mail;
 using System.Net.NetworkInformation;
 using BrateVex.Platform.BSPPlugin;
-using BrateVex.Platform.BSPPlugin.Exception;
-using BrateVex.Platform.BSPPlugin.FTP;
-using BrateVex.Platform.BSPPlugin.Trace;
-using BrateVex.Platform.BSPPlugin.Service;
 using System.Diagnostics;
 
 using ACCPAC.Advantage;

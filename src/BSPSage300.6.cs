@@ -640,6 +640,15 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace("Exit function EnterOe0504View()");
         }
 
+        private void EnterOe0506View(Dictionary<string, View> view, XElement element, string sDocumentNumber)
+        {
+            LogTrace("Enter function EnterOe0506View()");
+
+            EnterViewInformation(view, element, sDocumentNumber);
+
+            LogTrace("Exit function EnterOe0506View()");
+        }
+
         private void EnterOe0503View(Dictionary<string, View> view, XElement element, string sDocumentNumber)
         {
             LogTrace("Enter function EnterOe0503View()");

@@ -6,7 +6,6 @@ namespace BrateVex.Platform.BSPSage300
     using System.Linq;
     using System.Xml.Linq;
     using BrateVex.Platform.BSPPlugin;
-    using BrateVex.Platform.BSPPlugin.ServicesReference;
     using BrateVex.Pub.Log;
 
     public partial class BSPSage300 : BSPBasePlugin
