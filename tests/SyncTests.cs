@@ -1,0 +1,68 @@
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+
+namespace PluginTests
+{
+    /// <summary>
+    /// The partner list and the item list, and the envelope that every operation answers with
+    /// </summary>
+    public class SyncTests
+    {
+        private static string[] Names(XElement response, string node) =>
+            response.Descendants(node).Select(e => e.Value).ToArray();
+
+        [Fact]
+        public void PartnerListSelectsCustomersThatStartWith()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                XElement response = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "STARTSWITH", "MATCHNAME.VALUE", "11"));
+                Assert.Equal(new[] { "1100", "1105" }, Names(response, "PartnerName"));
+            }
+        }
+
+        [Fact]
+        public void PartnerListSelectsCustomersThatContain()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                XElement response = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "CONTAINS", "MATCHNAME.VALUE", "mart"));
+                Assert.Equal(new[] { "BARMART" }, Names(response, "PartnerName"));
+            }
+        }
+
+        [Fact]
+        public void PartnerListSelectsVendorsInRange()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                XElement response = host.PartnerList(PluginHost.Request("PARTNERTYPE", "VENDER", "MATCHNAME.CRITERIA", "RANGE", "MATCHNAME.RANGEFROM", "1200", "MATCHNAME.RANGETO", "1999"));
+                Assert.Equal(new[] { "1200", "1205" }, Names(response, "PartnerName"));
+            }
+        }
+
+        [Fact]
+        public void ItemListAddsTheItemTypeFilter()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                XElement all = host.ItemList(PluginHost.Request("MATCHNAME.CRITERIA", "NONE"));
+                XElement desk = host.ItemList(PluginHost.Request("MATCHNAME.CRITERIA", "NONE", "ITEMTYPE", "CATEGORY", "ITEMVALUE", "DESK"));
+                Assert.Contains("B2-000", Names(all, "ITEMNO"));
+                Assert.Equal(new[] { "A1-400", "A1-450" }, Names(desk, "ITEMNO"));
+            }
+        }
+
+        [Fact]
+        public void UnknownCompanyIsAnErrorStatus()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                XElement response = host.PartnerList(PluginHost.Request().Replace("SAMLTD", "NOSUCH"));
+                Assert.Equal("TcBspFrameworkResponse", response.Name.LocalName);
+                Assert.Contains("Company 'NOSUCH' does not exist.", PluginHost.Errors(response));
+            }
+        }
+    }
+}
