@@ -290,61 +290,14 @@ namespace BrateVex.Platform.BSPSage300
         }
 
         /// <summary>
-        /// Insert a record of a view that has no handler of its own, with the fields of its node
+        /// A view that has no handler of its own is inserted with the fields of its node
         /// </summary>
         private void EnterOtherViews(Dictionary<string, View> views, XElement element, string sDocumentNumber)
         {
             LogTrace("Enter function EnterOtherViews()");
-            string sFieldName = "";
-            object oValue = null;
 
-            try
-            {
-                View v;
+            EnterInvoiceOtherView(views, element, sDocumentNumber);
 
-                if (views.TryGetValue(element.Name.LocalName, out v))
-                {
-                    try
-                    {
-                        v.RecordClear();
-
-                        v.RecordGenerate(false);
-
-                        try
-                        {
-                            foreach (XElement xmlField in element.Elements())
-                            {
-                                if (!xmlField.HasElements)
-                                {
-                                    sFieldName = xmlField.Name.LocalName;
-                                    oValue = xmlField.Value;
-                                    v.Fields.FieldByName(sFieldName).SetValue(oValue, true);
-                                }
-                            }
-                        }
-                        catch (Exception ex)
-                        {
-                            throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, sFieldName, oValue), ex);
-                        }
-
-                        v.Insert();
-
-                        CheckSage300Warnings("Other View Insert");
-                    }
-                    catch (Exception ex)
-                    {
-                        throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, sFieldName, oValue), ex);
-                    }
-                }
-            }
-            catch (Sage300Exception)
-            {
-                throw;
-            }
-            catch (Exception ex)
-            {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
-            }
             LogTrace("Exit function EnterOtherViews()");
         }
 
