@@ -571,7 +571,7 @@ namespace BrateVex.Platform.BSPSage300
                             if (index >= 0)
                             {
                                 list.Insert(index + 1, NO_OF_PACKAGES);
-                                oeXml.ReplaceAll(list);
+                                oeXml.ReplaceNodes(list);
                             }
                             else
                             {

@@ -6,24 +6,151 @@ namespace BrateVex.Platform.BSPSage300
 {
     public partial class BSPSage300 : BSPBasePlugin
     {
+        /// <summary>
+        /// The customer of the invoice that the transaction key names (CNTBTCH_500~CNTITEM_1 for
+        /// an A/R invoice, INVUNIQ_501 for an O/E invoice): the partner whose configuration tells
+        /// how its invoices are consolidated. A key that matches no invoice is a Sage failure.
+        /// </summary>
         private string GetCompanyNameFromInvoice(string sDocumentNumber, string sDocumentType)
         {
-            throw new NotImplementedException("Invoice consolidation: issue 5, Import of A/R and O/E invoices");
+            LogTrace("Enter function GetCompanyNameFromInvoice()");
+
+            bool bARInvoice = sDocumentType == DOCUMENTTYPE_AR_INVOICE_DISPLAY;
+            string sViewName = bARInvoice ? SAGE300VIEW_AR0032_Invoices : SAGE300VIEW_OE0420_Invoices;
+            string sCompanyName;
+            try
+            {
+                var invoiceView = sage300DbLink.OpenView(sViewName);
+                foreach (string sKeyField in sDocumentNumber.Split('~'))
+                {
+                    string[] sFieldAndValue = sKeyField.Split('_');
+                    if (sFieldAndValue.Length == 2)
+                    {
+                        invoiceView.Fields.FieldByName(sFieldAndValue[0]).SetValue(sFieldAndValue[1].Trim('\''), false);
+                    }
+                }
+                if (!invoiceView.Read(false))
+                {
+                    throw new Exception(string.Format("{0} {1} does not exist.", sDocumentType, sDocumentNumber));
+                }
+                sCompanyName = invoiceView.Fields.FieldByName(bARInvoice ? AR_PARTNER_TOKENID : SAGE_FIELD_CUSTOMER).Value.ToString();
+            }
+            catch (Exception ex)
+            {
+                throw new Sage300Exception(BuildSage300ExceptionString(ex), ex);
+            }
+
+            LogTrace("Exit function GetCompanyNameFromInvoice()");
+            return sCompanyName;
         }
 
+        /// <summary>
+        /// The consolidation that the partner's configuration for the document type selects
+        /// (ConsolidatedInvoices): FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC, or "" when the
+        /// partner's invoices are not consolidated
+        /// </summary>
         private string GetInvoiceConsolidationSelection(string sDocumentType, string sCompanyName)
         {
-            throw new NotImplementedException("Invoice consolidation: issue 5, Import of A/R and O/E invoices");
+            LogTrace("Enter function GetInvoiceConsolidationSelection()");
+
+            GetPartnerLevelConfigSettings(sCompanyName, sDocumentType);
+            string sSelection = _oConfigSettings.GetValue(FRAMEWORK_PARAM_CONSOLIDATE_INVOICE).Trim();
+            if (sSelection != FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC)
+            {
+                sSelection = string.Empty;
+            }
+
+            LogTrace("Exit function GetInvoiceConsolidationSelection()");
+            return sSelection;
         }
 
+        /// <summary>
+        /// The consolidation key of a document as the current partner configuration asks for it:
+        /// the PO number (PONUMBER, or CUSTPO of an A/R document), joined with the DC code of its
+        /// order information (DCCODE) when the option names the DC code. An ASN follows
+        /// ConsolidatedASN, every other document ConsolidatedInvoices. "" when the partner does not
+        /// consolidate or the document has no PO number.
+        /// </summary>
         private string GetConsolidationString(XElement xTransaction, string sDocumentType)
         {
-            throw new NotImplementedException("Consolidation key: issue 5, Import of A/R and O/E invoices");
+            LogTrace("Enter function GetConsolidationString()");
+
+            bool bAsn = sDocumentType == DOCUMENTTYPE_ASN_DISPLAY;
+            string sSelection = _oConfigSettings.GetValue(bAsn ? FRAMEWORK_PARAM_CONSOLIDATE_ASN : FRAMEWORK_PARAM_CONSOLIDATE_INVOICE).Trim();
+            bool bByPO = bAsn && sSelection == FRAMEWORK_CONSOLIDATED_ASN_PO;
+            bool bByPOAndDC = bAsn ? sSelection == FRAMEWORK_CONSOLIDATED_ASN_PO_DC : sSelection == FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC;
+
+            string sPONumber = string.Empty;
+            string sDCCode = string.Empty;
+            foreach (XElement xField in xTransaction.Descendants())
+            {
+                string sName = xField.Name.LocalName;
+                if (sPONumber.Length == 0 && (sName == SAGE_FIELD_PONUMBER || sName == SAGE_FIELD_CUSTPO) && !xField.HasElements)
+                {
+                    sPONumber = xField.Value.Trim();
+                }
+                else if (sDCCode.Length == 0 && sName == SAGE_FIELD_DCCODE && !xField.HasElements)
+                {
+                    sDCCode = xField.Value.Trim();
+                }
+            }
+
+            string sConsolidationString = string.Empty;
+            if (sPONumber.Length > 0 && (bByPO || bByPOAndDC))
+            {
+                sConsolidationString = bByPOAndDC ? sPONumber + CONSOLIDATION_DELIMINATOR + sDCCode : sPONumber;
+            }
+
+            LogTrace("Exit function GetConsolidationString()");
+            return sConsolidationString;
         }
 
+        /// <summary>
+        /// Keep the lots or the serial numbers alone as the partner's IncludeLotSerial setting
+        /// asks (FRAMEWORK_INCLUDE_LOT, FRAMEWORK_INCLUDE_SERIAL): the other kind's rows, of the
+        /// lines and of the kit components, are removed from the document of the family that
+        /// _sLotSerialTransType names. Any other setting keeps both.
+        /// </summary>
         private void SelectLotSerialNodes(string sLotSerialSetting, XElement xTransaction)
         {
-            throw new NotImplementedException("Lot/serial selection: issue 5, Import of A/R and O/E invoices");
+            LogTrace("Enter function SelectLotSerialNodes()");
+
+            string[] lsLotViews;
+            string[] lsSerialViews;
+            switch (_sLotSerialTransType)
+            {
+                case LOT_SERIAL_INVOICE:
+                    lsLotViews = new[] { SAGE300VIEW_OE0406_Invoice_Detail_Lot_Numbers, SAGE300VIEW_OE0405_Invoice_Kitting_Detail_Lot_Numbers };
+                    lsSerialViews = new[] { SAGE300VIEW_OE0407_Invoice_Detail_Serial_Numbers, SAGE300VIEW_OE0404_Invoice_Kitting_Serial_Numbers };
+                    break;
+                case LOT_SERIAL_CREDITDEBIT:
+                    lsLotViews = new[] { SAGE300VIEW_OE0226_CreditDebit_Detail_Lot_Numbers, SAGE300VIEW_OE0225_CreditDebit_Kitting_Detail_Lot_Numbers };
+                    lsSerialViews = new[] { SAGE300VIEW_OE0227_CreditDebit_Detail_Serial_Nos, SAGE300VIEW_OE0224_CreditDebit_Kitting_Serial_Nos };
+                    break;
+                case LOT_SERIAL_ORDER:
+                    lsLotViews = new[] { SAGE300VIEW_OE0507_Order_Detail_Lot_Numbers, SAGE300VIEW_OE0506_Order_Kitting_Detail_Lot_Numbers };
+                    lsSerialViews = new[] { SAGE300VIEW_OE0508_Order_Detail_Serial_Numbers, SAGE300VIEW_OE0504_Order_Kitting_Serial_Numbers };
+                    break;
+                case LOT_SERIAL_SHIPMENT:
+                    lsLotViews = new[] { SAGE300VIEW_OE0708_Shipment_Detail_Lot_Numbers, SAGE300VIEW_OE0707_Shipment_Kitting_Detail_Lot_Numbers };
+                    lsSerialViews = new[] { SAGE300VIEW_OE0709_Shipment_Detail_Serial_Numbers, SAGE300VIEW_OE0706_Shipment_Kitting_Serial_Numbers };
+                    break;
+                default:
+                    lsLotViews = new string[0];
+                    lsSerialViews = new string[0];
+                    break;
+            }
+
+            string sSetting = (sLotSerialSetting ?? string.Empty).Trim();
+            string[] lsDropViews = sSetting == FRAMEWORK_INCLUDE_LOT ? lsSerialViews
+                                 : sSetting == FRAMEWORK_INCLUDE_SERIAL ? lsLotViews
+                                 : new string[0];
+            foreach (string sViewName in lsDropViews)
+            {
+                xTransaction.Descendants(sViewName).Remove();
+            }
+
+            LogTrace("Exit function SelectLotSerialNodes()");
         }
 
         private string GetAsnType(XElement xShipment)
