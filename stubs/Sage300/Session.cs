@@ -74,13 +74,17 @@ namespace ACCPAC.Advantage
             _connection.Open();
             if (create)
             {
-                foreach (string script in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "company"), "*.sql").OrderBy(s => s, StringComparer.Ordinal))
+                using (SqliteTransaction transaction = _connection.BeginTransaction())
                 {
-                    using (SqliteCommand command = _connection.CreateCommand())
+                        foreach (string script in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "company"), "*.sql").OrderBy(s => s, StringComparer.Ordinal))
                     {
-                        command.CommandText = File.ReadAllText(script);
-                        command.ExecuteNonQuery();
+                        using (SqliteCommand command = _connection.CreateCommand())
+                        {
+                            command.CommandText = File.ReadAllText(script);
+                            command.ExecuteNonQuery();
+                        }
                     }
+                    transaction.Commit();
                 }
             }
         }

@@ -438,7 +438,8 @@ namespace ACCPAC.Advantage
                         for (int i = 0; i < reader.FieldCount; i++)
                         {
                             object sample = rows.Select(r => r[i]).FirstOrDefault(v => !(v is DBNull));
-                            fields.Add(new ViewField(this, reader.GetName(i), sample is string || sample == null ? ViewFieldType.Char : sample is double ? ViewFieldType.Decimal : ViewFieldType.Long, 0));
+                            string declared = reader.GetDataTypeName(i);
+                            fields.Add(new ViewField(this, reader.GetName(i), declared.Length > 0 ? TypeOf(declared) : sample is string || sample == null ? ViewFieldType.Char : sample is double ? ViewFieldType.Decimal : ViewFieldType.Long, 0));
                         }
                     }
                 }
