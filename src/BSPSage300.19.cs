@@ -339,10 +339,10 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
             foreach (var item in listInventory)
             {
                 var itemCode = item.Element(SAGE_FIELD_ITEMNO).Value;
-                // Matching rows are materialized with ToList before any are added, so the
-                // ITEMNOPRI key is stripped from each price row while the query is still running.
+                // Each matching price row is copied and the copy loses its ITEMNOPRI key, so the
+                // next item still finds the key on every row.
                 // The item number match is exact and case-sensitive.
-                foreach (var il in listItemPrice.Where(e => e.Element("ITEMNOPRI").Value == itemCode).Select(e=> { e.Element("ITEMNOPRI").Remove(); return e; }).ToList())
+                foreach (var il in listItemPrice.Where(e => e.Element("ITEMNOPRI").Value == itemCode).Select(e=> { e = new XElement(e); e.Element("ITEMNOPRI").Remove(); return e; }).ToList())
                 {
                     item.Add(il);
                 }

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 
 using System.Data;
+using System.Globalization;
 using System.Data.SqlClient;
 
 using System.Linq;
@@ -45,7 +46,7 @@ namespace BrateVex.Platform.BSPSage300
                          select new { ITEMNO = g.Key,
                                       Taxes = g.Select(groups => new { AUTHORITY = groups.Element("AUTHORITY"),
                                                                        SALESTAXCL = groups.Element("SALESTAXCL"),
-                                                                       SALESDESC = groups.Element("SALESDESC"),
+                                                                       SALESDESC = groups.Element("SalesDesc"),
                                                                        PURCHTAXCL = groups.Element("PURCHTAXCL"),
                                                                        PURDESC = groups.Element("PURDESC") }).ToList() };
 
@@ -60,8 +61,8 @@ namespace BrateVex.Platform.BSPSage300
             var alternateArr = from alter in GetAlternateItemArr()
                                group alter by (string)alter.Element(SAGE_FIELD_ITEMNO) into g
                                select new { ITEMNO = g.Key,
-                                            Alternates = g.Select(groups => new { ALTERNATE = groups.Element("ALTERNATE"),
-                                                                                  ALTDESC = groups.Element("ALTDESC") }).ToList() };
+                                            Alternates = g.Select(groups => new { ALTERNATE = groups.Element("Alternate"),
+                                                                                  ALTDESC = groups.Element("AltDesc") }).ToList() };
 
             // Flattening to typed fields first lets the grouping below read each row without going
             // back to XML.
@@ -128,7 +129,7 @@ namespace BrateVex.Platform.BSPSage300
                                  PICKINGSEQ = g.First().PICKINGSEQ,
                                  CNTLACCT = g.First().CNTLACCT,
                                  DEFPRICLST = g.First().DEFPRICLST,
-                                 LASTMAINTAINED = DateTime.Parse(g.First().LASTMODIFY + " " + g.First().ADTIME),
+                                 LASTMAINTAINED = DateTime.ParseExact(g.First().LASTMODIFY + " " + g.First().ADTIME.PadLeft(8, '0'), "yyyyMMdd HHmmssff", CultureInfo.InvariantCulture),
                                  CATEGORY = g.First().CATEGORY,
                                  ALLOWONWEB = g.First().ALLOWONWEB,
                                  STOCKITEM = g.First().STOCKITEM,

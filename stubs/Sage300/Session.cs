@@ -3,6 +3,7 @@
 // SAGE300_COMPANY_DIR names; the sample company is made from the scripts in company/ when missing.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.Data.Sqlite;
@@ -72,6 +73,7 @@ namespace ACCPAC.Advantage
             Directory.CreateDirectory(dir);
             _connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file, Pooling = false }.ToString());
             _connection.Open();
+            _connection.CreateCollation("SQLDATETIME", CompareDateTimes);
             if (create)
             {
                 foreach (string script in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "company"), "*.sql").OrderBy(s => s, StringComparer.Ordinal))
@@ -83,6 +85,20 @@ namespace ACCPAC.Advantage
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Compare two texts as dates and times when both are such, as the company database
+        /// compares a datetime with a text (month before day), else as texts
+        /// </summary>
+        private static int CompareDateTimes(string x, string y)
+        {
+            DateTime dx, dy;
+            if (DateTime.TryParse(x, CultureInfo.InvariantCulture, DateTimeStyles.None, out dx) && DateTime.TryParse(y, CultureInfo.InvariantCulture, DateTimeStyles.None, out dy))
+            {
+                return dx.CompareTo(dy);
+            }
+            return string.CompareOrdinal(x, y);
         }
 
         public DBLink OpenDBLink(DBLinkType type, DBLinkFlags flags)

@@ -404,7 +404,8 @@ namespace ACCPAC.Advantage
         }
 
         /// <summary>
-        /// Run the SQL of CS0120, with TOP n turned into LIMIT n; its fields are the result's columns
+        /// Run the SQL of CS0120, with TOP n turned into LIMIT n and the date arithmetic below; its
+        /// fields are the result's columns
         /// </summary>
         private void BrowseQuery(string sql)
         {
@@ -413,6 +414,10 @@ namespace ACCPAC.Advantage
             {
                 sql = "SELECT " + sql.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;
             }
+            // SQL Server date arithmetic: '+' beside a text literal joins text, and a CAST AS
+            // datetime compares as a date with the text it meets (collation SQLDATETIME)
+            sql = Regex.Replace(sql, @"'(?:[^']|'')*'|\+(?=\s*')|(?<='\s*)\+", m => m.Value == "+" ? "||" : m.Value);
+            sql = Regex.Replace(sql, @"\bAS\s+datetime\s*\)", "AS TEXT) COLLATE SQLDATETIME", RegexOptions.IgnoreCase);
             List<ViewField> fields = new List<ViewField>();
             _rows = ReadRows(Command(sql), fields);
             Fields = new ViewFields(this, fields);
