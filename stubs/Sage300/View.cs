@@ -404,7 +404,8 @@ namespace ACCPAC.Advantage
         }
 
         /// <summary>
-        /// Run the SQL of CS0120, with TOP n turned into LIMIT n; its fields are the result's columns
+        /// Run the SQL of CS0120, with TOP n turned into LIMIT n and the date arithmetic below; its
+        /// fields are the result's columns
         /// </summary>
         private void BrowseQuery(string sql)
         {
@@ -413,6 +414,10 @@ namespace ACCPAC.Advantage
             {
                 sql = "SELECT " + sql.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;
             }
+            // SQL Server date arithmetic: '+' beside a text literal joins text, and a CAST AS
+            // datetime compares as a date with the text it meets (collation SQLDATETIME)
+            sql = Regex.Replace(sql, @"'(?:[^']|'')*'|\+(?=\s*')|(?<='\s*)\+", m => m.Value == "+" ? "||" : m.Value);
+            sql = Regex.Replace(sql, @"\bAS\s+datetime\s*\)", "AS TEXT) COLLATE SQLDATETIME", RegexOptions.IgnoreCase);
             List<ViewField> fields = new List<ViewField>();
             _rows = ReadRows(Command(sql), fields);
             Fields = new ViewFields(this, fields);
@@ -437,9 +442,8 @@ namespace ACCPAC.Advantage
                     {
                         for (int i = 0; i < reader.FieldCount; i++)
                         {
-                            object sample = rows.Select(r => r[i]).FirstOrDefault(v => !(v is DBNull));
-                            string declared = reader.GetDataTypeName(i);
-                            fields.Add(new ViewField(this, reader.GetName(i), declared.Length > 0 ? TypeOf(declared) : sample is string || sample == null ? ViewFieldType.Char : sample is double ? ViewFieldType.Decimal : ViewFieldType.Long, 0));
+                            List<object> samples = rows.Select(r => r[i]).Where(v => !(v is DBNull)).ToList();
+                            fields.Add(new ViewField(this, reader.GetName(i), samples.Count == 0 || samples.Any(v => v is string) ? ViewFieldType.Char : samples.Any(v => v is double) ? ViewFieldType.Decimal : ViewFieldType.Long, 0));
                         }
                     }
                 }
