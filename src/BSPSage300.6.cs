@@ -308,6 +308,15 @@ namespace BrateVex.Platform.BSPSage300
                     if (_bDetailedLogging)
                         LogTrace(String.Format("Current item is: {0}.", sItemName));
 
+                    // A later line of a consolidated item: its first line entered the whole
+                    // quantity with the lots and serials.
+                    bool bItemProcessed;
+                    if (_sDocumentType == DOCUMENTTYPE_PO_RECEIPT_SOPI && _dictItemHasBeenProcessed.TryGetValue(sItemName, out bItemProcessed) && bItemProcessed)
+                    {
+                        LogTrace("Exit function EnterReceiptDetailView()");
+                        return;
+                    }
+
                     if (!bAddItemsOnly)
                         try
                         {
