@@ -127,9 +127,9 @@ namespace BrateVex.Platform.BSPSage300
                         // keyExists stays false when the item is not in the dictionary, so the
                         // first sighting of an item is processed and later ones are skipped.
                         _dictItemHasBeenProcessed.TryGetValue(sItemName, out keyExists);
-                        // Plain shipments always write the fields; pick and pack writes an item
-                        // only once, since its lines were already consolidated.
-                        if( _sDocumentType == "SHIPMENT" || (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && !keyExists)){
+                        // Shipments and standard ASNs always write the fields; pick and pack
+                        // writes an item only once, since its lines were already consolidated.
+                        if( _sDocumentType == "SHIPMENT" || _sDocumentType == DOCUMENTTYPE_SHIPMENT_ASN || (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && !keyExists)){
                         // for each XElement, populate the equivalent view
                         foreach (var e in element.Elements())
                         {

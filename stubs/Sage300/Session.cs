@@ -14,7 +14,7 @@ namespace ACCPAC.Advantage
     [Flags]
     public enum DBLinkFlags { ReadWrite = 0, ReadOnly = 1 }
 
-    public enum ViewRecordCreate { Insert, DelayKey, NoInsert }
+    public enum ViewRecordCreate { NoInsert = 0, Insert = 1, DelayKey = 2 }
 
     public class Error
     {

@@ -31,6 +31,7 @@ namespace ACCPAC.Advantage
         private readonly List<View> _composed = new List<View>();
         private List<object[]> _rows = new List<object[]>();
         private int _position = -1;
+        private string _filter = string.Empty;
 
         public string ViewID { get; }
         public ViewFields Fields { get; private set; }
@@ -84,6 +85,7 @@ namespace ACCPAC.Advantage
 
         public void Browse(string filter, bool ascending)
         {
+            _filter = filter;
             if (_table == null)
             {
                 BrowseQuery(filter);
@@ -114,9 +116,12 @@ namespace ACCPAC.Advantage
 
         public bool Fetch(bool lockRecord) => GoNext();
 
+        /// <summary>
+        /// The first record of the last Browse's filter
+        /// </summary>
         public bool GoTop()
         {
-            Browse(string.Empty, true);
+            Browse(_filter, true);
             return GoNext();
         }
 
