@@ -460,9 +460,7 @@ namespace BrateVex.Platform.BSPSage300
             if (nameCustomerNode == null)
             {
                 nameCustomerNode = new XElement("NAMECUST", customerName);
-                // This assumes an AR0024 child directly under custNode; a block nested deeper
-                // leads to a null reference here.
-                custNode.Element("AR0024").Add(nameCustomerNode);
+                custNode.Add(nameCustomerNode);
             }
             else
             {

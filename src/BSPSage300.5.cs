@@ -351,7 +351,7 @@ namespace BrateVex.Platform.BSPSage300
                 // The acknowledged-item map is cleared for every outcome, so each PO begins with
                 // an empty map. EnterPODetailView expects it to be non-null while the PO is
                 // processed.
-                _dictPoItems = null;
+                _dictPoItems = new Dictionary<string, List<string>>();
             }
             LogTrace("Exit function EnterPOHeaderView()");
             return;

@@ -29,6 +29,7 @@ namespace ACCPAC.Advantage
         private readonly string _numberField;
         private readonly string _numberPrefix;
         private readonly List<View> _composed = new List<View>();
+        private string _filter = string.Empty;
         private List<object[]> _rows = new List<object[]>();
         private int _position = -1;
 
@@ -89,6 +90,7 @@ namespace ACCPAC.Advantage
                 BrowseQuery(filter);
                 return;
             }
+            _filter = filter;
             List<object> values = new List<object>();
             List<string> clauses = new List<string>();
             View parent = Parent;
@@ -114,9 +116,12 @@ namespace ACCPAC.Advantage
 
         public bool Fetch(bool lockRecord) => GoNext();
 
+        /// <summary>
+        /// The first record of the last browse
+        /// </summary>
         public bool GoTop()
         {
-            Browse(string.Empty, true);
+            Browse(_filter, true);
             return GoNext();
         }
 
@@ -133,11 +138,12 @@ namespace ACCPAC.Advantage
         }
 
         /// <summary>
-        /// Read the record whose key fields hold the values set
+        /// Read the record whose key fields hold the values set; the key is the one that Order
+        /// names: 0 the table's primary key, n the columns of its index TABLE_KEYn
         /// </summary>
         public bool Read(bool lockRecord)
         {
-            object[] row = FindByKey();
+            object[] row = FindByKey(OrderKeyFields());
             if (row == null)
             {
                 return false;
@@ -195,12 +201,22 @@ namespace ACCPAC.Advantage
         {
             if (_table != null && FindByKey() == null)
             {
-                foreach (View detail in _composed.Where(v => v.Parent == this))
-                {
-                    detail.Command(string.Format("DELETE FROM [{0}] WHERE {1}", detail._table, KeyClause()), KeyFields.Select(k => k.Stored).ToArray()).ExecuteNonQuery();
-                }
+                DropDetails(this);
             }
             RecordClear();
+        }
+
+        /// <summary>
+        /// Delete the lines, and their own details, that the details of this view hold under the
+        /// header's current key
+        /// </summary>
+        private void DropDetails(View header)
+        {
+            foreach (View detail in _composed.Where(v => v.Parent == this))
+            {
+                detail.Command(string.Format("DELETE FROM [{0}] WHERE {1}", detail._table, header.KeyClause()), header.KeyFields.Select(k => k.Stored).ToArray()).ExecuteNonQuery();
+                detail.DropDetails(header);
+            }
         }
 
         public void Init() => RecordGenerate(false);
@@ -211,11 +227,12 @@ namespace ACCPAC.Advantage
             {
                 field.Stored = field.Type == ViewFieldType.Char ? (object)string.Empty : 0L;
             }
+            TakeParentKeys();
         }
 
         /// <summary>
         /// Start a new record: the keys of the current header, and the next free number in the last
-        /// integer key field
+        /// integer key field (a header drops the lines left under that number)
         /// </summary>
         public void RecordGenerate(bool insert)
         {
@@ -229,6 +246,11 @@ namespace ACCPAC.Advantage
                 string sql = string.Format("SELECT COALESCE(MAX([{0}]), 0) + 1 FROM [{1}]{2}", counter.Name, _table,
                     shared.Count > 0 ? " WHERE " + string.Join(" AND ", shared.Select((k, i) => string.Format("[{0}] = ${1}", k.Name, i))) : "");
                 counter.Stored = Convert.ToInt64(Command(sql, shared.Select(k => k.Stored).ToArray()).ExecuteScalar());
+                if (parent == null)
+                {
+                    // lines left under this number belong to a header that was never inserted
+                    DropDetails(this);
+                }
             }
             if (insert)
             {
@@ -383,15 +405,35 @@ namespace ACCPAC.Advantage
 
         private string KeyClause() => string.Join(" AND ", KeyFields.Select((k, i) => string.Format("[{0}] = ${1}", k.Name, i)));
 
-        private object[] FindByKey()
+        private object[] FindByKey() => FindByKey(KeyFields);
+
+        private object[] FindByKey(List<ViewField> keys)
         {
-            List<ViewField> keys = KeyFields;
             if (keys.Count == 0)
             {
                 return null;
             }
-            List<object[]> rows = ReadRows(Command(string.Format("SELECT * FROM [{0}] WHERE {1}", _table, KeyClause()), keys.Select(k => k.Stored).ToArray()), null);
+            string clause = string.Join(" AND ", keys.Select((k, i) => string.Format("[{0}] = ${1}", k.Name, i)));
+            List<object[]> rows = ReadRows(Command(string.Format("SELECT * FROM [{0}] WHERE {1}", _table, clause), keys.Select(k => k.Stored).ToArray()), null);
             return rows.FirstOrDefault();
+        }
+
+        private List<ViewField> OrderKeyFields()
+        {
+            if (Order == 0)
+            {
+                return KeyFields;
+            }
+            List<ViewField> keys = new List<ViewField>();
+            using (SqliteCommand command = Command("SELECT name FROM pragma_index_info($0) ORDER BY seqno", _table + "_KEY" + Order))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    keys.Add(Fields.FieldByName(reader.GetString(0)));
+                }
+            }
+            return keys.Count > 0 ? keys : KeyFields;
         }
 
         private void Load(object[] row)
