@@ -66,7 +66,7 @@ namespace PluginTests
 
         [Theory]
         [InlineData(Mode.InventoryImport, "LOCATION_I", "WH10A", "I10LAMP I10BULB")]
-        [InlineData(Mode.InventoryImport, "LOCATION_I", "NULL", "A1400 A1450 B2000 I8-LOTITEM I8-SERITEM I8-KIT I10FIT")]
+        [InlineData(Mode.InventoryImport, "LOCATION_I", "NULL", "A1400 A1450 B2000 I7-DESKPAD I8-LOTITEM I8-SERITEM I8-KIT I10FIT")]
         [InlineData(Mode.InventoryImport, "CATEGORY", "PARTS10 ; LIGHT10", "I10LAMP I10LAMP I10LAMPB I10BULB I10FIT")]
         [InlineData(Mode.InventoryImport, "TYPE", "PART", "I10BULB")]
         [InlineData(Mode.Catalog, "TYPE", "PART", "I10BULB I10FIT")]
