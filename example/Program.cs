@@ -21,7 +21,14 @@ if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SAGE300_COMPANY_DIR
 }
 if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BSP_PARTNER_CONFIG")))
 {
-    Environment.SetEnvironmentVariable("BSP_PARTNER_CONFIG", Path.Combine(exampleDir, "partners.xml"));
+    // The host stores changed partner configurations back, so it works on a copy of partners.xml.
+    string partners = Path.Combine(Environment.GetEnvironmentVariable("SAGE300_COMPANY_DIR"), "partners.xml");
+    if (!File.Exists(partners))
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(partners));
+        File.Copy(Path.Combine(exampleDir, "partners.xml"), partners);
+    }
+    Environment.SetEnvironmentVariable("BSP_PARTNER_CONFIG", partners);
 }
 
 string request = File.ReadAllText(args[1]);
