@@ -78,7 +78,7 @@ namespace ACCPAC.Advantage
             {
                 using (SqliteTransaction transaction = _connection.BeginTransaction())
                 {
-                        foreach (string script in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "company"), "*.sql").OrderBy(s => s, StringComparer.Ordinal))
+                    foreach (string script in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "company"), "*.sql").OrderBy(s => s, StringComparer.Ordinal))
                     {
                         using (SqliteCommand command = _connection.CreateCommand())
                         {

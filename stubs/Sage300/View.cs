@@ -91,7 +91,6 @@ namespace ACCPAC.Advantage
                 BrowseQuery(filter);
                 return;
             }
-            _filter = filter;
             List<object> values = new List<object>();
             List<string> clauses = new List<string>();
             View parent = Parent;
