@@ -46,7 +46,7 @@ namespace BrateVex.Platform.BSPSage300
                          select new { ITEMNO = g.Key,
                                       Taxes = g.Select(groups => new { AUTHORITY = groups.Element("AUTHORITY"),
                                                                        SALESTAXCL = groups.Element("SALESTAXCL"),
-                                                                       SALESDESC = groups.Element("SalesDesc"),
+                                                                       SALESDESC = groups.Element("SALESDESC"),
                                                                        PURCHTAXCL = groups.Element("PURCHTAXCL"),
                                                                        PURDESC = groups.Element("PURDESC") }).ToList() };
 
@@ -61,8 +61,8 @@ namespace BrateVex.Platform.BSPSage300
             var alternateArr = from alter in GetAlternateItemArr()
                                group alter by (string)alter.Element(SAGE_FIELD_ITEMNO) into g
                                select new { ITEMNO = g.Key,
-                                            Alternates = g.Select(groups => new { ALTERNATE = groups.Element("Alternate"),
-                                                                                  ALTDESC = groups.Element("AltDesc") }).ToList() };
+                                            Alternates = g.Select(groups => new { ALTERNATE = groups.Element("ALTERNATE"),
+                                                                                  ALTDESC = groups.Element("ALTDESC") }).ToList() };
 
             // Flattening to typed fields first lets the grouping below read each row without going
             // back to XML.

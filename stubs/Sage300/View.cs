@@ -447,7 +447,7 @@ namespace ACCPAC.Advantage
 
         /// <summary>
         /// Run the SQL of CS0120, with TOP n turned into LIMIT n and the date arithmetic below; its
-        /// fields are the result's columns
+        /// fields are the result's columns, named in upper case as the plug-in reads them
         /// </summary>
         private void BrowseQuery(string sql)
         {
@@ -485,7 +485,7 @@ namespace ACCPAC.Advantage
                         for (int i = 0; i < reader.FieldCount; i++)
                         {
                             List<object> samples = rows.Select(r => r[i]).Where(v => !(v is DBNull)).ToList();
-                            fields.Add(new ViewField(this, reader.GetName(i), samples.Count == 0 || samples.Any(v => v is string) ? ViewFieldType.Char : samples.Any(v => v is double) ? ViewFieldType.Decimal : ViewFieldType.Long, 0));
+                            fields.Add(new ViewField(this, reader.GetName(i).ToUpperInvariant(), samples.Count == 0 || samples.Any(v => v is string) ? ViewFieldType.Char : samples.Any(v => v is double) ? ViewFieldType.Decimal : ViewFieldType.Long, 0));
                         }
                     }
                 }
