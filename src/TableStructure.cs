@@ -11,7 +11,6 @@ namespace BrateVex.Platform.BSPSage300
         public string TableName { get; private set; }
         public string TableId { get; private set; }
         public List<TableStructure> ChildList { get; private set; }
-        public TableStructure Parent { get; private set; }
 
         /// <summary>
         /// Key fields as the parent names them
@@ -42,7 +41,6 @@ namespace BrateVex.Platform.BSPSage300
             TableName = sTableName;
             TableId = sTableId;
             ChildList = new List<TableStructure>();
-            Parent = parent;
             _lsParentKeyFields = lsKeyFields;
             _lsChildKeyFields = lsOtherKeyFields;
         }

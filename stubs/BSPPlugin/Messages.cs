@@ -34,28 +34,18 @@ namespace BrateVex.Platform.BSPPlugin
     /// </summary>
     public class ErrorMessage
     {
-        public int Index { get; }
         public string Message { get; }
 
         public ErrorMessage(int iIndex, string sMessage)
         {
-            Index = iIndex;
             Message = sMessage;
         }
     }
 
     /// <summary>
-    /// A warning of the transaction at an index
+    /// A warning of a transaction; the plug-in only names the type
     /// </summary>
     public class WarningMessage
     {
-        public int Index { get; }
-        public string Message { get; }
-
-        public WarningMessage(int iIndex, string sMessage)
-        {
-            Index = iIndex;
-            Message = sMessage;
-        }
     }
 }
