@@ -238,10 +238,12 @@ namespace BrateVex.Platform.BSPSage300
                                 view.Insert();
                                 LogTrace("Insert oe0691");
                             }
-
-                            // Marks the item so a later pick-and-pack line with the same name
-                            // skips field writing.
-                            _dictItemHasBeenProcessed[sItemName] = true;
+                            else
+                            {
+                                // Marks the item so a later pick-and-pack line with the same name
+                                // skips field writing.
+                                _dictItemHasBeenProcessed[sItemName] = true;
+                            }
                         }
                     }
                     catch (Exception ex)

@@ -240,6 +240,10 @@ namespace BrateVex.Platform.BSPSage300
 
             foreach (XElement oTransaction in oTransactions.Elements(XML_ELEMENT_TRANSACTION))
             {
+                // Each transaction starts with no errors, warnings or document number of its own.
+                _sTransactionErrorList.Clear();
+                _sTransactionWarningList.Clear();
+                _sDocumentTranId = string.Empty;
                 string sTransactionType = oTransaction.Attribute(XML_ELEMENT_TRANSACTIONTYPE).Value;
                 // The partner comes from the first CUSTOMER or VDCODE element anywhere under the
                 // transaction. When both are present, VDCODE wins because it is assigned last.
@@ -372,12 +376,7 @@ namespace BrateVex.Platform.BSPSage300
             // its own arguments.
             _ = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_USE_NEXT_DOC_NO, true, PartnerLevel);
             _bCreateQuotes = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_CREATEQUOTE, true, PartnerLevel);
-            // _orderType is changed only when quotes are enabled. Otherwise it keeps whatever
-            // value it already had, possibly from an earlier transaction.
-            if (_bCreateQuotes)
-            {
-                _orderType = OrderType.Quote;
-            }
+            _orderType = _bCreateQuotes ? OrderType.Quote : OrderType.Active;
 
             nextDocNo = GetNextDocNum(FRAMEWORK_PARAM_NEXT_DOC_NO, false);
 
@@ -430,10 +429,7 @@ namespace BrateVex.Platform.BSPSage300
             PartnerLevel = _oConfigSettings.GetBoolValue(FRAMEWORK_PARTNER_LEVEL, false);
             _ = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_USE_NEXT_DOC_NO, true, PartnerLevel);
             _bCreateQuotes = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_CREATEQUOTE, true, PartnerLevel);
-            if (_bCreateQuotes)
-            {
-                _orderType = OrderType.Quote;
-            }
+            _orderType = _bCreateQuotes ? OrderType.Quote : OrderType.Active;
 
             nextDocNo = GetNextDocNum(FRAMEWORK_PARAM_NEXT_DOC_NO, false);
 
@@ -482,10 +478,7 @@ namespace BrateVex.Platform.BSPSage300
 
             _ = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_USE_NEXT_DOC_NO, true, PartnerLevel);
             _bCreateQuotes = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_CREATEQUOTE, true, PartnerLevel);
-            if (_bCreateQuotes)
-            {
-                _orderType = OrderType.Quote;
-            }
+            _orderType = _bCreateQuotes ? OrderType.Quote : OrderType.Active;
 
             nextDocNo = GetNextDocNum(FRAMEWORK_PARAM_NEXT_DOC_NO, false);
 
@@ -534,10 +527,7 @@ namespace BrateVex.Platform.BSPSage300
 
             _ = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_USE_NEXT_DOC_NO, true, PartnerLevel);
             _bCreateQuotes = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_CREATEQUOTE, true, PartnerLevel);
-            if (_bCreateQuotes)
-            {
-                _orderType = OrderType.Quote;
-            }
+            _orderType = _bCreateQuotes ? OrderType.Quote : OrderType.Active;
 
             nextDocNo = GetNextDocNum(FRAMEWORK_PARAM_NEXT_DOC_NO, false);
 

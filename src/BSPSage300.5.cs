@@ -138,7 +138,10 @@ namespace BrateVex.Platform.BSPSage300
                     if (_sDocumentType == DOCUMENTTYPE_PO_RECEIPT_SOPI)
                     {
                         // Consolidation runs only for this document type and changes the element
-                        // before EnterViewInformation reads the detail lines from it.
+                        // before EnterViewInformation reads the detail lines from it. Each receipt
+                        // consolidates its own lines.
+                        _lsConsolidatedItemsList.Clear();
+                        _dictItemHasBeenProcessed.Clear();
                         ConsolidateItemNode(SAGE300VIEW_PO0710_RECEIPTS_DETAIL,
                                                     element,
                                                     SAGE_FIELD_ITEMNO,

@@ -734,6 +734,8 @@ namespace BrateVex.Platform.BSPSage300
             var curParam = (string)null;
             object curValue = null;
             Dictionary<String, String> ListCount = new Dictionary<string, string>();
+            // Each change collects the items of its own lines.
+            _dictSOItems.Clear();
             // The order is looked up by ORDNUMBER using key order 1. If no order with that number
             // exists, nothing is updated and no error is raised.
             ordersView.Order = 1;

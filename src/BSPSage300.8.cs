@@ -641,6 +641,7 @@ namespace BrateVex.Platform.BSPSage300
                     EnterViewInformation(views, element, sDocumentNumber);
 
                     _dictItemHasBeenProcessed = new Dictionary<string, bool>();
+                    _lsConsolidatedItemsList.Clear();
 
                     shipmentsView.Process();
 

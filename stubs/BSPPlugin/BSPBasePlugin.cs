@@ -57,21 +57,19 @@ namespace BrateVex.Platform.BSPPlugin
             {
                 xDoc.Root.Add(xNew);
             }
-            string sPath = Environment.GetEnvironmentVariable(PARTNER_CONFIG_SETTING);
-            if (!string.IsNullOrEmpty(sPath))
-            {
-                xDoc.Save(sPath);
-            }
+            SavePartnerConfigurations(xDoc);
         }
 
         /// <summary>
         /// The number after the one stored under the key, of the same width: in the partner's
-        /// configurations at partner level, else in the default configuration (AcctId="")
+        /// configurations at partner level, else in the default configuration (AcctId=""). The
+        /// number handed out is stored in its place, so that each number is handed out once.
         /// </summary>
         protected string RequestNextDocumentNumber(string sPartner, bool bPartnerLevel, string sKey)
         {
             string sAcctId = bPartnerLevel ? sPartner : string.Empty;
-            XElement xParam = LoadPartnerConfigurations().Root.Elements()
+            XDocument xDoc = LoadPartnerConfigurations();
+            XElement xParam = xDoc.Root.Elements()
                 .Where(c => (string)c.Attribute("AcctId") == sAcctId)
                 .SelectMany(c => c.Elements())
                 .FirstOrDefault(p => string.Equals((string)p.Attribute("Name"), sKey, StringComparison.OrdinalIgnoreCase));
@@ -81,7 +79,13 @@ namespace BrateVex.Platform.BSPPlugin
             {
                 lLast = 0;
             }
-            return (lLast + 1).ToString().PadLeft(sLast.Length, '0');
+            string sNext = (lLast + 1).ToString().PadLeft(sLast.Length, '0');
+            if (xParam != null)
+            {
+                xParam.Value = sNext;
+                SavePartnerConfigurations(xDoc);
+            }
+            return sNext;
         }
 
         private static XDocument LoadPartnerConfigurations()
@@ -92,6 +96,15 @@ namespace BrateVex.Platform.BSPPlugin
                 return new XDocument(new XElement("PartnerConfigurations"));
             }
             return XDocument.Load(sPath);
+        }
+
+        private static void SavePartnerConfigurations(XDocument xDoc)
+        {
+            string sPath = Environment.GetEnvironmentVariable(PARTNER_CONFIG_SETTING);
+            if (!string.IsNullOrEmpty(sPath))
+            {
+                xDoc.Save(sPath);
+            }
         }
 
         private static XElement FindConfiguration(XDocument xDoc, string sAcctId, string sTxnType)
