@@ -81,6 +81,38 @@ namespace PluginTests
         }
 
         [Fact]
+        public void OrdersOfOneRequestHaveTheirOwnStatusNumberAndType()
+        {
+            string partners = "<PartnerConfigurations><Configuration AcctId=\"\" TransactionType=\"\"><Parameter Name=\"NEXTDOCNO.NEXTDOCUMENTNUMBER\">000701</Parameter></Configuration>" +
+                              "<Configuration AcctId=\"1105\" TransactionType=\"Purchase Order\"><Parameter Name=\"USEPARTNERLEVELSETTINGS\">true</Parameter><Parameter Name=\"CREATEQUOTE\">true</Parameter>" +
+                              "<Parameter Name=\"PRICEVERIFICATION\">Validate EDI/Sage 300 Price (Error if Different)</Parameter></Configuration></PartnerConfigurations>";
+            using (PluginHost host = new PluginHost(partners))
+            {
+                // a quote partner's order refused for its price, two good orders, then a duplicate
+                XElement response = Export(host, Order("1105", "CPO0702", "STORE7") + Order("1100", "CPO0703", "STORE7") + Order("1100", "CPO0704", "STORE7") + Order("1100", "CPO0703", "STORE7"),
+                                           "CREATEQUOTE", "false", "DUPLICATEPOCHECK", "true");
+
+                Assert.Equal(new[] { "Error ", "Info ORD000702", "Info ORD000703", "Error " }, response.Element("ResponseStatus").Elements("Status").Select(s => (string)s.Attribute("StatusSeverity") + " " + (string)s.Attribute("TransactionID")));
+                Assert.Equal("Error: Transaction Purchase Order 'CPO0703' is already created in Sage 300 for Ship To 'STORE7'.", PluginHost.Errors(response)[1]);
+                Assert.Equal(new[] { "ORD000702|CPO0703|1", "ORD000703|CPO0704|1" }, host.Query("SELECT ORDNUMBER || '|' || PONUMBER || '|' || TYPE FROM OEORDH WHERE PONUMBER IN ('CPO0702', 'CPO0703', 'CPO0704') ORDER BY ORDNUMBER"));
+            }
+        }
+
+        [Fact]
+        public void PurchaseOrderChangesOfOneRequestSharingAnItemUpdateTheirOrders()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                const string Change = "<Transaction TransactionType=\"Purchase Order Change\"><SalesOrder><OE0520><CUSTOMER>1100</CUSTOMER><PONUMBER>{0}</PONUMBER>" +
+                                      "<OE0500><ITEM>A1400</ITEM><QTYORDERED>{1}</QTYORDERED><PRIUNTPRC>25.00</PRIUNTPRC></OE0500></OE0520></SalesOrder></Transaction>";
+                XElement response = Export(host, string.Format(Change, "CPO0701", 14) + string.Format(Change, "CPO-601", 7), "UPDATEITEMS", "Update All Items");
+
+                Assert.Empty(PluginHost.Errors(response));
+                Assert.Equal(new[] { "601|A1400|7", "700|A1400|14" }, host.Query("SELECT ORDUNIQ || '|' || ITEM || '|' || QTYORDERED FROM OEORDD WHERE ORDUNIQ IN (601, 700) ORDER BY ORDUNIQ"));
+            }
+        }
+
+        [Fact]
         public void AcknowledgementUpdatesPurchaseOrder()
         {
             using (PluginHost host = new PluginHost())

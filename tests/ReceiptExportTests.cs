@@ -52,20 +52,25 @@ namespace PluginTests
         }
 
         [Fact]
-        public void SopiReceiptConsolidatesTheLinesOfOneItem()
+        public void SopiReceiptsConsolidateTheLinesOfOneItemEach()
         {
             using (PluginHost host = new PluginHost())
             {
+                // a second receipt of the same item follows in the same request
                 XElement response = Export(host, "P/O Receipt SOPI",
                     "<ReceiptInvoice><PO0700><VDCODE>1200</VDCODE><PONUMBER>PO0901</PONUMBER>" +
                     "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>3</RQRECEIVED><PO0789><LOTNUMF>LOT901A</LOTNUMF><QTY>3</QTY></PO0789></PO0710>" +
                     "<PO0710><ITEMNO>A1450</ITEMNO><RQRECEIVED>1</RQRECEIVED></PO0710>" +
                     "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>2</RQRECEIVED><PO0789><LOTNUMF>LOT901B</LOTNUMF><QTY>2</QTY></PO0789></PO0710>" +
+                    "</PO0700></ReceiptInvoice></Transaction><Transaction TransactionType=\"P/O Receipt SOPI\">" +
+                    "<ReceiptInvoice><PO0700><VDCODE>1200</VDCODE><PONUMBER>PO0901</PONUMBER>" +
+                    "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>4</RQRECEIVED><PO0789><LOTNUMF>LOT901C</LOTNUMF><QTY>4</QTY></PO0789></PO0710>" +
                     "</PO0700></ReceiptInvoice>");
 
                 Assert.Empty(PluginHost.Errors(response));
-                Assert.Equal(new[] { "A1400 5", "A1450 1" }, host.Query("SELECT ITEMNO || ' ' || RQRECEIVED FROM PORCPL WHERE RCPHSEQ = 902 ORDER BY RCPLREV"));
-                Assert.Equal(new[] { "LOT901A 3", "LOT901B 2" }, host.Query("SELECT LOTNUMF || ' ' || QTY FROM PORCPLL WHERE RCPHSEQ = 902 ORDER BY LOTNUMF"));
+                Assert.Equal(new[] { "RC000002", "RC000003" }, Ids(response));
+                Assert.Equal(new[] { "902 A1400 5", "902 A1450 1", "903 A1400 4", "903 A1450 0" }, host.Query("SELECT RCPHSEQ || ' ' || ITEMNO || ' ' || RQRECEIVED FROM PORCPL WHERE RCPHSEQ > 901 ORDER BY RCPHSEQ, RCPLREV"));
+                Assert.Equal(new[] { "902 LOT901A 3", "902 LOT901B 2", "903 LOT901C 4" }, host.Query("SELECT RCPHSEQ || ' ' || LOTNUMF || ' ' || QTY FROM PORCPLL WHERE RCPHSEQ > 901 ORDER BY RCPHSEQ, LOTNUMF"));
             }
         }
 

@@ -23,9 +23,12 @@ namespace PluginTests
         private static string Package(string ucc, string item, int qty) =>
             string.Format("<TH0140><UCCCODE>{0}</UCCCODE><TH0141><ITEM>{1}</ITEM><SHPQTY>{2}</SHPQTY></TH0141></TH0140>", ucc, item, qty);
 
-        private static XElement Export(PluginHost host, string type, string node, string content)
+        /// <summary>
+        /// A request of one shipment a content
+        /// </summary>
+        private static XElement Export(PluginHost host, string type, string node, params string[] contents)
         {
-            string data = string.Format("<Transaction TransactionType=\"{0}\"><{1}><OE0692><ORDNUMBER>ORD000801</ORDNUMBER><CUSTOMER>1100</CUSTOMER>{2}</OE0692></{1}></Transaction>", type, node, content);
+            string data = string.Concat(contents.Select(content => string.Format("<Transaction TransactionType=\"{0}\"><{1}><OE0692><ORDNUMBER>ORD000801</ORDNUMBER><CUSTOMER>1100</CUSTOMER>{2}</OE0692></{1}></Transaction>", type, node, content)));
             return host.Process(PluginHost.Request("EXPORTDATA", data), Plugin.TransactionMode.Export);
         }
 
@@ -99,6 +102,23 @@ namespace PluginTests
                 Assert.Equal(new[] { "A1400 0", "I8-LOTITEM 9", "I8-SERITEM 2", "I8-KIT 0" }, host.Query("SELECT ITEM || ' ' || QTYSHIPPED FROM OESHID WHERE SHIUNIQ = (SELECT MAX(SHIUNIQ) FROM OESHIH) ORDER BY LINENUM"));
                 Assert.Equal(new[] { "2 LOT-0801 7", "2 LOT-0802 2" }, host.Query("SELECT LINENUM || ' ' || LOTNUMF || ' ' || QTY FROM OESHIDL WHERE SHIUNIQ = (SELECT MAX(SHIUNIQ) FROM OESHIH) ORDER BY LOTNUMF"));
                 Assert.Equal(new[] { "3 S8-0011", "3 S8-0012" }, host.Query("SELECT LINENUM || ' ' || SERIALNUMF FROM OESHIDS WHERE SHIUNIQ = (SELECT MAX(SHIUNIQ) FROM OESHIH) ORDER BY SERIALNUMF"));
+            }
+        }
+
+        [Fact]
+        public void PickAndPackShipmentsOfOneRequestShipTheirOwnLines()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                const string NoItem = "<OE0691><LOCATION>1</LOCATION><QTYSHIPPED>{0}</QTYSHIPPED></OE0691>";
+                XElement response = Export(host, "SHIPMENTPNP", "PickAndPack",
+                    Line("I8-LOTITEM", 5, Lot("LOT-0801", 3) + Lot("LOT-0802", 2)) + string.Format(NoItem, 1) + string.Format(NoItem, 2),
+                    Line("I8-LOTITEM", 4, Lot("LOT-0803", 4)));
+
+                Assert.Empty(PluginHost.Errors(response));
+                string shipments = "SELECT SHIUNIQ FROM OESHIH WHERE ORDNUMBER = 'ORD000801'";
+                Assert.Equal(new[] { "1|I8-LOTITEM|5", "1||1", "1||2", "2|I8-LOTITEM|4" }, host.Query("SELECT DENSE_RANK() OVER (ORDER BY SHIUNIQ) || '|' || ITEM || '|' || QTYSHIPPED FROM OESHID WHERE QTYSHIPPED > 0 AND SHIUNIQ IN (" + shipments + ") ORDER BY SHIUNIQ, LINENUM"));
+                Assert.Equal(new[] { "1 LOT-0801 3", "1 LOT-0802 2", "2 LOT-0803 4" }, host.Query("SELECT DENSE_RANK() OVER (ORDER BY SHIUNIQ) || ' ' || LOTNUMF || ' ' || QTY FROM OESHIDL WHERE SHIUNIQ IN (" + shipments + ") ORDER BY SHIUNIQ, LOTNUMF"));
             }
         }
 
