@@ -370,10 +370,6 @@ namespace BrateVex.Platform.BSPSage300
                         string invoiceConsolidation = GetInvoiceConsolidationSelection(DOCUMENTTYPE_AR_INVOICE_DISPLAY, companyName);
 						bool useConsolidation = !String.IsNullOrWhiteSpace(invoiceConsolidation);
 
-						// The AR and OE invoice structures are built only on the first call and
-						// ignored after that, as the null check in the initializer shows. So the
-						// consolidation flag from the first invoice decides whether the order info
-						// child is present for every later invoice in this run.
 						initializeARInvoiceImportStructure(useConsolidation);
                         xTransactionRoot.Add(GetARInvoiceXml(sDocumentNumber));
                         entry.ConsolidationString = GetConsolidationString(xTransactionRoot, sDocumentType);
@@ -882,13 +878,11 @@ namespace BrateVex.Platform.BSPSage300
         }
 
         /// <summary>
-        /// Builds the AR invoice table tree only once per instance. Later calls return at once,
-        /// whatever consolidation value they pass.
+        /// Builds the AR invoice table tree for the document at hand, with the order info table
+        /// when useConsolidation is true.
         /// </summary>
         public void initializeARInvoiceImportStructure(bool useConsolidation)
         {
-            if (_arInvoiceStructure != null)
-                return;
             //AR0032 - INVOICES (ARIBH)
             //Top Level 0
             string table = SAGE300TABLE_ARIBH_AR0032_Invoices;

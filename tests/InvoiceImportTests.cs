@@ -125,6 +125,17 @@ namespace PluginTests
             }
         }
 
+        [Fact]
+        public void ArInvoiceAfterAnotherPartnersKeepsItsConsolidationKey()
+        {
+            using (PluginHost host = new PluginHost(Partner("A/R Invoice", "ConsolidatedInvoices", "PO Number and DC Code")))
+            {
+                XElement response = host.Process(PluginHost.Request("TRANSACTIONKEY",
+                    "<Value TransactionType=\"A/R Invoice\">CNTBTCH_401~CNTITEM_1</Value><Value TransactionType=\"A/R Invoice\">CNTBTCH_500~CNTITEM_1</Value>"), Plugin.TransactionMode.Import);
+                Assert.Equal(new[] { null, "PO-501|DC-501" }, response.Descendants("Transaction").Select(t => (string)t.Attribute("ConsolidationKey")));
+            }
+        }
+
         [Theory]
         [InlineData("O/E Invoice", "INVUNIQ_501", "Include only Lots", new[] { "LOT-501-A", "LOT-501-B", "LOT-501-K" }, new string[0])]
         [InlineData("O/E Invoice", "INVUNIQ_501", "Include only Serials", new string[0], new[] { "SN-501-1", "SN-501-2", "SN-501-K1", "SN-501-K2" })]
