@@ -437,14 +437,7 @@ namespace BrateVex.Platform.BSPSage300
         public void initializeShipmentImportStructure(string sShipType)
         {
             // Builds the shipment layout keyed by the shipment key, adding the trading-partner
-            // tables only when sShipType is exactly "ASN" (case-sensitive). Because a second call
-            // returns early, the ship type from the first call fixes whether those tables are
-            // present.
-            if (_oeShipmentStructure != null)
-            {
-                return;
-            }
-
+            // tables only when sShipType is exactly "ASN" (case-sensitive).
             String tableName = SAGE300TABLE_OESHIH_OE0692_Shipments;
             String viewName = SAGE300VIEW_OE0692_Shipments;
             _oeShipmentStructure = new TableStructure(tableName, viewName);

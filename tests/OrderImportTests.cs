@@ -136,6 +136,20 @@ namespace PluginTests
         }
 
         [Fact]
+        public void ShipmentAndAsnOfOneRequestEachHaveTheirOwnTables()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                XElement response = host.Process(PluginHost.Request("TRANSACTIONKEY", "<Value TransactionType=\"Shipment O/E\">SHIPOE_SHIUNIQ_611</Value>"
+                    + "<Value TransactionType=\"Advance Ship Notice\">ASN_SHIUNIQ_612</Value>"), Plugin.TransactionMode.Import);
+                XElement[] documents = response.Descendants("TransactionData").Select(d => d.Elements().Single()).ToArray();
+                Assert.Equal(new[] { "ShipmentOE", "StandardPack" }, documents.Select(d => d.Name.LocalName));
+                Assert.Empty(documents[0].Descendants("TH0170"));
+                Assert.Equal(new[] { "1", "2", "3" }, documents[1].Descendants("TH0140").Select(p => (string)p.Element("PACKNO")));
+            }
+        }
+
+        [Fact]
         public void PurchaseOrderHasItsLinesCommentsAndOptionalFields()
         {
             using (PluginHost host = new PluginHost())
