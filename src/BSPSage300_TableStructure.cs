@@ -13,22 +13,13 @@ namespace BrateVex.Platform.BSPSage300
 	public partial class BSPSage300 : BSPBasePlugin
 	{
         /// <summary>
-        /// Builds the invoice import layout once: the invoice header is the root, header-level
+        /// Builds the invoice import layout of the document at hand: the invoice header is the root, header-level
         /// tables hang off it keyed by INVUNIQ, and line-level tables hang off the detail record
         /// keyed by INVUNIQ plus the line number. When useConsolidation is true, a TH0160 order
         /// child keyed by order number is added as well.
         /// </summary>
         public void initializeOEInvoiceImportStructure(bool useConsolidation = false)
         {
-            // A second call returns at once, so the first call's useConsolidation value and
-            // configuration reading decide the layout for the life of this object. Because the
-            // check happens before anything is added, optional field views are never registered
-            // twice.
-            if (_oeInvoiceStructure != null)
-            {
-                return;
-            }
-
             String tableName = SAGE300TABLE_OEINVH_OE0420_Invoices;
             String viewName = SAGE300VIEW_OE0420_Invoices;
             _oeInvoiceStructure = new TableStructure(tableName, viewName);
@@ -124,8 +115,6 @@ namespace BrateVex.Platform.BSPSage300
             invKitDetail.ChildList.Add(invKitLot);
 
             // If the setting is absent, the trading-partner tables are assumed to be installed.
-            // The value is stored in a field, so it is still set even when this method returned
-            // early on a later call.
             _bHasTCTables = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_TC_MODULE_INSTALLED, true);
             if (useConsolidation == true)
             {

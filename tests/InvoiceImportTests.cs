@@ -125,14 +125,17 @@ namespace PluginTests
             }
         }
 
-        [Fact]
-        public void ArInvoiceAfterAnotherPartnersKeepsItsConsolidationKey()
+        [Theory]
+        [InlineData("A/R Invoice", "CNTBTCH_401~CNTITEM_1", "CNTBTCH_500~CNTITEM_1", "PO-501|DC-501")]
+        [InlineData("O/E Invoice", "INVUNIQ_401", "INVUNIQ_501", "PO-502|DC-502")]
+        public void InvoiceAfterAnotherPartnersKeepsItsConsolidation(string type, string otherKey, string key, string expected)
         {
-            using (PluginHost host = new PluginHost(Partner("A/R Invoice", "ConsolidatedInvoices", "PO Number and DC Code")))
+            using (PluginHost host = new PluginHost(Partner(type, "ConsolidatedInvoices", "PO Number and DC Code")))
             {
                 XElement response = host.Process(PluginHost.Request("TRANSACTIONKEY",
-                    "<Value TransactionType=\"A/R Invoice\">CNTBTCH_401~CNTITEM_1</Value><Value TransactionType=\"A/R Invoice\">CNTBTCH_500~CNTITEM_1</Value>"), Plugin.TransactionMode.Import);
-                Assert.Equal(new[] { null, "PO-501|DC-501" }, response.Descendants("Transaction").Select(t => (string)t.Attribute("ConsolidationKey")));
+                    string.Format("<Value TransactionType=\"{0}\">{1}</Value><Value TransactionType=\"{0}\">{2}</Value>", type, otherKey, key)), Plugin.TransactionMode.Import);
+                Assert.Equal(new[] { null, expected }, response.Descendants("Transaction").Select(t => (string)t.Attribute("ConsolidationKey")));
+                Assert.Equal(Import(host, type, key).Descendants("Transaction").Single().ToString(), response.Descendants("Transaction").Last().ToString());
             }
         }
 
