@@ -46,7 +46,7 @@ namespace BrateVex.Platform.BSPSage300
         }
 
         /// <summary>
-        /// The customers (or, with PARTNERTYPE VENDER, the vendors) that the match criteria select
+        /// The customers (with PARTNERTYPE CUSTOMER) or else the vendors that the match criteria select
         /// </summary>
         public string GetPartnerList(string sXmlRequest)
         {
@@ -55,9 +55,9 @@ namespace BrateVex.Platform.BSPSage300
             InitializePartnerListVars();
             string sResponse = RunRequest("GetPartnerList", sXmlRequest, xmlWriter =>
             {
-                string sFilter = _sPartnerType.ToUpper() == PARTNERTYPE_VENDER
-                                     ? SetFilterCriteria("VENDORID", "APVEN")
-                                     : SetFilterCriteria(AR_PARTNER_TOKENID, SAGE300TABLE_ARCUS_AR0024_Customers);
+                string sFilter = _sPartnerType.ToUpper() == PARTNERTYPE_CUSTOMER
+                                     ? SetFilterCriteria(AR_PARTNER_TOKENID, SAGE300TABLE_ARCUS_AR0024_Customers)
+                                     : SetFilterCriteria("VENDORID", "APVEN");
                 WriteSyncResponseData(xmlWriter, RunSage300QueriewableView(sFilter), SyncType.Partner);
             });
 

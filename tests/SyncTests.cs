@@ -33,11 +33,11 @@ namespace PluginTests
         }
 
         [Fact]
-        public void PartnerListSelectsVendorsInRange()
+        public void PartnerListWithoutCustomerTypeSelectsVendorsInRange()
         {
             using (PluginHost host = new PluginHost())
             {
-                XElement response = host.PartnerList(PluginHost.Request("PARTNERTYPE", "VENDER", "MATCHNAME.CRITERIA", "RANGE", "MATCHNAME.RANGEFROM", "1200", "MATCHNAME.RANGETO", "1999"));
+                XElement response = host.PartnerList(PluginHost.Request("MATCHNAME.CRITERIA", "RANGE", "MATCHNAME.RANGEFROM", "1200", "MATCHNAME.RANGETO", "1999"));
                 Assert.Equal(new[] { "1200", "1205" }, Names(response, "PartnerName"));
             }
         }
