@@ -177,18 +177,36 @@ namespace BrateVex.Platform.BSPSage300
         }
 
         /// <summary>
+        /// Whether a package line (TH0141) packs a shipment line (OE0691): the line whose LINENUM is
+        /// its SHLINENO or, where SHLINENO is not set (as the ASN and pick-and-pack exports leave
+        /// it), the line of its ITEM; a kit component line goes by its kit (KITNAME)
+        /// </summary>
+        private bool PacksShipmentLine(XElement xePackageLine, XElement xeLine)
+        {
+            LogTrace("Enter function PacksShipmentLine()");
+
+            int iShipmentLineNumber;
+            TryParseIntPlus((string)xePackageLine.Element("SHLINENO"), out iShipmentLineNumber);
+            bool bPacks = iShipmentLineNumber > 0
+                              ? (string)xeLine.Element(SAGE_FIELD_LINENUM) == iShipmentLineNumber.ToString()
+                              : (string)(xeLine.Element(SAGE_FIELD_KITNAME) ?? xeLine.Element(SAGE_FIELD_ITEM)) == (string)xePackageLine.Element(SAGE_FIELD_ITEM);
+
+            LogTrace("Exit function PacksShipmentLine()");
+            return bPacks;
+        }
+
+        /// <summary>
         /// Standard pack, first step: each package line (TH0141) moves from the shipment to the
-        /// shipment line (OE0691) that it packs, whose LINENUM is its SHLINENO
+        /// shipment line (OE0691) that it packs; kit component lines take none
         /// </summary>
         private XElement MoveItemNodes(XElement xShipment)
         {
             LogTrace("Enter function MoveItemNodes()");
 
             List<XElement> xePackageLines = xShipment.Descendants(SAGE300VIEW_THASND_TH0141_ASN_Details).ToList();
-            foreach (XElement xeLine in xShipment.Descendants(SAGE300VIEW_OE0691_Shipment_Details).ToList())
+            foreach (XElement xeLine in xShipment.Descendants(SAGE300VIEW_OE0691_Shipment_Details).Where(xe => xe.Element(SAGE_FIELD_KITNAME) == null).ToList())
             {
-                string sLineNumber = (string)xeLine.Element(SAGE_FIELD_LINENUM);
-                xeLine.Add(xePackageLines.Where(xe => (string)xe.Element("SHLINENO") == sLineNumber));
+                xeLine.Add(xePackageLines.Where(xe => PacksShipmentLine(xe, xeLine)));
             }
             xePackageLines.Remove();
 
@@ -253,8 +271,7 @@ namespace BrateVex.Platform.BSPSage300
                 List<XElement> xeLines = xShipment.Descendants(SAGE300VIEW_OE0691_Shipment_Details).ToList();
                 foreach (XElement xePackageLine in xShipment.Descendants(SAGE300VIEW_THASND_TH0141_ASN_Details).ToList())
                 {
-                    string sLineNumber = (string)xePackageLine.Element("SHLINENO");
-                    xePackageLine.Add(xeLines.Where(xe => (string)xe.Element(SAGE_FIELD_LINENUM) == sLineNumber));
+                    xePackageLine.Add(xeLines.Where(xe => PacksShipmentLine(xePackageLine, xe)));
                 }
                 xeLines.Remove();
             }
