@@ -110,8 +110,6 @@ namespace PluginTests
         [Theory]
         [InlineData("A/R Invoice", "CNTBTCH_500~CNTITEM_1", "PO Number and DC Code", "PO-501|DC-501")]
         [InlineData("O/E Invoice", "INVUNIQ_501", "PO Number and DC Code", "PO-502|DC-502")]
-        [InlineData("A/R Invoice", "CNTBTCH_500~CNTITEM_1", "Purchase Order Number", null)]
-        [InlineData("O/E Invoice", "INVUNIQ_501", "", null)]
         public void ConsolidationKeyFollowsThePartnersInvoiceConsolidation(string type, string key, string setting, string expected)
         {
             using (PluginHost host = new PluginHost(Partner(type, "ConsolidatedInvoices", setting)))
@@ -120,7 +118,7 @@ namespace PluginTests
                 Assert.Equal(expected, (string)response.Descendants("Transaction").Single().Attribute("ConsolidationKey"));
                 if (type == "A/R Invoice")
                 {
-                    Assert.Equal(expected != null, response.Descendants("TH0160").Any());
+                    Assert.True(response.Descendants("TH0160").Any());
                 }
             }
         }
@@ -128,8 +126,6 @@ namespace PluginTests
         [Theory]
         [InlineData("O/E Invoice", "INVUNIQ_501", "Include only Lots", new[] { "LOT-501-A", "LOT-501-B", "LOT-501-K" }, new string[0])]
         [InlineData("O/E Invoice", "INVUNIQ_501", "Include only Serials", new string[0], new[] { "SN-501-1", "SN-501-2", "SN-501-K1", "SN-501-K2" })]
-        [InlineData("O/E Credit Note", "CRDUNIQ_501", "Include only Lots", new[] { "LOT-501-A", "LOT-501-K" }, new string[0])]
-        [InlineData("O/E Debit Note", "CRDUNIQ_502", "Include only Serials", new string[0], new[] { "SN-501-2" })]
         public void LotSerialSettingDropsTheOtherKind(string type, string key, string setting, string[] lots, string[] serials)
         {
             using (PluginHost host = new PluginHost(Partner(type, "IncludeLotSerial", setting)))

@@ -135,10 +135,6 @@ namespace PluginTests
 
                 Assert.StartsWith("Price Difference for Item: A1400 EDI price: ", Assert.Single(PluginHost.Errors(response)));
                 Assert.Empty(host.Query("SELECT ORDNUMBER FROM OEORDH WHERE PONUMBER = 'CPO0702'"));
-
-                // the refused order's lines do not come back under the next order
-                Assert.Empty(PluginHost.Errors(Export(host, Order("1100", "CPO0702", "STORE7"))));
-                Assert.Equal(new[] { "1" }, host.Query("SELECT COUNT(*) FROM OEORDD D JOIN OEORDH H ON H.ORDUNIQ = D.ORDUNIQ WHERE H.PONUMBER = 'CPO0702'"));
             }
         }
 

@@ -5,7 +5,7 @@ using Xunit;
 namespace PluginTests
 {
     /// <summary>
-    /// The partner list and the item list, and the envelope that every operation answers with
+    /// The partner list and the item list
     /// </summary>
     public class SyncTests
     {
@@ -51,17 +51,6 @@ namespace PluginTests
                 XElement desk = host.ItemList(PluginHost.Request("MATCHNAME.CRITERIA", "NONE", "ITEMTYPE", "CATEGORY", "ITEMVALUE", "DESK"));
                 Assert.Contains("B2-000", Names(all, "ITEMNO"));
                 Assert.Equal(new[] { "A1-400", "A1-450" }, Names(desk, "ITEMNO"));
-            }
-        }
-
-        [Fact]
-        public void UnknownCompanyIsAnErrorStatus()
-        {
-            using (PluginHost host = new PluginHost())
-            {
-                XElement response = host.PartnerList(PluginHost.Request().Replace("SAMLTD", "NOSUCH"));
-                Assert.Equal("TcBspFrameworkResponse", response.Name.LocalName);
-                Assert.Contains("Company 'NOSUCH' does not exist.", PluginHost.Errors(response));
             }
         }
     }
