@@ -26,7 +26,7 @@ namespace BrateVex.Platform.BSPSage300
         public string getSQL()
         {
             string sSQL = string.Format("SELECT {0} FROM {1}", string.Join(", ", _lsFields), _sTableName);
-            List<string> lsClauses = _lsWhereClauses == null ? new List<string>() : _lsWhereClauses.Where(c => !string.IsNullOrWhiteSpace(c)).ToList();
+            List<string> lsClauses = _lsWhereClauses.Where(c => !string.IsNullOrWhiteSpace(c)).ToList();
             if (lsClauses.Count > 0)
             {
                 sSQL += " WHERE " + string.Join(" AND ", lsClauses);

@@ -10,10 +10,9 @@ using Microsoft.Data.Sqlite;
 
 namespace ACCPAC.Advantage
 {
-    public enum DBLinkType { Company, System }
+    public enum DBLinkType { Company }
 
-    [Flags]
-    public enum DBLinkFlags { ReadWrite = 0, ReadOnly = 1 }
+    public enum DBLinkFlags { ReadWrite = 0 }
 
     public enum ViewRecordCreate { NoInsert = 0, Insert = 1, DelayKey = 2 }
 
