@@ -7,7 +7,7 @@ using Mode = BrateVex.Platform.BSPSage300.BSPSage300.TransactionMode;
 namespace PluginTests
 {
     /// <summary>
-    /// The inventory list, the inventory report and the catalog of the items of issue 10
+    /// The inventory list, the inventory report and the catalog of their sample items
     /// </summary>
     public class InventoryTests
     {

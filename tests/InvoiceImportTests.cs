@@ -42,7 +42,7 @@ namespace PluginTests
                 Assert.Empty(PluginHost.Errors(response));
                 Assert.Equal("CNTBTCH_500~CNTITEM_1", (string)response.Descendants("Transaction").Single().Attribute("TransactionKey"));
                 Assert.Equal("IN000501", (string)header.Element("IDINVC"));
-                Assert.Equal("Invoices of issue 5", (string)header.Element("AR0031").Element("BTCHDESC"));
+                Assert.Equal("Invoices to import", (string)header.Element("AR0031").Element("BTCHDESC"));
                 Assert.Equal(new[] { "A1400", "A1450" }, header.Elements("AR0033").Select(l => (string)l.Element("IDITEM")));
                 Assert.Equal("RED", (string)header.Elements("AR0033").Last().Element("AR0401").Element("COLOR"));
                 Assert.Equal("250", (string)header.Element("AR0034").Element("AMTDUE"));

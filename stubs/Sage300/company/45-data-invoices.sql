@@ -1,6 +1,6 @@
--- Stand-in for the Sage 300 API: the invoices, credit notes and debit notes of issue 5.
+-- Stand-in for the Sage 300 API: the invoices, credit notes and debit notes that the import reads.
 -- A/R batch 500: invoice 1, credit note 2, debit note 3, all of BARMART.
-INSERT INTO ARIBC (CNTBTCH, BTCHDESC) VALUES (500, 'Invoices of issue 5');
+INSERT INTO ARIBC (CNTBTCH, BTCHDESC) VALUES (500, 'Invoices to import');
 INSERT INTO ARIBH (CNTBTCH, CNTITEM, IDCUST, IDINVC, DATEINVC, CUSTPO, ORDRNBR) VALUES (500, 1, 'BARMART', 'IN000501', 20250110, 'PO-501', 'ORD000501');
 INSERT INTO ARIBH (CNTBTCH, CNTITEM, IDCUST, IDINVC, DATEINVC, CUSTPO, ORDRNBR) VALUES (500, 2, 'BARMART', 'CN000501', 20250111, 'PO-501', 'ORD000501');
 INSERT INTO ARIBH (CNTBTCH, CNTITEM, IDCUST, IDINVC, DATEINVC, CUSTPO, ORDRNBR) VALUES (500, 3, 'BARMART', 'DN000501', 20250112, 'PO-501', 'ORD000501');

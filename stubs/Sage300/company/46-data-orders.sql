@@ -1,5 +1,5 @@
 -- Stand-in for the Sage 300 API: documents of the import of orders, shipments, ASNs and purchase
--- orders (issue 6; keys 600-699).
+-- orders (keys 600-699).
 -- Order 601: a lamp line with a lot and a serial, and a kit line with two components.
 INSERT INTO OEORDH (ORDUNIQ, ORDNUMBER, CUSTOMER, PONUMBER, ORDDATE) VALUES (601, 'ORD000601', '1100', 'CPO-601', 20260105);
 INSERT INTO OEORDD (ORDUNIQ, LINENUM, ITEM, LOCATION, QTYORDERED) VALUES (601, 1, 'A1400', '1', 4);

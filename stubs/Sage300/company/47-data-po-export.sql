@@ -1,7 +1,7 @@
--- Stand-in for the Sage 300 API: issue 7's documents. Sales order ORD000701 of customer 1100 for
--- its purchase order CPO0701 and store STORE7, which a purchase order change updates; purchase
--- order PO0701 of vendor 1200, which an acknowledgement updates; a customer found by name and
--- e-mail when an order asks to create it; an item that no order has yet.
+-- Stand-in for the Sage 300 API: documents that the order exports change. Sales order ORD000701
+-- of customer 1100 for its purchase order CPO0701 and store STORE7, which a purchase order change
+-- updates; purchase order PO0701 of vendor 1200, which an acknowledgement updates; a customer
+-- found by name and e-mail when an order asks to create it; an item that no order has yet.
 INSERT INTO ARCUS (IDCUST, NAMECUST, NAMECTAC, EMAIL2) VALUES ('C7-000700', 'Ann Lee ann.lee@example.com', 'Ann Lee ann.lee@example.com', 'ann.lee@example.com');
 
 INSERT INTO OEORDH (ORDUNIQ, ORDNUMBER, CUSTOMER, PONUMBER, ORDDATE, SHIPTO, TYPE) VALUES (700, 'ORD000701', '1100', 'CPO0701', 20240502, 'STORE7', 1);

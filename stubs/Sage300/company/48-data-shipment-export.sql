@@ -1,4 +1,4 @@
--- Stand-in for the Sage 300 API: a sales order to ship (issue 8), with a lot item, a serial item and a kit.
+-- Stand-in for the Sage 300 API: a sales order for the shipment exports to ship, with a lot item, a serial item and a kit.
 INSERT INTO ICITEM (ITEMNO, FMTITEMNO, [DESC], CATEGORY, STOCKITEM) VALUES ('I8-LOTITEM', 'I8-LOTITEM', 'Lamp Bulb, by lot', 'I8', 1);
 INSERT INTO ICITEM (ITEMNO, FMTITEMNO, [DESC], CATEGORY, STOCKITEM) VALUES ('I8-SERITEM', 'I8-SERITEM', 'Lamp Dimmer, serial', 'I8', 1);
 INSERT INTO ICITEM (ITEMNO, FMTITEMNO, [DESC], CATEGORY, STOCKITEM) VALUES ('I8-KIT', 'I8-KIT', 'Desk Lamp Kit', 'I8', 0);

@@ -1,4 +1,4 @@
--- Stand-in for the Sage 300 API: items of issue 10 in two locations and two categories, with
+-- Stand-in for the Sage 300 API: items of the inventory reports in two locations and two categories, with
 -- price lists, units, tax classes, the ITEMTYPE optional field and an alternate set; I10-LAMPB
 -- was changed a day ago.
 INSERT INTO ICITEM (ITEMNO, FMTITEMNO, [DESC], CATEGORY, STOCKITEM, AUDTDATE, AUDTTIME, STOCKUNIT, UNITWGT, WEIGHTUNIT, DEFPRICLST, CNTLACCT, SELLABLE, ALLOWONWEB, ALTSET) VALUES ('I10LAMP', 'I10-LAMP', 'Brass Table Lamp', 'LIGHT10', 1, 20250115, 14302500, 'EA', 2.5, 'KG', 'RET10', 'RETAIL', 1, 1, 1001);
