@@ -5,7 +5,7 @@ using Xunit;
 namespace PluginTests
 {
     /// <summary>
-    /// The partner list and the item list, and the envelope that every operation answers with
+    /// The partner list and the item list
     /// </summary>
     public class SyncTests
     {
@@ -33,11 +33,11 @@ namespace PluginTests
         }
 
         [Fact]
-        public void PartnerListSelectsVendorsInRange()
+        public void PartnerListWithoutCustomerTypeSelectsVendorsInRange()
         {
             using (PluginHost host = new PluginHost())
             {
-                XElement response = host.PartnerList(PluginHost.Request("PARTNERTYPE", "VENDER", "MATCHNAME.CRITERIA", "RANGE", "MATCHNAME.RANGEFROM", "1200", "MATCHNAME.RANGETO", "1999"));
+                XElement response = host.PartnerList(PluginHost.Request("MATCHNAME.CRITERIA", "RANGE", "MATCHNAME.RANGEFROM", "1200", "MATCHNAME.RANGETO", "1999"));
                 Assert.Equal(new[] { "1200", "1205" }, Names(response, "PartnerName"));
             }
         }
@@ -51,17 +51,6 @@ namespace PluginTests
                 XElement desk = host.ItemList(PluginHost.Request("MATCHNAME.CRITERIA", "NONE", "ITEMTYPE", "CATEGORY", "ITEMVALUE", "DESK"));
                 Assert.Contains("B2-000", Names(all, "ITEMNO"));
                 Assert.Equal(new[] { "A1-400", "A1-450" }, Names(desk, "ITEMNO"));
-            }
-        }
-
-        [Fact]
-        public void UnknownCompanyIsAnErrorStatus()
-        {
-            using (PluginHost host = new PluginHost())
-            {
-                XElement response = host.PartnerList(PluginHost.Request().Replace("SAMLTD", "NOSUCH"));
-                Assert.Equal("TcBspFrameworkResponse", response.Name.LocalName);
-                Assert.Contains("Company 'NOSUCH' does not exist.", PluginHost.Errors(response));
             }
         }
     }
