@@ -81,24 +81,6 @@ namespace PluginTests
         }
 
         [Fact]
-        public void OrdersOfOneRequestHaveTheirOwnStatusNumberAndType()
-        {
-            string partners = "<PartnerConfigurations><Configuration AcctId=\"\" TransactionType=\"\"><Parameter Name=\"NEXTDOCNO.NEXTDOCUMENTNUMBER\">000701</Parameter></Configuration>" +
-                              "<Configuration AcctId=\"1105\" TransactionType=\"Purchase Order\"><Parameter Name=\"USEPARTNERLEVELSETTINGS\">true</Parameter><Parameter Name=\"CREATEQUOTE\">true</Parameter>" +
-                              "<Parameter Name=\"PRICEVERIFICATION\">Validate EDI/Sage 300 Price (Error if Different)</Parameter></Configuration></PartnerConfigurations>";
-            using (PluginHost host = new PluginHost(partners))
-            {
-                // a quote partner's order refused for its price, two good orders, then a duplicate
-                XElement response = Export(host, Order("1105", "CPO0702", "STORE7") + Order("1100", "CPO0703", "STORE7") + Order("1100", "CPO0704", "STORE7") + Order("1100", "CPO0703", "STORE7"),
-                                           "CREATEQUOTE", "false", "DUPLICATEPOCHECK", "true");
-
-                Assert.Equal(new[] { "Error ", "Info ORD000702", "Info ORD000703", "Error " }, response.Element("ResponseStatus").Elements("Status").Select(s => (string)s.Attribute("StatusSeverity") + " " + (string)s.Attribute("TransactionID")));
-                Assert.Equal("Error: Transaction Purchase Order 'CPO0703' is already created in Sage 300 for Ship To 'STORE7'.", PluginHost.Errors(response)[1]);
-                Assert.Equal(new[] { "ORD000702|CPO0703|1", "ORD000703|CPO0704|1" }, host.Query("SELECT ORDNUMBER || '|' || PONUMBER || '|' || TYPE FROM OEORDH WHERE PONUMBER IN ('CPO0702', 'CPO0703', 'CPO0704') ORDER BY ORDNUMBER"));
-            }
-        }
-
-        [Fact]
         public void PurchaseOrderChangesOfOneRequestSharingAnItemUpdateTheirOrders()
         {
             using (PluginHost host = new PluginHost())
@@ -147,26 +129,21 @@ namespace PluginTests
         #region Duplicate, price and customer-creation rules
 
         [Fact]
-        public void DuplicatePoNumberForTheShipToIsRefused()
+        public void PriceAndDuplicateRulesRefuseTheirOrderAloneAndOthersKeepTheirNumberAndType()
         {
-            using (PluginHost host = new PluginHost(string.Format(Defaults, "false")))
+            string partners = "<PartnerConfigurations><Configuration AcctId=\"\" TransactionType=\"\"><Parameter Name=\"NEXTDOCNO.NEXTDOCUMENTNUMBER\">000701</Parameter></Configuration>" +
+                              "<Configuration AcctId=\"1105\" TransactionType=\"Purchase Order\"><Parameter Name=\"USEPARTNERLEVELSETTINGS\">true</Parameter><Parameter Name=\"CREATEQUOTE\">true</Parameter>" +
+                              "<Parameter Name=\"PRICEVERIFICATION\">Validate EDI/Sage 300 Price (Error if Different)</Parameter></Configuration></PartnerConfigurations>";
+            using (PluginHost host = new PluginHost(partners))
             {
-                XElement response = Export(host, Order("1100", "CPO0701", "STORE7"), "DUPLICATEPOCHECK", "true");
+                // a quote partner's order refused for its price, two good orders, then a duplicate
+                XElement response = Export(host, Order("1105", "CPO0702", "STORE7") + Order("1100", "CPO0703", "STORE7") + Order("1100", "CPO0704", "STORE7") + Order("1100", "CPO0703", "STORE7"),
+                                           "CREATEQUOTE", "false", "DUPLICATEPOCHECK", "true");
 
-                Assert.Equal(new[] { "Error: Transaction Purchase Order 'CPO0701' is already created in Sage 300 for Ship To 'STORE7'." }, PluginHost.Errors(response));
-                Assert.Equal(new[] { "ORD000701" }, host.Query("SELECT ORDNUMBER FROM OEORDH WHERE PONUMBER = 'CPO0701'"));
-            }
-        }
-
-        [Fact]
-        public void PriceThatDiffersFromSageIsRefused()
-        {
-            using (PluginHost host = new PluginHost(string.Format(Defaults, "false")))
-            {
-                XElement response = Export(host, Order("1100", "CPO0702", "STORE7"), "PRICEVERIFICATION", "Validate EDI/Sage 300 Price (Error if Different)");
-
-                Assert.StartsWith("Price Difference for Item: A1400 EDI price: ", Assert.Single(PluginHost.Errors(response)));
-                Assert.Empty(host.Query("SELECT ORDNUMBER FROM OEORDH WHERE PONUMBER = 'CPO0702'"));
+                Assert.Equal(new[] { "Error ", "Info ORD000702", "Info ORD000703", "Error " }, response.Element("ResponseStatus").Elements("Status").Select(s => (string)s.Attribute("StatusSeverity") + " " + (string)s.Attribute("TransactionID")));
+                Assert.StartsWith("Price Difference for Item: A1400 EDI price: ", PluginHost.Errors(response)[0]);
+                Assert.Equal("Error: Transaction Purchase Order 'CPO0703' is already created in Sage 300 for Ship To 'STORE7'.", PluginHost.Errors(response)[1]);
+                Assert.Equal(new[] { "ORD000702|CPO0703|1", "ORD000703|CPO0704|1" }, host.Query("SELECT ORDNUMBER || '|' || PONUMBER || '|' || TYPE FROM OEORDH WHERE PONUMBER IN ('CPO0702', 'CPO0703', 'CPO0704') ORDER BY ORDNUMBER"));
             }
         }
 

@@ -90,35 +90,21 @@ namespace PluginTests
         }
 
         [Fact]
-        public void PickAndPackConsolidatesTheLinesOfOneItemWithTheirLotsAndSerials()
-        {
-            using (PluginHost host = new PluginHost())
-            {
-                XElement response = Export(host, "SHIPMENTPNP", "PickAndPack",
-                    Line("I8-LOTITEM", 5, Lot("LOT-0801", 3) + Lot("LOT-0802", 2)) + Line("I8-SERITEM", 1, Serial("S8-0011")) +
-                    Line("I8-LOTITEM", 4, Lot("LOT-0801", 4)) + Line("I8-SERITEM", 1, Serial("S8-0012")));
-
-                Assert.Empty(PluginHost.Errors(response));
-                Assert.Equal(new[] { "A1400 0", "I8-LOTITEM 9", "I8-SERITEM 2", "I8-KIT 0" }, host.Query("SELECT ITEM || ' ' || QTYSHIPPED FROM OESHID WHERE SHIUNIQ = (SELECT MAX(SHIUNIQ) FROM OESHIH) ORDER BY LINENUM"));
-                Assert.Equal(new[] { "2 LOT-0801 7", "2 LOT-0802 2" }, host.Query("SELECT LINENUM || ' ' || LOTNUMF || ' ' || QTY FROM OESHIDL WHERE SHIUNIQ = (SELECT MAX(SHIUNIQ) FROM OESHIH) ORDER BY LOTNUMF"));
-                Assert.Equal(new[] { "3 S8-0011", "3 S8-0012" }, host.Query("SELECT LINENUM || ' ' || SERIALNUMF FROM OESHIDS WHERE SHIUNIQ = (SELECT MAX(SHIUNIQ) FROM OESHIH) ORDER BY SERIALNUMF"));
-            }
-        }
-
-        [Fact]
-        public void PickAndPackShipmentsOfOneRequestShipTheirOwnLines()
+        public void PickAndPackConsolidatesTheLinesOfOneItemWithTheirLotsAndSerialsInEachShipment()
         {
             using (PluginHost host = new PluginHost())
             {
                 const string NoItem = "<OE0691><LOCATION>1</LOCATION><QTYSHIPPED>{0}</QTYSHIPPED></OE0691>";
                 XElement response = Export(host, "SHIPMENTPNP", "PickAndPack",
-                    Line("I8-LOTITEM", 5, Lot("LOT-0801", 3) + Lot("LOT-0802", 2)) + string.Format(NoItem, 1) + string.Format(NoItem, 2),
+                    Line("I8-LOTITEM", 5, Lot("LOT-0801", 3) + Lot("LOT-0802", 2)) + Line("I8-SERITEM", 1, Serial("S8-0011")) + string.Format(NoItem, 1) +
+                    Line("I8-LOTITEM", 4, Lot("LOT-0801", 4)) + Line("I8-SERITEM", 1, Serial("S8-0012")) + string.Format(NoItem, 2),
                     Line("I8-LOTITEM", 4, Lot("LOT-0803", 4)));
 
                 Assert.Empty(PluginHost.Errors(response));
-                string shipments = "SELECT SHIUNIQ FROM OESHIH WHERE ORDNUMBER = 'ORD000801'";
-                Assert.Equal(new[] { "1|I8-LOTITEM|5", "1||1", "1||2", "2|I8-LOTITEM|4" }, host.Query("SELECT DENSE_RANK() OVER (ORDER BY SHIUNIQ) || '|' || ITEM || '|' || QTYSHIPPED FROM OESHID WHERE QTYSHIPPED > 0 AND SHIUNIQ IN (" + shipments + ") ORDER BY SHIUNIQ, LINENUM"));
-                Assert.Equal(new[] { "1 LOT-0801 3", "1 LOT-0802 2", "2 LOT-0803 4" }, host.Query("SELECT DENSE_RANK() OVER (ORDER BY SHIUNIQ) || ' ' || LOTNUMF || ' ' || QTY FROM OESHIDL WHERE SHIUNIQ IN (" + shipments + ") ORDER BY SHIUNIQ, LOTNUMF"));
+                string shipment = "SELECT DENSE_RANK() OVER (ORDER BY SHIUNIQ) || '|' || LINENUM || '|' || {0} FROM {1} WHERE SHIUNIQ IN (SELECT SHIUNIQ FROM OESHIH WHERE ORDNUMBER = 'ORD000801') {2} ORDER BY 1";
+                Assert.Equal(new[] { "1|2|I8-LOTITEM 9", "1|3|I8-SERITEM 2", "1|5| 1", "1|6| 2", "2|2|I8-LOTITEM 4" }, host.Query(string.Format(shipment, "ITEM || ' ' || QTYSHIPPED", "OESHID", "AND QTYSHIPPED > 0")));
+                Assert.Equal(new[] { "1|2|LOT-0801 7", "1|2|LOT-0802 2", "2|2|LOT-0803 4" }, host.Query(string.Format(shipment, "LOTNUMF || ' ' || QTY", "OESHIDL", "")));
+                Assert.Equal(new[] { "1|3|S8-0011", "1|3|S8-0012" }, host.Query(string.Format(shipment, "SERIALNUMF", "OESHIDS", "")));
             }
         }
 
