@@ -25,10 +25,6 @@ namespace ACCPAC.Advantage
                 Match match = Token.Match(filter, position);
                 if (!match.Success || match.Index != position || match.Length == 0)
                 {
-                    if (filter.Substring(position).Trim().Length == 0)
-                    {
-                        break;
-                    }
                     throw new FormatException(string.Format("Invalid filter at '{0}'.", filter.Substring(position)));
                 }
                 position += match.Length;

@@ -106,10 +106,6 @@ namespace ACCPAC.Advantage
 
         public DBLink OpenDBLink(DBLinkType type, DBLinkFlags flags)
         {
-            if (_connection == null)
-            {
-                throw Fail("The session is not open.");
-            }
             return new DBLink(this, _connection);
         }
 

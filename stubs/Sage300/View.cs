@@ -11,7 +11,7 @@ using Microsoft.Data.Sqlite;
 
 namespace ACCPAC.Advantage.Types
 {
-    public enum ViewFieldType { Char, Date, Time, Int, Long, Decimal, Real, Bool }
+    public enum ViewFieldType { Char, Date, Time, Int, Long, Decimal }
 }
 
 namespace ACCPAC.Advantage
@@ -63,10 +63,6 @@ namespace ACCPAC.Advantage
                 {
                     fields.Add(new ViewField(this, reader.GetString(0), TypeOf(reader.GetString(1)), reader.GetInt32(2)));
                 }
-            }
-            if (fields.Count == 0)
-            {
-                throw Fail(string.Format("Error occurred when opening view {0}: table {1} does not exist.", viewId, table));
             }
             Fields = new ViewFields(this, fields);
             RecordClear();
@@ -375,13 +371,8 @@ namespace ACCPAC.Advantage
         /// </summary>
         private View Find(string viewId)
         {
-            View found = _composed.FirstOrDefault(v => v.ViewID == viewId)
-                         ?? _composed.SelectMany(v => v._composed).FirstOrDefault(v => v.ViewID == viewId);
-            if (found == null)
-            {
-                throw Fail(string.Format("{0}: view {1} is not composed.", ViewID, viewId));
-            }
-            return found;
+            return _composed.FirstOrDefault(v => v.ViewID == viewId)
+                   ?? _composed.SelectMany(v => v._composed).FirstOrDefault(v => v.ViewID == viewId);
         }
 
         private string Value(string name) => Fields.FieldByName(name).Value.ToString();
@@ -409,10 +400,6 @@ namespace ACCPAC.Advantage
 
         private object[] FindByKey(List<ViewField> keys)
         {
-            if (keys.Count == 0)
-            {
-                return null;
-            }
             string clause = string.Join(" AND ", keys.Select((k, i) => string.Format("[{0}] = ${1}", k.Name, i)));
             List<object[]> rows = ReadRows(Command(string.Format("SELECT * FROM [{0}] WHERE {1}", _table, clause), keys.Select(k => k.Stored).ToArray()), null);
             return rows.FirstOrDefault();
@@ -516,18 +503,11 @@ namespace ACCPAC.Advantage
             {
                 case "DATE":
                     return ViewFieldType.Date;
-                case "TIME":
-                    return ViewFieldType.Time;
                 case "INTEGER":
-                case "INT":
                     return ViewFieldType.Long;
                 case "SMALLINT":
                     return ViewFieldType.Int;
-                case "BOOL":
-                    return ViewFieldType.Bool;
-                case "REAL":
                 case "DECIMAL":
-                case "NUMERIC":
                     return ViewFieldType.Decimal;
                 default:
                     return ViewFieldType.Char;
@@ -609,7 +589,6 @@ namespace ACCPAC.Advantage
                     case ViewFieldType.Char:
                         return Convert.ToString(Stored, CultureInfo.InvariantCulture);
                     case ViewFieldType.Decimal:
-                    case ViewFieldType.Real:
                         return Convert.ToDecimal(Stored, CultureInfo.InvariantCulture);
                     default:
                         return Convert.ToInt32(Stored, CultureInfo.InvariantCulture);
@@ -648,23 +627,12 @@ namespace ACCPAC.Advantage
                 case ViewFieldType.Char:
                     return Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
                 case ViewFieldType.Decimal:
-                case ViewFieldType.Real:
                     return text.Length == 0 ? 0d : (double)decimal.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
                 case ViewFieldType.Date:
-                    if (value is DateTime date)
-                    {
-                        return long.Parse(date.ToString("yyyyMMdd", CultureInfo.InvariantCulture));
-                    }
                     return text.Length == 0 ? 0L : long.Parse(text.Length > 8 && !text.All(char.IsDigit)
                         ? DateTime.Parse(text, CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture)
                         : text.Replace("-", string.Empty), CultureInfo.InvariantCulture);
-                case ViewFieldType.Time:
-                    return text.Length == 0 ? 0L : long.Parse(text.Contains(":") ? text.Replace(":", string.Empty).PadRight(8, '0') : text, CultureInfo.InvariantCulture);
                 default:
-                    if (value is bool flag)
-                    {
-                        return flag ? 1L : 0L;
-                    }
                     return text.Length == 0 ? 0L : (long)decimal.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
         }
