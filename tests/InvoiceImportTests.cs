@@ -108,22 +108,6 @@ namespace PluginTests
         }
 
         [Theory]
-        [InlineData("A/R Invoice", "CNTBTCH_500~CNTITEM_1", "PO Number and DC Code", "PO-501|DC-501")]
-        [InlineData("O/E Invoice", "INVUNIQ_501", "PO Number and DC Code", "PO-502|DC-502")]
-        public void ConsolidationKeyFollowsThePartnersInvoiceConsolidation(string type, string key, string setting, string expected)
-        {
-            using (PluginHost host = new PluginHost(Partner(type, "ConsolidatedInvoices", setting)))
-            {
-                XElement response = Import(host, type, key);
-                Assert.Equal(expected, (string)response.Descendants("Transaction").Single().Attribute("ConsolidationKey"));
-                if (type == "A/R Invoice")
-                {
-                    Assert.True(response.Descendants("TH0160").Any());
-                }
-            }
-        }
-
-        [Theory]
         [InlineData("A/R Invoice", "CNTBTCH_401~CNTITEM_1", "CNTBTCH_500~CNTITEM_1", "PO-501|DC-501")]
         [InlineData("O/E Invoice", "INVUNIQ_401", "INVUNIQ_501", "PO-502|DC-502")]
         public void InvoiceAfterAnotherPartnersKeepsItsConsolidation(string type, string otherKey, string key, string expected)

@@ -13,22 +13,14 @@ namespace PluginTests
             response.Descendants(node).Select(e => e.Value).ToArray();
 
         [Fact]
-        public void PartnerListSelectsCustomersThatStartWith()
+        public void PartnerListSelectsCustomersThatStartWithOrContain()
         {
             using (PluginHost host = new PluginHost())
             {
-                XElement response = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "STARTSWITH", "MATCHNAME.VALUE", "11"));
-                Assert.Equal(new[] { "1100", "1105" }, Names(response, "PartnerName"));
-            }
-        }
-
-        [Fact]
-        public void PartnerListSelectsCustomersThatContain()
-        {
-            using (PluginHost host = new PluginHost())
-            {
-                XElement response = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "CONTAINS", "MATCHNAME.VALUE", "mart"));
-                Assert.Equal(new[] { "BARMART" }, Names(response, "PartnerName"));
+                XElement startsWith = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "STARTSWITH", "MATCHNAME.VALUE", "11"));
+                XElement contains = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "CONTAINS", "MATCHNAME.VALUE", "mart"));
+                Assert.Equal(new[] { "1100", "1105" }, Names(startsWith, "PartnerName"));
+                Assert.Equal(new[] { "BARMART" }, Names(contains, "PartnerName"));
             }
         }
 
