@@ -13,10 +13,10 @@ namespace BrateVex.Platform.BSPSage300
 	public partial class BSPSage300 : BSPBasePlugin
 	{
         /// <summary>
-        /// Builds the invoice import layout of the document at hand: the invoice header is the root, header-level
-        /// tables hang off it keyed by INVUNIQ, and line-level tables hang off the detail record
-        /// keyed by INVUNIQ plus the line number. When useConsolidation is true, a TH0160 order
-        /// child keyed by order number is added as well.
+        /// Builds the invoice import layout of the document at hand: the invoice header is the
+        /// root, header-level tables hang off it keyed by INVUNIQ, and line-level tables hang off
+        /// the detail record keyed by INVUNIQ plus the line number. When useConsolidation is true,
+        /// a TH0160 order child keyed by order number is added as well.
         /// </summary>
         public void initializeOEInvoiceImportStructure(bool useConsolidation = false)
         {
