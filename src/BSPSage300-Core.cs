@@ -352,7 +352,7 @@ namespace BrateVex.Platform.BSPSage300
 
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
         }
 
@@ -369,7 +369,7 @@ namespace BrateVex.Platform.BSPSage300
                 string sItemNumber = string.Empty;
                 string sQuantityReceived = string.Empty;
                 string sInvoiceLineNumber = string.Empty;
-                int iQuantityReceived = 0;
+                decimal iQuantityReceived = 0;
                 string sSearchString = string.Empty;
                 double dUnitCost = 0;
                 bool bMatchingItemReceipt= false;
@@ -400,7 +400,7 @@ namespace BrateVex.Platform.BSPSage300
                         if (xmlItemNumber != null)
                         {
                             sQuantityReceived = xmlItemNumber.Value.ToString();
-                            iQuantityReceived = int.Parse(sQuantityReceived);
+                            iQuantityReceived = decimal.Parse(sQuantityReceived);
                         }
 
                         if (_bDetailedLogging)
@@ -447,8 +447,8 @@ namespace BrateVex.Platform.BSPSage300
                         }
 
                         
-                        int iMatchedsofarQtyReceived = 0;
-                        int iQuantityReceivedMutable = iQuantityReceived;
+                        decimal iMatchedsofarQtyReceived = 0;
+                        decimal iQuantityReceivedMutable = iQuantityReceived;
                         
                         while (bMoreData)
                         {
@@ -456,7 +456,7 @@ namespace BrateVex.Platform.BSPSage300
 
                             sInvoiceLineNumber = v.Fields.FieldByName("INVLREV").Value.ToString();
 
-                            iMatchedsofarQtyReceived = int.Parse(v.Fields.FieldByName(SAGE_FIELD_RQRECEIVED).Value.ToString());
+                            iMatchedsofarQtyReceived = decimal.Parse(v.Fields.FieldByName(SAGE_FIELD_RQRECEIVED).Value.ToString());
 
                             if (!bMatchingItemReceipt)
                             {
@@ -577,7 +577,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
 
             LogTrace("Exit function EnterInvoiceDetailView()");
@@ -607,7 +607,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -633,7 +633,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -658,7 +658,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -848,7 +848,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             finally
             {

@@ -164,7 +164,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "ComposeViews"), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "ComposeViews"), ex);
             }
 
             return views;

@@ -81,19 +81,20 @@ namespace BrateVex.Platform.BSPSage300
                             }
                             LogTrace("ItemName:" + sItemName);
 
-                            // Pick and pack replaces the element with its consolidated copy; if no
-                            // match is found, element becomes null and the next use throws.
+                            // Pick and pack replaces the element with its consolidated copy; a line
+                            // with no copy, such as an item without shipped quantities, stays as
+                            // it is.
                             if (!string.IsNullOrEmpty(sItemName))
                             {
                                 element = _lsConsolidatedItemsList.Find(
-                                    node => (node.Element(SAGE_FIELD_ITEM) != null) && (node.Element(SAGE_FIELD_ITEM).Value == sItemName));
+                                    node => (node.Element(SAGE_FIELD_ITEM) != null) && (node.Element(SAGE_FIELD_ITEM).Value == sItemName)) ?? element;
                             }
                             else
                             {
                                 LogTrace("finding null item");
                                 // Items without a name are taken one at a time and removed from
                                 // the list, so each call gets the next unnamed entry.
-                                element = _lsConsolidatedItemsList.Where(i => (i.Element(SAGE_FIELD_ITEM) == null)).FirstOrDefault();
+                                element = _lsConsolidatedItemsList.Where(i => (i.Element(SAGE_FIELD_ITEM) == null)).FirstOrDefault() ?? element;
                                 LogTrace("found null item");
                                 _lsConsolidatedItemsList.Remove(element);
                             }
@@ -310,9 +311,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                // Only the inner exception is kept; an exception with no inner one is wrapped with
-                // a null cause.
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName), ex);
             }
 
 

@@ -470,7 +470,7 @@ namespace BrateVex.Platform.BSPSage300
 
 				foreach (string conditional in sSearchFieldValue.Split('~'))
 				{
-					string[] sFieldAndValue = conditional.Split('_');
+					string[] sFieldAndValue = conditional.Split('_', 2);
 
 					if (sFieldAndValue.Length == 2)
 					{
@@ -595,7 +595,7 @@ namespace BrateVex.Platform.BSPSage300
 		{
 			View view = null;
 			// Split the surrogate key 
-			string[] sFieldAndValue = sSearchFieldValue.Split('_');
+			string[] sFieldAndValue = sSearchFieldValue.Split('_', 2);
 
 			if (sFieldAndValue.Length == 2)
 			{
@@ -636,7 +636,7 @@ WHERE PORHSEQ = {0}";
 
 			foreach (string conditional in sSearchFieldValue.Split('~'))
 			{
-				string[] sFieldAndValue = conditional.Split('_');
+				string[] sFieldAndValue = conditional.Split('_', 2);
 
 				if (sFieldAndValue.Length == 2)
 				{
@@ -760,6 +760,7 @@ WHERE PORHSEQ = {0}";
 
 					if (xeParentElement != null)
 					{
+						xeLastComponentNode.Remove(); // kit and quantity details added from above
 						// SAGE_FIELD_QTYORDERED FIELD  --> SAGE_FIELD_QTY FIELD - Calculate Child Qty using Parent Qty * Child Qty
 						XElement xeParentQty = xeParentElement.Element(SAGE_FIELD_QTYORDERED);
 						if (xeParentQty != null)
@@ -767,7 +768,6 @@ WHERE PORHSEQ = {0}";
 							string xsParentQty = xeParentQty.Value;
 
 							// replace component attribute with transaction attribute.
-							xeLastComponentNode.Remove(); // kit and quantity details added from above
 							// Set element to desired Structure Element Name, e.g TH0602
 							xeLastComponentNode.Name = xeParentElement.Name.ToString();
 							// Insert Kit details
@@ -854,7 +854,7 @@ WHERE PORHSEQ = {0}";
 			}
 			catch (Exception exc)
 			{
-				throw new Sage300Exception(BuildSage300ExceptionString(exc), exc.InnerException);
+				throw new Sage300Exception(BuildSage300ExceptionString(exc), exc);
 			}
 		}  // End CheckDuplicatePO
 

@@ -466,7 +466,7 @@ SELECT  ICITMTX.ITEMNO,ICITMTX.AUTHORITY,ICITMTX.SALESTAXCL,saleClass.[DESC] as 
   from ({0}) as ITEM
   left join [ICITMTX] on ITEM.ITEMNO=[ICITMTX].ITEMNO
   left join (select AUTHORITY,CLASSTYPE,CLASSAXIS,CLASS,[DESC] from [TXCLASS] where CLASSTYPE =1 and CLASSAXIS=2 ) as saleClass on [ICITMTX].SALESTAXCL=saleClass.CLASS and ICITMTX.AUTHORITY=saleClass.AUTHORITY
-  left join (select AUTHORITY,CLASSTYPE,CLASSAXIS,CLASS,[DESC] from [TXCLASS] where CLASSTYPE =1 and CLASSAXIS=2 ) as purClass on [ICITMTX].PURCHTAXCL=purClass.CLASS and ICITMTX.AUTHORITY=purClass.AUTHORITY ", sqlQueryTaxArr);
+  left join (select AUTHORITY,CLASSTYPE,CLASSAXIS,CLASS,[DESC] from [TXCLASS] where CLASSTYPE =2 and CLASSAXIS=2 ) as purClass on [ICITMTX].PURCHTAXCL=purClass.CLASS and ICITMTX.AUTHORITY=purClass.AUTHORITY ", sqlQueryTaxArr);
 
             View view = this.RunSage300QueriewableView(sqlQueryTaxArr1);
             view.Browse(sqlQueryTaxArr1, true);

@@ -41,7 +41,7 @@ namespace BrateVex.Platform.BSPSage300
 
                         if (uniq != null)
                         {
-                            view.Fields.FieldByName("UNIQUIFIER").SetValue(uniq, false);
+                            view.Fields.FieldByName("UNIQUIFIER").SetValue(uniq.Value, false);
                         }
 
                         // Generates a new comment or instruction line rather than editing an
@@ -121,7 +121,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName), ex);
             }
 
             LogTrace("Exit function EnterOe0190View()");

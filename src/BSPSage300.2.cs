@@ -609,9 +609,7 @@ namespace BrateVex.Platform.BSPSage300
                         continue;
                 }
                 lSummaryTransactions.Add(new SummaryTransaction(_sTransID, _sPartner, _sDocType, _sDocNo, _sAmount, _sDate));
-                // The trace converts this row using the order view definition rather than a
-                // credit/debit one.
-                LogTrace((String.Format("Transaction {0} XML: {1}", _sDocNo, ViewToXML(v, SAGE300VIEW_OE0520_Orders).ToString(SaveOptions.DisableFormatting))));
+                LogTrace((String.Format("Transaction {0} XML: {1}", _sDocNo, ViewToXML(v, SAGE300VIEW_OE0240_CreditDebit_Notes).ToString(SaveOptions.DisableFormatting))));
             }
             return lSummaryTransactions;
         }

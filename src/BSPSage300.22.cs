@@ -84,11 +84,11 @@ namespace BrateVex.Platform.BSPSage300
                 }
 
                 // The window ends now in UTC. Example: an interval of 7 keeps items whose audit
-                // time is between seven days ago and now. Both dates are written using the current
-                // culture's DateTime.ToString format.
+                // time is between seven days ago and now. Both dates are written in the sortable
+                // format, which reads the same in any culture.
                 DateTime dUpperBoundIntervalTime = DateTime.UtcNow;
                 DateTime dLowerBoundIntervalTime = dUpperBoundIntervalTime.AddDays(-iInterval);
-                lstFilter.Add($"{SAGE300TABLE_ICITEM_AUDIT_DATETIME} >= '{dLowerBoundIntervalTime}' and {SAGE300TABLE_ICITEM_AUDIT_DATETIME} <= '{dUpperBoundIntervalTime}'");
+                lstFilter.Add($"{SAGE300TABLE_ICITEM_AUDIT_DATETIME} >= '{dLowerBoundIntervalTime:s}' and {SAGE300TABLE_ICITEM_AUDIT_DATETIME} <= '{dUpperBoundIntervalTime:s}'");
             }
 
             if (lstFilter.Count > 0)
@@ -517,8 +517,8 @@ namespace BrateVex.Platform.BSPSage300
             {
                 XmlNode xConfig = xRequest.SelectSingleNode(".");
                 if (xConfig != null)
-                    if ((xConfig.FirstChild.Attributes != null)
-                        && (xConfig.FirstChild.Attributes["Type"].Value == "Configuration"))
+                    if ((xConfig.FirstChild?.Attributes != null)
+                        && (xConfig.FirstChild.Attributes["Type"]?.Value == "Configuration"))
                     {
                         _oConfigSettings.Add(xRequest.OuterXml, string.Empty, string.Empty);
                     }
@@ -718,9 +718,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                // Only the inner exception is passed on, so a wrapped exception without an inner
-                // exception loses its original stack.
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "in GetParnerLevelConfigSettings()", string.Empty), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "in GetParnerLevelConfigSettings()", string.Empty), ex);
             }
         }
 

@@ -25,7 +25,7 @@ namespace BrateVex.Platform.BSPSage300
                 var invoiceView = sage300DbLink.OpenView(sViewName);
                 foreach (string sKeyField in sDocumentNumber.Split('~'))
                 {
-                    string[] sFieldAndValue = sKeyField.Split('_');
+                    string[] sFieldAndValue = sKeyField.Split('_', 2);
                     if (sFieldAndValue.Length == 2)
                     {
                         invoiceView.Fields.FieldByName(sFieldAndValue[0]).SetValue(sFieldAndValue[1].Trim('\''), false);

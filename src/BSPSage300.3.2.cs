@@ -63,10 +63,12 @@ namespace BrateVex.Platform.BSPSage300
 
                         CheckSage300Warnings("shipmentPaymentSchedView Insert");
                     }
+                    catch (Sage300Exception)
+                    {
+                        throw;
+                    }
                     catch (Exception ex)
                     {
-                        // The exception built inside already added its message to the errors; this
-                        // wraps it again with the same context.
                         throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, sageFieldName, obj), ex);
                     }
                 }
@@ -77,7 +79,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName), ex);
             }
 
             LogTrace("Exit function EnterOe0745View()");

@@ -614,7 +614,7 @@ namespace BrateVex.Platform.BSPSage300
             if (Invoicenodes != null)
             {
                 var Invoicenode = Invoicenodes.First().Element(SAGE_FIELD_INVNUMBER);
-                LogTrace("InvoiceEle: " + Invoicenode.Value);
+                LogTrace("InvoiceEle: " + Invoicenode?.Value);
                 nextDocNo = GetNextDocNum(FRAMEWORK_PARAM_NEXT_DOC_NO, false);
 
                 // A generated document number takes precedence over the invoice number in the

@@ -106,14 +106,13 @@ namespace BrateVex.Platform.BSPSage300
             var salesOrders = new XElement(XML_SALESORDER);
             var soOrder = txn.Descendants(SAGE300VIEW_OE0520_Orders).ToList().First();
             var soOrderDetails = txn.Descendants(SAGE300VIEW_OE0500_Order_Details).ToList();
-            // soCustomer and soShipTo are dereferenced below without a null check, so a missing
-            // CUSTOMER element, or a missing SHIPTO when store matching is on, raises a null
-            // reference rather than the friendly message.
+            // soCustomer is dereferenced below without a null check, so a missing CUSTOMER
+            // element raises a null reference.
             var soCustomer = soOrder.Element("CUSTOMER");
             var soPoNumber = soOrder.Element(SAGE_FIELD_PONUMBER);
             var soShipTo = soOrder.Element(SAGE_FIELD_SHIPTO);
 
-            if (string.IsNullOrEmpty(soPoNumber.Value))
+            if (string.IsNullOrEmpty(soPoNumber?.Value))
             {
                 throw new Exception("Purchase Order Number is not provided");
             }
@@ -126,7 +125,7 @@ namespace BrateVex.Platform.BSPSage300
             // back to customer plus PO number only.
             if (matchBaseOn.Equals("Purchase Order Number and TC Store UDF"))
             {
-                if (string.IsNullOrEmpty(soShipTo.Value))
+                if (string.IsNullOrEmpty(soShipTo?.Value))
                 {
                     throw new Exception("TC Store UDF is not provided");
                 }
@@ -195,7 +194,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -237,7 +236,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -279,7 +278,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -305,7 +304,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -335,7 +334,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 

@@ -5,6 +5,7 @@ using System.Net.Mail;
 using System.Net.NetworkInformation;
 using BrateVex.Platform.BSPPlugin;
 using System.Diagnostics;
+using System.Globalization;
 
 using ACCPAC.Advantage;
 using ACCPAC;
@@ -178,9 +179,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception exc)
             {
-                // Only the inner exception is kept here. For a top-level exception with no inner
-                // one, the cause object passed on is null.
-                throw new Sage300Exception(BuildSage300ExceptionString(exc, element.Name.LocalName, "", null), exc.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(exc, element.Name.LocalName, "", null), exc);
             }
             finally
             {
@@ -347,7 +346,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             finally
             {
@@ -409,16 +408,15 @@ namespace BrateVex.Platform.BSPSage300
                     curElement = element.Element(SAGE_FIELD_UNITCOST);
                     if (curElement != null)
                     {
-                        // Double.Parse uses the current culture, so a value such as "1,5" parses
-                        // differently depending on locale. A malformed number throws and is
-                        // wrapped below.
-                        edi_unitcost = Double.Parse(curElement.Value.ToString());
+                        // The document writes numbers in the invariant form, such as "1.5". A
+                        // malformed number throws and is wrapped below.
+                        edi_unitcost = Double.Parse(curElement.Value.ToString(), CultureInfo.InvariantCulture);
                     }
 
                     curElement = element.Element(SAGE_FIELD_OQORDERED);
                     if (curElement != null)
                     {
-                        edi_quantity = Double.Parse(curElement.Value.ToString());
+                        edi_quantity = Double.Parse(curElement.Value.ToString(), CultureInfo.InvariantCulture);
                     }
 
                     List<string> lstPOLineNumber;
@@ -704,7 +702,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterPODetailView()");
         }
@@ -854,7 +852,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
 
             LogTrace("Exit function EnterPO0610View()");
@@ -922,7 +920,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterAPInvoiceBatch()");
         }
@@ -1032,7 +1030,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterAPInvoiceHeader()");
         }
@@ -1105,7 +1103,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterAPInvoiceDetails()");
         }
@@ -1161,7 +1159,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterAP0023View()");
         }

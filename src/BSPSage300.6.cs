@@ -29,10 +29,10 @@ namespace BrateVex.Platform.BSPSage300
                 // If there are descendant on the Item detail nde for items that are duplicated with different dates. 
                 if (duplicate_item_grp.Descendants(sItemQtyNodeName).Any())
                 {
-                    // Every line in the group must carry exactly one quantity child holding an
-                    // integer; a missing, repeated or decimal value throws here. Two lines of 5
-                    // and 3 give 8.
-                    int iItemQty = duplicate_item_grp.Sum(item => int.Parse(item.Descendants(sItemQtyNodeName).Single().Value));
+                    // Every line in the group must carry exactly one quantity child holding a
+                    // number; a missing or repeated value throws here. Two lines of 5 and 3 give
+                    // 8.
+                    decimal iItemQty = duplicate_item_grp.Sum(item => decimal.Parse(item.Descendants(sItemQtyNodeName).Single().Value));
 
                     //the first item in the item group will be the node we will add the consolidated item qty to
                     XElement first_item = duplicate_item_grp.First();
@@ -258,8 +258,8 @@ namespace BrateVex.Platform.BSPSage300
                 foreach (XElement GroupField in opFieldListInGroup)
                 {
 
-                    // A group field whose name is missing from this item's list is added once for
-                    // every field this item has.
+                    // A group field whose name is missing from this item's list is collected
+                    // once for every field this item has, and added once below.
                     if (listOpFieldListInMyItem.Contains(GroupField.Name.ToString()))
                     {
                         // A field with the same name but a different value is collected as well.
@@ -276,10 +276,9 @@ namespace BrateVex.Platform.BSPSage300
                 }
             }
 
-            foreach (XElement field in myItemNewFields)
+            foreach (XElement field in myItemNewFields.Distinct())
             {
-                // This adds each collected field to itself, not to the item's field list.
-                field.Add(field);
+                opFieldListInMyItem.First().Parent.Add(field);
             }
         }
 
@@ -350,7 +349,7 @@ namespace BrateVex.Platform.BSPSage300
                                     //Get Read Invoice Value from XML File.
                                     XElement QtyToRecieveEle = element.Element(SAGE_FIELD_RQRECEIVED);
                                     // If the element has no received-quantity child, sQtyToInvoice
-                                    // stays empty and int.Parse below throws.
+                                    // stays empty and decimal.Parse below throws.
                                     if (QtyToRecieveEle != null)
                                     {
                                         sQtyToInvoice = QtyToRecieveEle.Value.ToString();
@@ -364,11 +363,11 @@ namespace BrateVex.Platform.BSPSage300
                                     // Compares against the quantity ordered on the same purchase
                                     // order header sequence, not against quantity already
                                     // received.
-                                    int iCurReceivedQty = GetCurItemReceivedQty(PORHSEQ, sItemName);
+                                    decimal iCurReceivedQty = GetCurItemReceivedQty(PORHSEQ, sItemName);
 
                                     // Going over the ordered quantity only adds a warning. The
                                     // receipt still goes ahead.
-                                    if (int.Parse(sQtyToInvoice) > iCurReceivedQty)
+                                    if (decimal.Parse(sQtyToInvoice) > iCurReceivedQty)
                                     {
                                         AddSage300Warnings(string.Format("Item {0} Receipt quantity is greater than PO quantity.", sItemName));
                                     }
@@ -437,9 +436,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                // Passes ex.InnerException, which is null for most exceptions, so the original
-                // error is kept only through LogException above.
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
 
             LogTrace("Exit function EnterReceiptDetailView()");
@@ -456,11 +453,11 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace("Exit function CheckSage300Warnings()");
         }
 
-        private int GetCurItemReceivedQty(string sPORHSEQ, string sItemNo)
+        private decimal GetCurItemReceivedQty(string sPORHSEQ, string sItemNo)
         {
             try
             {
-                int iQtyOrdered = 0;
+                decimal iQtyOrdered = 0;
 
                 //BUILD VIEW TO GET PO QTY ORDERED
                 string sagePoporlTable = SAGE300TABLE_POPORL_PO0630_PO_DETAIL;
@@ -482,7 +479,7 @@ namespace BrateVex.Platform.BSPSage300
                     // Each fetched row overwrites the value, so with several lines for the item
                     // the last one counts. With no rows the result is 0, and any positive receipt
                     // then warns.
-                    iQtyOrdered = int.Parse(poDetails.Fields.FieldByName(SAGE_FIELD_OQORDERED).Value.ToString());
+                    iQtyOrdered = decimal.Parse(poDetails.Fields.FieldByName(SAGE_FIELD_OQORDERED).Value.ToString());
                 }
 
 
@@ -490,9 +487,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                // Passes ex.InnerException, so the direct error is lost when there is no inner
-                // one.
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
         }
 
@@ -558,7 +553,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterPo0718View()");
         }
@@ -617,7 +612,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterPo0718View()");
         }
@@ -804,7 +799,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterTh0170View()");
         }
@@ -885,7 +880,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterTh0140View()");
         }
@@ -960,7 +955,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterTh0141View()");
         }
@@ -968,9 +963,6 @@ namespace BrateVex.Platform.BSPSage300
         private void EnterOptionalFieldsView(Dictionary<string, View> views, XElement element, string sDocumentNumber)
         {
             LogTrace("Enter function EnterOptionalFieldsView()");
-            // Declared outside the loops, so once a field sets it, later fields without extra
-            // attributes are stripped too.
-            bool stripFirstChar = false;
             try
             {
                 View myView;
@@ -988,6 +980,7 @@ namespace BrateVex.Platform.BSPSage300
                             {
                                 List<string> allAttributes = GetAttributesFromField(innerNode);
                                 string opFieldType = string.Empty;
+                                bool stripFirstChar = false;
 
                                 // The first attribute from GetAttributesFromField is taken as the
                                 // optional field type.
@@ -1064,9 +1057,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                // Passes ex.InnerException, so a direct error arrives here as a null inner
-                // exception.
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterOptionalFieldsView()");
         }

@@ -74,7 +74,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
 
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterOe0507View()");
         }
@@ -166,7 +166,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
 
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterOe0180View()");
         }
@@ -224,7 +224,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterOe0508View()");
         }
@@ -276,7 +276,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterOe0740View()");
         }
@@ -372,7 +372,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterOe0520View()");
         }
@@ -540,7 +540,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
 
             LogTrace("Exit function InsertTH0170View()");
@@ -556,7 +556,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
             LogTrace("Exit function InsertTH0140View()");
         }
@@ -571,7 +571,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, "", "", null), ex);
             }
             LogTrace("Exit function InsertTH0141View()");
         }
@@ -724,7 +724,7 @@ namespace BrateVex.Platform.BSPSage300
             catch (Exception ex)
             {
                 LogException(ex);
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
             LogTrace("Exit function EnterOe0500View()");
         }

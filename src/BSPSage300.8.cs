@@ -243,7 +243,7 @@ namespace BrateVex.Platform.BSPSage300
                     bInsertItem = true;
 
                     _sTransactionWarningList.Add(string.Format("Warning item [{0}] is not on the Sales Order.", sItemCode));
-                    lsLineNumbers.Add(sAdvextLineNumber);
+                    lsLineNumbers.Add(orderDetailsView.Fields.FieldByName(SAGE_FIELD_LINENUM).Value.ToString());
                 }
                 if (bUpdateItem || bInsertItem)
                 {
@@ -424,7 +424,7 @@ namespace BrateVex.Platform.BSPSage300
                                         //Calc gty total item
                                         int gtyTotal = entMult.Sum(i =>
                                         {
-                                            XElement elemGty = i.Descendants(SAGE_FIELD_QTYSHIPPED).First();
+                                            XElement elemGty = i.Descendants(SAGE_FIELD_QTYSHIPPED).FirstOrDefault();
                                             int gty = 0;
                                             if (elemGty != null)
                                             {
@@ -681,7 +681,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             catch (Exception ex)
             {
-                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex.InnerException);
+                throw new Sage300Exception(BuildSage300ExceptionString(ex, element.Name.LocalName, "", null), ex);
             }
 
             LogTrace("Exit function EnterOe0692View()");

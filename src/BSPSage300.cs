@@ -702,12 +702,13 @@ namespace BrateVex.Platform.BSPSage300
         /// Builds a SQL datetime from the item's audit columns. AUDTDATE is read as an eight-digit
         /// YYYYMMDD number and cut into 'YYYY/MM/DD'. AUDTTIME has two digits after the seconds
         /// that are dropped, so its digit count depends on the hour. At 10000000 or above the hour
-        /// has two digits: 13052100 gives 13:05:21. Below that the hour has one digit: 9052100
-        /// gives 9:05:21. The threshold and substring offsets must change together, or every time
-        /// is cut at the wrong position. The text is raw SQL with embedded CRLFs, so it is only
-        /// valid where a SQL expression is expected.
+        /// has two digits: 13052100 gives 13:05:21. Below that 100000000 is added first, so the
+        /// digits after the leading 1 always hold two for the hour: 9052100 gives 09:05:21 and
+        /// 52100 gives 00:05:21. The threshold and substring offsets must change together, or
+        /// every time is cut at the wrong position. The text is raw SQL with embedded CRLFs, so it
+        /// is only valid where a SQL expression is expected.
         /// </summary>
-        private const string SAGE300TABLE_ICITEM_AUDIT_DATETIME = "(case \r\nwhen ICITEM.AUDTTIME>=10000000\r\nthen cast(SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),1,4) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),5,2) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),7,2)+' '+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),1,2)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),3,2)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),5,2) as datetime)\r\nelse cast(SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),1,4) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),5,2) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),7,2)+' '+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),1,1)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),2,2)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),4,2) as datetime)\r\nend)";
+        private const string SAGE300TABLE_ICITEM_AUDIT_DATETIME = "(case \r\nwhen ICITEM.AUDTTIME>=10000000\r\nthen cast(SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),1,4) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),5,2) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),7,2)+' '+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),1,2)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),3,2)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME AS varchar))),5,2) as datetime)\r\nelse cast(SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),1,4) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),5,2) +'/'+SUBSTRING(((CAST(ICITEM.AUDTDATE AS varchar))),7,2)+' '+SUBSTRING(((CAST(ICITEM.AUDTTIME + 100000000 AS varchar))),2,2)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME + 100000000 AS varchar))),4,2)+':'+SUBSTRING(((CAST(ICITEM.AUDTTIME + 100000000 AS varchar))),6,2) as datetime)\r\nend)";
         #endregion
         #region OE Sage Table Names
         // OE tables.

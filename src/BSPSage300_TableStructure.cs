@@ -33,9 +33,7 @@ namespace BrateVex.Platform.BSPSage300
             _oeInvoiceStructure.ChildList.Add(invDetailRec);
             //---------------------------------------------
             tableName = SAGE300TABLE_OECOINI_OE0160_Invoice_Comments_Instructions;
-            // The view name here is the table constant, not a view constant as in the other
-            // blocks.
-            viewName = SAGE300TABLE_OECOINI_OE0160_Invoice_Comments_Instructions;
+            viewName = SAGE300VIEW_OE0160_Invoice_CommentsInstructions;
             List<string> lsPrimIndex1 = new List<string>() { "INVUNIQ" };
             TableStructure invCommInstr = new TableStructure(tableName, viewName, lsPrimIndex1, parent: _oeInvoiceStructure);
             _oeInvoiceStructure.ChildList.Add(invCommInstr);
@@ -116,11 +114,10 @@ namespace BrateVex.Platform.BSPSage300
 
             // If the setting is absent, the trading-partner tables are assumed to be installed.
             _bHasTCTables = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_TC_MODULE_INSTALLED, true);
-            if (useConsolidation == true)
+            if (useConsolidation == true && _bHasTCTables == false)
             {
-                // This TH0160 child is keyed by order number. If useConsolidation is true and
-                // _bHasTCTables is also true, a second TH0160 child is added below, so the header
-                // ends up with two children for the same view.
+                // This TH0160 child is keyed by order number. With the trading-partner tables the
+                // TH0160 child below stands for it.
                 tableName = SAGE300TABLE_THORDX_TH160_OrderInfo;
                 viewName = "TH0160";
                 List<string> lsPrimIndex12 = new List<string>() { SAGE_FIELD_ORDNUMBER};

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
@@ -56,7 +57,7 @@ namespace PluginTests
                 Assert.Equal(new[] { "RET10", "WHS10" }, Values(lamp.Element("PRICELIST"), "PRICELIST"));
                 Assert.Equal(new[] { "39.95", "0" }, Values(lamp, "SALEPRICE"));
                 Assert.Equal("BOX4EA1", lamp.Element("UNITS").Value);
-                Assert.Equal("CALIF101Taxable1Taxable", lamp.Element("TAXES").Value);
+                Assert.Equal("CALIF101Taxable1Taxable purchases", lamp.Element("TAXES").Value);
                 Assert.Equal("ITEMTYPEItem typeFGFINISHED", lamp.Element("OPTIONFIELDS").Value);
                 Assert.Equal("I10-LAMPBBlack Table Lamp", lamp.Element("ALTERNATEITEMS").Value);
                 Assert.Equal(new DateTime(2025, 1, 15, 14, 30, 25, DateTimeKind.Utc).ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"), (string)lamp.Element("LASTMAINTAINED"));
@@ -70,7 +71,6 @@ namespace PluginTests
         [InlineData(Mode.InventoryImport, "CATEGORY", "PARTS10 ; LIGHT10", "I10LAMP I10LAMP I10LAMPB I10BULB I10FIT")]
         [InlineData(Mode.InventoryImport, "TYPE", "PART", "I10BULB")]
         [InlineData(Mode.Catalog, "TYPE", "PART", "I10BULB I10FIT")]
-        [InlineData(Mode.Catalog, "INTERVAL", "7", "I10LAMPB")]
         public void FiltersSelectTheItems(Mode mode, string name, string value, string expected)
         {
             using (PluginHost host = new PluginHost())
@@ -79,6 +79,30 @@ namespace PluginTests
                 XElement response = host.Process(PluginHost.Request("INVENTORYTYPE", type, name, value), mode);
                 Assert.Empty(PluginHost.Errors(response));
                 Assert.Equal(expected, string.Join(" ", response.Descendants("Item").Select(i => (string)i.Element("ITEMNO"))));
+            }
+        }
+
+        [Fact]
+        public void IntervalSelectsItemsChangedInItsDaysInAnyCultureAndHour()
+        {
+            using (PluginHost host = new PluginHost())
+            {
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+                try
+                {
+                    string request = PluginHost.Request("INVENTORYTYPE", "Catalog", "INTERVAL", "7");
+                    host.Process(request, Mode.Catalog);
+                    // changed yesterday at 00:59:30
+                    host.Query("UPDATE ICITEM SET AUDTDATE = CAST(strftime('%Y%m%d', 'now', '-1 day') AS INTEGER), AUDTTIME = 593000 WHERE ITEMNO = 'I10BULB'");
+                    XElement response = host.Process(request, Mode.Catalog);
+                    Assert.Empty(PluginHost.Errors(response));
+                    Assert.Equal(new[] { "I10LAMPB", "I10BULB" }, response.Descendants("Item").Select(i => (string)i.Element("ITEMNO")));
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
             }
         }
 

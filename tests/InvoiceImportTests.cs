@@ -79,7 +79,7 @@ namespace PluginTests
                 Assert.Equal(new[] { "A1400", "A1450" }, Values(header.Elements("OE0400").Last(), "COMPONENT"));
                 Assert.Equal("BLUE", (string)header.Element("OE0400").Element("OE0401").Element("COLOR"));
                 Assert.Equal("2025/01/14", (string)header.Element("OE0422").Element("SHIPDATE"));
-                Assert.Equal("Deliver to dock 5", (string)header.Element("OECOINI").Element("TEXT"));
+                Assert.Equal("Deliver to dock 5", (string)header.Element("OE0160").Element("TEXT"));
                 Assert.Equal("480", (string)header.Element("OE0720").Element("AMOUNT"));
                 Assert.Equal("SH000501", (string)header.Element("OE0427").Element("SHINUMBER"));
                 Assert.Equal("DC-502", (string)header.Element("TH0160").Element("DCCODE"));
@@ -117,6 +117,7 @@ namespace PluginTests
                 XElement response = host.Process(PluginHost.Request("TRANSACTIONKEY",
                     string.Format("<Value TransactionType=\"{0}\">{1}</Value><Value TransactionType=\"{0}\">{2}</Value>", type, otherKey, key)), Plugin.TransactionMode.Import);
                 Assert.Equal(new[] { null, expected }, response.Descendants("Transaction").Select(t => (string)t.Attribute("ConsolidationKey")));
+                Assert.Single(response.Descendants("Transaction").Last().Descendants("TH0160"));
                 Assert.Equal(Import(host, type, key).Descendants("Transaction").Single().ToString(), response.Descendants("Transaction").Last().ToString());
             }
         }

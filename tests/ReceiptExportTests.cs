@@ -7,7 +7,7 @@ namespace PluginTests
 {
     /// <summary>
     /// Export of P/O receipts, P/O invoices, receipt-plus-invoice and A/P invoices into the sample
-    /// company (PO0901 open, PO0902 received by RC0901, PO0903 drop ship, invoice IN0901)
+    /// company (PO0901 open, PO0902 received by RC0901, PO0903 drop ship of 2.5, invoice IN0901)
     /// </summary>
     public class ReceiptExportTests
     {
@@ -34,7 +34,7 @@ namespace PluginTests
             {
                 XElement response = Export(host, "P/O Receipt",
                     "<ReceiptInvoice><PO0700><VDCODE>1200</VDCODE><PONUMBER>PO0901</PONUMBER>" +
-                    "<PO0703><OptionalFieldList><CARRIER TYPE=\"TEXT\">UPS</CARRIER></OptionalFieldList></PO0703>" +
+                    "<PO0703><OptionalFieldList><_1CODE TYPE=\"TEXT~StripFirstChar\">X</_1CODE><CARRIER TYPE=\"TEXT\">UPS</CARRIER></OptionalFieldList></PO0703>" +
                     "<PO0718><VDCODE>1200</VDCODE></PO0718>" +
                     "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>4</RQRECEIVED><PO0789><LOTNUMF>LOT901A</LOTNUMF><QTY>4</QTY></PO0789></PO0710>" +
                     "<PO0710><ITEMNO>A1450</ITEMNO><RQRECEIVED>2</RQRECEIVED><PO0780><SERIALNUMF>SN9001</SERIALNUMF></PO0780></PO0710>" +
@@ -46,7 +46,7 @@ namespace PluginTests
                 Assert.Equal(new[] { "A1400 4", "A1450 2" }, host.Query("SELECT ITEMNO || ' ' || RQRECEIVED FROM PORCPL WHERE RCPHSEQ = 902 ORDER BY RCPLREV"));
                 Assert.Equal(new[] { "LOT901A" }, host.Query("SELECT LOTNUMF FROM PORCPLL WHERE RCPHSEQ = 902 AND RCPLREV = 1"));
                 Assert.Equal(new[] { "SN9001" }, host.Query("SELECT SERIALNUMF FROM PORCPLS WHERE RCPHSEQ = 902 AND RCPLREV = 2"));
-                Assert.Equal(new[] { "UPS" }, host.Query("SELECT VALUE FROM PORCPHO WHERE RCPHSEQ = 902 AND OPTFIELD = 'CARRIER'"));
+                Assert.Equal(new[] { "1CODE X", "CARRIER UPS" }, host.Query("SELECT OPTFIELD || ' ' || VALUE FROM PORCPHO WHERE RCPHSEQ = 902 AND OPTFIELD <> '' ORDER BY OPTFIELD"));
                 Assert.Equal(new[] { "1200" }, host.Query("SELECT VDCODE FROM PORCPV WHERE RCPHSEQ = 902"));
             }
         }
@@ -59,9 +59,11 @@ namespace PluginTests
                 // a second receipt of the same item follows in the same request
                 XElement response = Export(host, "P/O Receipt SOPI",
                     "<ReceiptInvoice><PO0700><VDCODE>1200</VDCODE><PONUMBER>PO0901</PONUMBER>" +
-                    "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>3</RQRECEIVED><PO0789><LOTNUMF>LOT901A</LOTNUMF><QTY>3</QTY></PO0789></PO0710>" +
+                    "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>3</RQRECEIVED><PO0789><LOTNUMF>LOT901A</LOTNUMF><QTY>3</QTY></PO0789>" +
+                    "<PO0717><OptionalFieldList><GRADE TYPE=\"TEXT\">A</GRADE></OptionalFieldList></PO0717></PO0710>" +
                     "<PO0710><ITEMNO>A1450</ITEMNO><RQRECEIVED>1</RQRECEIVED></PO0710>" +
-                    "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>2</RQRECEIVED><PO0789><LOTNUMF>LOT901B</LOTNUMF><QTY>2</QTY></PO0789></PO0710>" +
+                    "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>2</RQRECEIVED><PO0789><LOTNUMF>LOT901B</LOTNUMF><QTY>2</QTY></PO0789>" +
+                    "<PO0717><OptionalFieldList><GRADE TYPE=\"TEXT\">A</GRADE><ORIGIN TYPE=\"TEXT\">US</ORIGIN></OptionalFieldList></PO0717></PO0710>" +
                     "</PO0700></ReceiptInvoice></Transaction><Transaction TransactionType=\"P/O Receipt SOPI\">" +
                     "<ReceiptInvoice><PO0700><VDCODE>1200</VDCODE><PONUMBER>PO0901</PONUMBER>" +
                     "<PO0710><ITEMNO>A1400</ITEMNO><RQRECEIVED>4</RQRECEIVED><PO0789><LOTNUMF>LOT901C</LOTNUMF><QTY>4</QTY></PO0789></PO0710>" +
@@ -71,6 +73,8 @@ namespace PluginTests
                 Assert.Equal(new[] { "RC000002", "RC000003" }, Ids(response));
                 Assert.Equal(new[] { "902 A1400 5", "902 A1450 1", "903 A1400 4", "903 A1450 0" }, host.Query("SELECT RCPHSEQ || ' ' || ITEMNO || ' ' || RQRECEIVED FROM PORCPL WHERE RCPHSEQ > 901 ORDER BY RCPHSEQ, RCPLREV"));
                 Assert.Equal(new[] { "902 LOT901A 3", "902 LOT901B 2", "903 LOT901C 4" }, host.Query("SELECT RCPHSEQ || ' ' || LOTNUMF || ' ' || QTY FROM PORCPLL WHERE RCPHSEQ > 901 ORDER BY RCPHSEQ, LOTNUMF"));
+                // the second line's optional field joins the consolidated line
+                Assert.Equal(new[] { "GRADE A", "ORIGIN US" }, host.Query("SELECT OPTFIELD || ' ' || VALUE FROM PORCPLO WHERE RCPHSEQ = 902 AND OPTFIELD <> '' ORDER BY OPTFIELD"));
             }
         }
 
@@ -95,14 +99,14 @@ namespace PluginTests
             {
                 XElement response = Export(host, "P/O Receipt-Invoice",
                     "<ReceiptInvoice><PO0700><VDCODE>2000</VDCODE><PONUMBER>PO0903</PONUMBER></PO0700>" +
-                    "<PO0710><ITEMNO>A1450</ITEMNO><RQRECEIVED>3</RQRECEIVED></PO0710>" +
+                    "<PO0710><ITEMNO>A1450</ITEMNO><RQRECEIVED>2.5</RQRECEIVED></PO0710>" +
                     "<PO0420><VDCODE>2000</VDCODE><PONUMBER>PO0903</PONUMBER><INVNUMBER>IN0903</INVNUMBER></PO0420>" +
-                    "<PO0430><ITEMNO>A1450</ITEMNO><RQRECEIVED>3</RQRECEIVED><UNITCOST>40</UNITCOST></PO0430></ReceiptInvoice>");
+                    "<PO0430><ITEMNO>A1450</ITEMNO><RQRECEIVED>2.5</RQRECEIVED><UNITCOST>40</UNITCOST></PO0430></ReceiptInvoice>");
 
                 Assert.Empty(PluginHost.Errors(response));
                 Assert.Equal(new[] { "RC000002", "IN0903/RC000002" }, Ids(response));
-                Assert.Equal(new[] { "A1450 3" }, host.Query("SELECT ITEMNO || ' ' || RQRECEIVED FROM PORCPL WHERE RCPHSEQ = 902"));
-                Assert.Equal(new[] { "RC000002 A1450 3" }, host.Query("SELECT H.RCPNUMBER || ' ' || ITEMNO || ' ' || RQRECEIVED FROM POINVH1 H JOIN POINVL L ON L.INVHSEQ = H.INVHSEQ WHERE INVNUMBER = 'IN0903'"));
+                Assert.Equal(new[] { "A1450 2.5" }, host.Query("SELECT ITEMNO || ' ' || RQRECEIVED FROM PORCPL WHERE RCPHSEQ = 902"));
+                Assert.Equal(new[] { "RC000002 A1450 2.5" }, host.Query("SELECT H.RCPNUMBER || ' ' || ITEMNO || ' ' || RQRECEIVED FROM POINVH1 H JOIN POINVL L ON L.INVHSEQ = H.INVHSEQ WHERE INVNUMBER = 'IN0903'"));
             }
         }
 
@@ -131,11 +135,14 @@ namespace PluginTests
         [InlineData("PO0999", "IN0902", "PO Number PO0999 is not exist in Sage 300.")]
         [InlineData("PO0902", "IN0901", "Error: Duplicate Invoice 'IN0901'.")]
         [InlineData("PO0901", "IN0902", "Receipt not created for PO: PO0901")]
+        [InlineData("PO0902", "", "Invoice Number does not exist.")]
         public void InvoiceRulesStopTheInvoice(string poNumber, string invoiceNumber, string error)
         {
             using (PluginHost host = new PluginHost())
             {
-                XElement response = Export(host, "P/O Invoice", string.Format(InvoicePO0902, poNumber, invoiceNumber), "DUPLICATEINVCHECK", "true");
+                // an empty invoice number leaves the element out
+                string data = string.Format(InvoicePO0902, poNumber, invoiceNumber).Replace("<INVNUMBER></INVNUMBER>", "");
+                XElement response = Export(host, "P/O Invoice", data, "DUPLICATEINVCHECK", "true");
 
                 Assert.Contains(PluginHost.Errors(response), e => e.Contains(error));
                 Assert.Equal(new[] { "IN0901" }, host.Query("SELECT INVNUMBER FROM POINVH1"));

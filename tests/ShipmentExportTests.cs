@@ -95,9 +95,12 @@ namespace PluginTests
             using (PluginHost host = new PluginHost())
             {
                 const string NoItem = "<OE0691><LOCATION>1</LOCATION><QTYSHIPPED>{0}</QTYSHIPPED></OE0691>";
+                // lines without a shipped quantity: one of an item that has others, one of an item alone
+                const string NoQuantity = "<OE0691><ITEM>{0}</ITEM><LOCATION>1</LOCATION></OE0691>";
                 XElement response = Export(host, "SHIPMENTPNP", "PickAndPack",
                     Line("I8-LOTITEM", 5, Lot("LOT-0801", 3) + Lot("LOT-0802", 2)) + Line("I8-SERITEM", 1, Serial("S8-0011")) + string.Format(NoItem, 1) +
-                    Line("I8-LOTITEM", 4, Lot("LOT-0801", 4)) + Line("I8-SERITEM", 1, Serial("S8-0012")) + string.Format(NoItem, 2),
+                    Line("I8-LOTITEM", 4, Lot("LOT-0801", 4)) + Line("I8-SERITEM", 1, Serial("S8-0012")) + string.Format(NoItem, 2) +
+                    string.Format(NoQuantity, "I8-LOTITEM") + string.Format(NoQuantity, "A1400"),
                     Line("I8-LOTITEM", 4, Lot("LOT-0803", 4)));
 
                 Assert.Empty(PluginHost.Errors(response));

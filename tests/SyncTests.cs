@@ -17,7 +17,8 @@ namespace PluginTests
         {
             using (PluginHost host = new PluginHost())
             {
-                XElement startsWith = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "STARTSWITH", "MATCHNAME.VALUE", "11"));
+                // parameters need no Type
+                XElement startsWith = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "STARTSWITH", "MATCHNAME.VALUE", "11").Replace(" Type=\"Configuration\"", ""));
                 XElement contains = host.PartnerList(PluginHost.Request("PARTNERTYPE", "CUSTOMER", "MATCHNAME.CRITERIA", "CONTAINS", "MATCHNAME.VALUE", "mart"));
                 Assert.Equal(new[] { "1100", "1105" }, Names(startsWith, "PartnerName"));
                 Assert.Equal(new[] { "BARMART" }, Names(contains, "PartnerName"));
