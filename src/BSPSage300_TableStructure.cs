@@ -16,7 +16,7 @@ namespace BrateVex.Platform.BSPSage300
         /// Builds the invoice import layout of the document at hand: the invoice header is the
         /// root, header-level tables hang off it keyed by INVUNIQ, and line-level tables hang off
         /// the detail record keyed by INVUNIQ plus the line number. When useConsolidation is true,
-        /// a TH0160 order child keyed by order number is added as well.
+        /// the layout holds a TH0160 order child keyed by order number, once.
         /// </summary>
         public void initializeOEInvoiceImportStructure(bool useConsolidation = false)
         {
