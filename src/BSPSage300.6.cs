@@ -29,10 +29,9 @@ namespace BrateVex.Platform.BSPSage300
                 // If there are descendant on the Item detail nde for items that are duplicated with different dates. 
                 if (duplicate_item_grp.Descendants(sItemQtyNodeName).Any())
                 {
-                    // Every line in the group must carry exactly one quantity child holding a
-                    // number; a missing or repeated value throws here. Two lines of 5 and 3 give
-                    // 8.
-                    decimal iItemQty = duplicate_item_grp.Sum(item => decimal.Parse(item.Descendants(sItemQtyNodeName).Single().Value));
+                    // A line without a quantity child counts as 0; a repeated one throws here.
+                    // Two lines of 5 and 3 give 8.
+                    decimal iItemQty = duplicate_item_grp.Sum(item => decimal.Parse(item.Descendants(sItemQtyNodeName).SingleOrDefault()?.Value ?? "0"));
 
                     //the first item in the item group will be the node we will add the consolidated item qty to
                     XElement first_item = duplicate_item_grp.First();
@@ -294,7 +293,7 @@ namespace BrateVex.Platform.BSPSage300
                 bool dontUpdateView = false;
                 string sColumnValue = string.Empty;
                 string sItemName = string.Empty;
-                string sQtyToInvoice = string.Empty;
+                string sQtyToInvoice = "0";
                 View myView;
                 if (views.TryGetValue(element.Name.LocalName, out myView))
                 {
@@ -322,9 +321,9 @@ namespace BrateVex.Platform.BSPSage300
                             if (_sDocumentType == DOCUMENTTYPE_PO_RECEIPT_SOPI)
                             {
                                 // For receipt documents the consolidated line is used in place of
-                                // the incoming element. First() throws if the item was never
-                                // consolidated, and that error is wrapped by the catch below.
-                                element = _lsConsolidatedItemsList.Where(itemNode => (((XElement)itemNode).Element(SAGE_FIELD_ITEMNO) != null && ((XElement)itemNode).Element(SAGE_FIELD_ITEMNO).Value == sItemName)).First();
+                                // the incoming element. A line whose item was never consolidated,
+                                // having no quantity, keeps its own element.
+                                element = _lsConsolidatedItemsList.Where(itemNode => (((XElement)itemNode).Element(SAGE_FIELD_ITEMNO) != null && ((XElement)itemNode).Element(SAGE_FIELD_ITEMNO).Value == sItemName)).FirstOrDefault() ?? element;
                             }
                             //Browse detail view with unique sItemName
                             string myViewFilter = "ITEMNO = \"" + sItemName + "\"";
@@ -349,7 +348,7 @@ namespace BrateVex.Platform.BSPSage300
                                     //Get Read Invoice Value from XML File.
                                     XElement QtyToRecieveEle = element.Element(SAGE_FIELD_RQRECEIVED);
                                     // If the element has no received-quantity child, sQtyToInvoice
-                                    // stays empty and decimal.Parse below throws.
+                                    // stays 0 and the stored quantity is kept.
                                     if (QtyToRecieveEle != null)
                                     {
                                         sQtyToInvoice = QtyToRecieveEle.Value.ToString();
