@@ -92,7 +92,7 @@ namespace BrateVex.Platform.BSPSage300
                             case SAGE300VIEW_OE0503_Order_BOM_Details:
                                 EnterOe0503View(view, xmlViewElement, sDocumentNumber);
                                 break;
-                            case "TH0160":
+                            case SAGE300VIEW_THORDX_TH0160_OrderInfo:
                                 EnterTh0160View(view, xmlViewElement, sDocumentNumber);
                                 break;
                             case SAGE300VIEW_OE0692_Shipments:
@@ -146,13 +146,13 @@ namespace BrateVex.Platform.BSPSage300
                             case SAGE300VIEW_OE0710_Shipment_Prepayments:
                                 EnterOe0710View(view, xmlViewElement, sDocumentNumber);
                                 break;
-                            case "TH0170":
+                            case SAGE300VIEW_THSHIX_TH0170_ShipmentInfo:
                                 EnterTh0170View(view, xmlViewElement, sDocumentNumber);
                                 break;
-                            case "TH0140":
+                            case SAGE300VIEW_THASNH_TH0140_ASN_Header:
                                 EnterTh0140View(view, xmlViewElement, sDocumentNumber);
                                 break;
-                            case "TH0141":
+                            case SAGE300VIEW_THASND_TH0141_ASN_Details:
                                 EnterTh0141View(view, xmlViewElement, sDocumentNumber);
                                 break;
 
@@ -166,7 +166,7 @@ namespace BrateVex.Platform.BSPSage300
                             case SAGE300VIEW_PO0789_RECEIPTS_LOTS:
                                 EnterReceiptsOtherView(view, xmlViewElement, sDocumentNumber);
                                 break;
-                            case SAGE300VIEW_PO0789_RECEIPTS_SERIALS:
+                            case SAGE300VIEW_PO0780_RECEIPTS_SERIALS:
                                 EnterReceiptsOtherView(view, xmlViewElement, sDocumentNumber);
                                 break;
                             case SAGE300VIEW_PO0717_RECEIPTS_LINE_OPTIONAL_FIELDS:
@@ -226,7 +226,7 @@ namespace BrateVex.Platform.BSPSage300
                             // Purchase Order Invoice Views - End
 
                             // Purchase Order Views - Start
-                            case "PO0620":
+                            case SAGE300VIEW_PO0620_PURCHASE_ORDER:
                                 EnterPOHeaderView(view, xmlViewElement, sDocumentNumber);
                                 break;
                             case SAGE300VIEW_PO0630_PO_Details:
@@ -263,7 +263,7 @@ namespace BrateVex.Platform.BSPSage300
                             case SAGE300VIEW_AP0023_APINVOICES_PAYMENT_SCHEDULE:
                                 EnterAP0023View(view, xmlViewElement, sDocumentNumber);
                                 break;
-                            case SAGE300VIEW_AP0401_APINVOICES_DETIAL_OPTIONAL_FIELDS:
+                            case SAGE300VIEW_AP0401_APINVOICES_DETAIL_OPTIONAL_FIELDS:
                                 EnterOptionalFieldsView(view, xmlViewElement, sDocumentNumber);
                                 break;
                             case SAGE300VIEW_AP0402_APINVOICES_OPTIONAL_FIELDS:
@@ -273,7 +273,7 @@ namespace BrateVex.Platform.BSPSage300
                             // AP Invoice Views - End
 
                             // AR Invoice Views - Start
-                            case "AR0024":
+                            case SAGE300VIEW_AR0024_Customers:
                                 EnterAR0024View(view, xmlViewElement);
                                 break;
                             // AR Invoice Views - End
@@ -509,7 +509,7 @@ namespace BrateVex.Platform.BSPSage300
                                         if (UnitCostVerificationParamVal != UNITCOST_VERIFICATION_USE_SAGE_UNIT_COST &&
                                             UnitCostVerificationParamVal == UNITCOST_VERIFICATION_UNIT_COST_ERROR)
                                         {// if unit cost differ then record an error
-                                            _sTransactionErrorList.Add(string.Format(UNITCOST_VERIFICATON_ERR_MSG, sItemNumber, dUnitCost.ToString("C3"),dPOLineUnitCost.ToString("C3")));                                        
+                                            _sTransactionErrorList.Add(string.Format(UNITCOST_VERIFICATION_ERR_MSG, sItemNumber, dUnitCost.ToString("C3"),dPOLineUnitCost.ToString("C3")));                                        
                                         }
                                     }
                                 }
@@ -593,7 +593,7 @@ namespace BrateVex.Platform.BSPSage300
                                     + "PORLSEQ = " + sPORLSEQ + " AND "
                                     + "ITEMNO = '" + (sItemNumber ?? string.Empty).Replace("'", "''") +"'";
 
-                View v = RunSage300QueriewableView(svSQL);
+                View v = RunSage300QueryableView(svSQL);
 
                 v.Browse(svSQL, true);
                 v.InternalSet(256);
@@ -619,7 +619,7 @@ namespace BrateVex.Platform.BSPSage300
                 string searchTable = SAGE300TABLE_POPORL_PO0630_PO_DETAIL;
                 string svSQL = "SELECT MAX(PORLREV) AS PORLREV FROM [" + searchTable + "] WHERE "
                                     + "PORHSEQ = " + sPORHSEQ ;
-                View v = RunSage300QueriewableView(svSQL);
+                View v = RunSage300QueryableView(svSQL);
 
                 v.Browse(svSQL, true);
                 v.InternalSet(256);
@@ -645,7 +645,7 @@ namespace BrateVex.Platform.BSPSage300
                 string searchTable = SAGE300TABLE_OEORDD_OE0500_Order_Details;
                 string svSQL = "SELECT MAX(LINENUM) AS LINENUM FROM [" + searchTable + "] WHERE "
                                     + "ORDUNIQ = " + sORDUNIQ;
-                View v = RunSage300QueriewableView(svSQL);
+                View v = RunSage300QueryableView(svSQL);
 
                 v.Browse(svSQL, true);
                 v.InternalSet(256);
@@ -743,12 +743,12 @@ namespace BrateVex.Platform.BSPSage300
                         {
                             View v2;
                             views.TryGetValue(SAGE300VIEW_PO0419_INVOICES_FUNCTIONS, out v2);
-                            xmlPONumber = element.Element("VDCODE");
+                            xmlPONumber = element.Element(SAGE_FIELD_VDCODE);
                             if (xmlPONumber != null)
                             {
                                 sVendorCode = xmlPONumber.Value;
-                                v.Fields.FieldByName("VDCODE").SetValue(sVendorCode, true);
-                                v2.Fields.FieldByName("VDCODE").SetValue(sVendorCode, true);
+                                v.Fields.FieldByName(SAGE_FIELD_VDCODE).SetValue(sVendorCode, true);
+                                v2.Fields.FieldByName(SAGE_FIELD_VDCODE).SetValue(sVendorCode, true);
                             }
 
                             if (!string.IsNullOrEmpty(_sCreatedReceiptNo))
@@ -766,11 +766,11 @@ namespace BrateVex.Platform.BSPSage300
                         }
                         else
                         {
-                            xmlPONumber = element.Element("VDCODE");
+                            xmlPONumber = element.Element(SAGE_FIELD_VDCODE);
                             if (xmlPONumber != null)
                             {
                                 sVendorCode = xmlPONumber.Value;
-                                v.Fields.FieldByName("VDCODE").SetValue(sVendorCode, true);
+                                v.Fields.FieldByName(SAGE_FIELD_VDCODE).SetValue(sVendorCode, true);
                             }
                             v.Fields.FieldByName(SAGE_FIELD_MULTIRCP).SetValue("1", true);
 
@@ -795,7 +795,7 @@ namespace BrateVex.Platform.BSPSage300
                             {
                                 sFieldName = xmlField.Name.LocalName;
 
-                                if (sFieldName != "VDCODE" &&
+                                if (sFieldName != SAGE_FIELD_VDCODE &&
                                     sFieldName != SAGE_FIELD_INVNUMBER &&
                                     sFieldName != SAGE_FIELD_RCPNUMBER &&
                                     sFieldName != SAGE_FIELD_PONUMBER)

@@ -55,7 +55,7 @@ namespace BrateVex.Platform.BSPSage300
                             select new { ITEMNO = g.Key,
                                          Options = g.Select(groups => new { OPTFIELD = groups.Element(SAGE_FIELD_OPTFIELD),
                                                                             FIELDDESC = groups.Element("FIELDDESC"),
-                                                                            VALUE = groups.Element("VALUE"),
+                                                                            VALUE = groups.Element(SAGE_FIELD_VALUE),
                                                                             VALUEDESC = groups.Element("VALUEDESC") }).ToList() };
 
             var alternateArr = from alter in GetAlternateItemArr()
@@ -79,7 +79,7 @@ namespace BrateVex.Platform.BSPSage300
                                 CNTLACCT = (string)inv.Element("CNTLACCT"),
                                 LASTMODIFY = (string)inv.Element("LASTMODIFY"),
                                 ADTIME = (string)inv.Element("ADTIME"),
-                                CATEGORY = (string)inv.Element(SAGE_FILED_CATEGORY),
+                                CATEGORY = (string)inv.Element(SAGE_FIELD_CATEGORY),
                                 ALLOWONWEB = (string)inv.Element("ALLOWONWEB"),
                                 STOCKITEM = (string)inv.Element("STOCKITEM"),
                                 UNITWGT = (string)inv.Element(SAGE_FIELD_UNITWGT),
@@ -169,7 +169,7 @@ namespace BrateVex.Platform.BSPSage300
                                    new XElement("ACCOUNTSETCODE",                g.CNTLACCT),
                                    new XElement("DEFAULTPRICELIST",              g.DEFPRICLST),
                                    new XElement("LASTMAINTAINED",                g.LASTMAINTAINED.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")),
-                                   new XElement(SAGE_FILED_CATEGORY,             g.CATEGORY),
+                                   new XElement(SAGE_FIELD_CATEGORY,             g.CATEGORY),
                                    new XElement("ALLOWONWEB",                    g.ALLOWONWEB),
                                    new XElement("STOCKITEM",                     g.STOCKITEM),
                                    new XElement("STOCKUNIT",                     g.STOCKUNIT),

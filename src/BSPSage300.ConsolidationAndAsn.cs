@@ -100,7 +100,7 @@ namespace BrateVex.Platform.BSPSage300
             string sConsolidationString = string.Empty;
             if (sPONumber.Length > 0 && (bByPO || bByPOAndDC))
             {
-                sConsolidationString = bByPOAndDC ? sPONumber + CONSOLIDATION_DELIMINATOR + sDCCode : sPONumber;
+                sConsolidationString = bByPOAndDC ? sPONumber + CONSOLIDATION_DELIMITER + sDCCode : sPONumber;
             }
 
             LogTrace("Exit function GetConsolidationString()");
@@ -167,7 +167,7 @@ namespace BrateVex.Platform.BSPSage300
             string sAsnType = ASN_TYPE_NOPACK;
             if (xShipment.Descendants(SAGE300VIEW_THASNH_TH0140_ASN_Header).Any())
             {
-                bool bPackagesExist = xShipment.Descendants(SAGE300VIEW_THSHIX_TH0170_Order)
+                bool bPackagesExist = xShipment.Descendants(SAGE300VIEW_THSHIX_TH0170_ShipmentInfo)
                                                .Any(xeShipment => (string)xeShipment.Element(SAGE_FIELD_PKEXIST) == "1");
                 sAsnType = bPackagesExist ? ASN_TYPE_PICKANDPACK : ASN_TYPE_STANDARD;
             }

@@ -108,7 +108,7 @@ namespace BrateVex.Platform.BSPSage300
             var soOrderDetails = txn.Descendants(SAGE300VIEW_OE0500_Order_Details).ToList();
             // soCustomer is dereferenced below without a null check, so a missing CUSTOMER
             // element raises a null reference.
-            var soCustomer = soOrder.Element("CUSTOMER");
+            var soCustomer = soOrder.Element(SAGE_FIELD_CUSTOMER);
             var soPoNumber = soOrder.Element(SAGE_FIELD_PONUMBER);
             var soShipTo = soOrder.Element(SAGE_FIELD_SHIPTO);
 
@@ -184,7 +184,7 @@ namespace BrateVex.Platform.BSPSage300
                 bool value = false;
                 string sViewName = SAGE300TABLE_POPORH1_PO0620_PURCHASE_ORDER;
                 string sCondition = "SELECT * FROM [" + sViewName + "] WHERE PONUMBER = '" + sPONUMBER?.Replace("'", "''") + "'";
-                View view = RunSage300QueriewableView(sCondition);
+                View view = RunSage300QueryableView(sCondition);
                 view.Browse(sCondition, true);
                 if (view.Fetch(false))
                 {
@@ -215,7 +215,7 @@ namespace BrateVex.Platform.BSPSage300
                 // Only receipts not yet complete (ISCOMPLETE <> 1) are returned, so a PO whose
                 // receipts are all complete yields an empty list rather than an error.
                 string sCondition = string.Format("SELECT * FROM {0} WHERE PONUMBER='{1}' AND ISCOMPLETE <> 1", sViewName, PONUMBER?.Replace("'", "''"));
-                View view = RunSage300QueriewableView(sCondition);
+                View view = RunSage300QueryableView(sCondition);
                 view.Browse(sCondition, true);
 
                 // Internal flag 256 is set before fetching, as every multi-row browse in this
@@ -260,7 +260,7 @@ namespace BrateVex.Platform.BSPSage300
                                     " WHERE PORHSEQ IN" +
                                     " (SELECT PORHSEQ FROM [" + PONumberView + "]" +
                                     " WHERE PONUMBER = '" + PONUMBER?.Replace("'", "''") + "')";
-                View view = RunSage300QueriewableView(sCondition);
+                View view = RunSage300QueryableView(sCondition);
                 view.Browse(sCondition, true);
                 view.InternalSet(256);
                 while (view.Fetch(false))
@@ -294,7 +294,7 @@ namespace BrateVex.Platform.BSPSage300
                 bool value = false;
                 string sViewName = SAGE300TABLE_POINVH1_PO0420_PO_INVOICE_HEADER;
                 string sCondition = "SELECT * FROM [" + sViewName + "] WHERE INVNUMBER = '" + sDocumentNumber?.Replace("'", "''") + "'";
-                View view = RunSage300QueriewableView(sCondition);
+                View view = RunSage300QueryableView(sCondition);
                 view.Browse(sCondition, true);
                 if (view.Fetch(false))
                 {
@@ -319,7 +319,7 @@ namespace BrateVex.Platform.BSPSage300
             try
             {
                 string value = string.Empty;
-                View view = RunSage300QueriewableView(filter);
+                View view = RunSage300QueryableView(filter);
                 view.Browse(filter, true);
                 view.InternalSet(256);
                 // Only the first fetched row is read, so when several orders match the filter the
@@ -355,7 +355,7 @@ namespace BrateVex.Platform.BSPSage300
 
             var bIsCustomerExists = this.FindExistCustomerByNumber(accID);
 
-            var autoCreateCustomerParentNode = this.GetXelementDecendantNode(txn, "AR0024");
+            var autoCreateCustomerParentNode = this.GetXelementDecendantNode(txn, XML_CUSTOMER);
             string customerID = null;
             // A missing customer is fatal unless creation is enabled in the configuration.
             if (!bEnableCreateCustomer && !bIsCustomerExists)
@@ -629,7 +629,7 @@ namespace BrateVex.Platform.BSPSage300
             // below.
             if (saleOrderElement.Count() > 0)
             {
-                var customerNode = GetXelementDecendantNode(saleOrderElement.First(), "CUSTOMER");
+                var customerNode = GetXelementDecendantNode(saleOrderElement.First(), SAGE_FIELD_CUSTOMER);
                 // Customer resolution runs before the lines are reversed and entered, because it
                 // removes the AR0024 block and may replace the CUSTOMER value.
                 var customerID = CreateSage300Customer(saleOrderElement.First(), customerNode == null ? null : customerNode.Value);
@@ -637,7 +637,7 @@ namespace BrateVex.Platform.BSPSage300
                 if (customerID != null)
                 {
                     if (customerNode != null) { customerNode.Value = customerID; }
-                    else { saleOrderElement.Descendants(SAGE300VIEW_OE0520_Orders).First().Add(new XElement("CUSTOMER", customerID)); }
+                    else { saleOrderElement.Descendants(SAGE300VIEW_OE0520_Orders).First().Add(new XElement(SAGE_FIELD_CUSTOMER, customerID)); }
                 }
 
                 this.ReverseLines(saleOrderElement.First());
@@ -659,7 +659,7 @@ namespace BrateVex.Platform.BSPSage300
             var viewDictionary = openAndComposeViews(Sage300ViewCompositions.ShipmentEntryViewDictionary);
             var shipmentElement = from childNodes
                                   in tnx.Descendants()
-                                  where childNodes.Name.LocalName == "Shipment"
+                                  where childNodes.Name.LocalName == XML_SHIPMENT
                                   select childNodes;
 
             EnterViewInformation(viewDictionary, shipmentElement.First<XElement>(), sDocumentNumber);
@@ -696,7 +696,7 @@ namespace BrateVex.Platform.BSPSage300
             var viewDictionary = openAndComposeViews(Sage300ViewCompositions.ShipmentEntryViewDictionary);
             var pickAndPackElement = from childNodes
                                    in txn.Descendants()
-                                     where childNodes.Name.LocalName == "PickAndPack"
+                                     where childNodes.Name.LocalName == XML_PICKANDPACK
                                      select childNodes;
             EnterViewInformation(viewDictionary, pickAndPackElement.First<XElement>(), sDocumentNumber);
             WriteStatusElement(XML_FRAMEWORK_STATUS_SEVERITY_INFORMATION, STATUS_OK, _sDocumentTranId);

@@ -29,7 +29,7 @@ namespace BrateVex.Platform.BSPSage300
             string sLocation = string.Empty;
             string sDateShipped = string.Empty;
             iidShipment = SAGE_FIELD_SHIUNIQ;
-            sVendor = "CUSTOMER";
+            sVendor = OE_PARTNER_TOKENID;
             sShipNo = SAGE_FIELD_SHINUMBER;
             sLocation = "SHINETWTX";
             sDateShipped = "SHIDATE";
@@ -47,31 +47,31 @@ namespace BrateVex.Platform.BSPSage300
              {
                  case DOCUMENTSTATUS_OE_SHIPMENT_INCOMPLETE_NOTINCLUDED:
                      SQLWhereClause.Add("COMPLETE = 1");
-                     goto case "ALL";
+                     goto case DOCUMENTSTATUS_ALL;
                  case DOCUMENTSTATUS_OE_SHIPMENT_INCOMPLETE_INCLUDED:
                      SQLWhereClause.Add("COMPLETE = 2");
-                     goto case "ALL";
+                     goto case DOCUMENTSTATUS_ALL;
                  case DOCUMENTSTATUS_OE_SHIPMENT_COMPLETE_NOTINCLUDED:
                      SQLWhereClause.Add("COMPLETE = 3");
-                     goto case "ALL";
+                     goto case DOCUMENTSTATUS_ALL;
                  case DOCUMENTSTATUS_OE_SHIPMENT_COMPLETE_INCLUDED:
                      SQLWhereClause.Add("COMPLETE = 4");
-                     goto case "ALL";
+                     goto case DOCUMENTSTATUS_ALL;
                  case DOCUMENTSTATUS_OE_SHIPMENT_COMPLETE_DAYENDPROCESSED:
                      SQLWhereClause.Add("COMPLETE = 5");
-                     goto case "ALL";
+                     goto case DOCUMENTSTATUS_ALL;
                  #region ALL
-                 case "ALL":
+                 case DOCUMENTSTATUS_ALL:
                      // The day-end processed filter is only accepted as "ALL" for shipments. Any
                      // other day-end value throws, even when a document status filter was added.
-                     if (_sDayEndProcessedStatus.Replace(" ", string.Empty).ToUpper() != "ALL")
+                     if (_sDayEndProcessedStatus.Replace(" ", string.Empty).ToUpper() != DAYENDPROCESSEDSTATUS_ALL)
                      {
                         throw new Sage300Exception(ERROR_MESSAGE_DAY_END_PROCESSING_NOT_APPLICABLE);
                      }
                      break;
                  #endregion ALL
                  default:
-                     throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENETED, _sDocumentType, _sDocumentStatus));
+                     throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED, _sDocumentType, _sDocumentStatus));
              }
              #endregion
 
@@ -107,7 +107,7 @@ namespace BrateVex.Platform.BSPSage300
             #endregion
 
             #region Execute Query and Parse Results
-            View oView = this.BuildSage300QueriewableView(Params);
+            View oView = this.BuildSage300QueryableView(Params);
             oView.InternalSet(256);
             // Every fetched row becomes a summary. An empty result returns an empty list, not
             // null.
@@ -247,15 +247,15 @@ namespace BrateVex.Platform.BSPSage300
                 string sTransactionType = oTransaction.Attribute(XML_ELEMENT_TRANSACTIONTYPE).Value;
                 // The partner comes from the first CUSTOMER or VDCODE element anywhere under the
                 // transaction. When both are present, VDCODE wins because it is assigned last.
-                if ((oTransaction.Descendants("CUSTOMER").Count() > 0) || (oTransaction.Descendants("VDCODE").Count() > 0))
+                if ((oTransaction.Descendants(OE_PARTNER_TOKENID).Count() > 0) || (oTransaction.Descendants(PO_PARTNER_TOKENID).Count() > 0))
                 {
-                    if (oTransaction.Descendants("CUSTOMER").Count() > 0)
+                    if (oTransaction.Descendants(OE_PARTNER_TOKENID).Count() > 0)
                     {
-                        _sTransactionPartner = oTransaction.Descendants("CUSTOMER").First().Value;
+                        _sTransactionPartner = oTransaction.Descendants(OE_PARTNER_TOKENID).First().Value;
                     }
-                    if (oTransaction.Descendants("VDCODE").Count() > 0)
+                    if (oTransaction.Descendants(PO_PARTNER_TOKENID).Count() > 0)
                     {
-                        _sTransactionPartner = oTransaction.Descendants("VDCODE").First().Value;
+                        _sTransactionPartner = oTransaction.Descendants(PO_PARTNER_TOKENID).First().Value;
                     }
                 }
                 else
@@ -277,7 +277,7 @@ namespace BrateVex.Platform.BSPSage300
                     #endregion
                     #region DOCUMENTTYPE_SHIPMENT
 
-                    case "SHIPMENT":
+                    case DOCUMENTTYPE_SHIPMENT:
                         ExportShipment(oTransaction, sTransactionType);
                         break;
                     #endregion
@@ -308,7 +308,7 @@ namespace BrateVex.Platform.BSPSage300
                     #endregion
 
                     #region DOCUMENTTYPE_PO_RECEIPTANDINVOICE
-                    case DOCUMENTTYPE_PO_RECEIPTSNINVOICE:
+                    case DOCUMENTTYPE_PO_RECEIPTANDINVOICE:
                         ExportPOReceiptandInvoice(oTransaction, sTransactionType);
                         break;
                     #endregion
@@ -418,10 +418,10 @@ namespace BrateVex.Platform.BSPSage300
             string nextDocNo = string.Empty;
             bool PartnerLevel = false;
 
-            _sDocumentType = "SHIPMENT";
+            _sDocumentType = DOCUMENTTYPE_SHIPMENT;
             _sDocumentTypeDisplay = "O/E Shipment";
             // Logging
-            LogTrace(string.Format("Document type is set as {0}.", "SHIPMENT"));
+            LogTrace(string.Format("Document type is set as {0}.", DOCUMENTTYPE_SHIPMENT));
 
             GetPartnerLevelConfigSettings(_sTransactionPartner, sTransactionType);
 
@@ -678,15 +678,15 @@ namespace BrateVex.Platform.BSPSage300
             bool PODRCrecpt = false;
             bool validateNonDrop = false;
             bool DupInvChk = false;
-            _sDocumentType = DOCUMENTTYPE_PO_RECEIPTSNINVOICE;
+            _sDocumentType = DOCUMENTTYPE_PO_RECEIPTANDINVOICE;
             string Receiptnextdoc = string.Empty;
             string Invnextdoc = string.Empty;
-            LogTrace(string.Format("Document type is set as {0}.", DOCUMENTTYPE_PO_RECEIPTSNINVOICE));
+            LogTrace(string.Format("Document type is set as {0}.", DOCUMENTTYPE_PO_RECEIPTANDINVOICE));
             GetPartnerLevelConfigSettings(_sTransactionPartner, sTransactionType);
             PartnerLevel = _oConfigSettings.GetBoolValue(FRAMEWORK_PARTNER_LEVEL, false);
             _ = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_USE_NEXT_DOC_NO, true, PartnerLevel);
             PODRCrecpt = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_CREATE_RECEIPT, true, PartnerLevel);
-            validateNonDrop = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_VALIDATE_NON_DRIPSHIP_PO, true, PartnerLevel);
+            validateNonDrop = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_VALIDATE_NON_DROPSHIP_PO, true, PartnerLevel);
             DupInvChk = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_DUPLICATE_INV_CHK, true, PartnerLevel);
 
             //Build Invoice Transcation

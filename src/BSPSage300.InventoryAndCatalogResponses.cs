@@ -93,7 +93,7 @@ namespace BrateVex.Platform.BSPSage300
             #region Verify Location Code
             string sqlQuery = "select distinct LOCATION from ICILOC";
             // The query text is passed again to Browse, and rows are read only after InternalSet.
-            View view = this.RunSage300QueriewableView(sqlQuery);
+            View view = this.RunSage300QueryableView(sqlQuery);
             view.Browse(sqlQuery, true);
             view.InternalSet(256);
             List<XElement> listLocations = new List<XElement>();
@@ -133,7 +133,7 @@ namespace BrateVex.Platform.BSPSage300
         {
             #region Verify Category
             string sqlQuery = "select DISTINCT CATEGORY from ICCATG";
-            View view = this.RunSage300QueriewableView(sqlQuery);
+            View view = this.RunSage300QueryableView(sqlQuery);
             view.Browse(sqlQuery, true);
             view.InternalSet(256);
             List<XElement> listCategory = new List<XElement>();
@@ -163,7 +163,7 @@ namespace BrateVex.Platform.BSPSage300
         {
             #region Verify Price List 
             const string sqlQuery = "select DISTINCT PRICELIST from ICPRICP";
-            View view = RunSage300QueriewableView(sqlQuery);
+            View view = RunSage300QueryableView(sqlQuery);
             view.Browse(sqlQuery, true);
             view.InternalSet(256);
             var listPriceList = new List<XElement>();
@@ -226,7 +226,7 @@ where OPTFIELD = 'ITEMTYPE') OPFiled on ICITEM.ITEMNO =OPFiled.ITEMNO ";
 
             LogTrace("QureySql Going to run " + sqlQuery);
 
-            View view = this.RunSage300QueriewableView(sqlQuery);
+            View view = this.RunSage300QueryableView(sqlQuery);
             view.Browse(sqlQuery, true);
             view.InternalSet(256);
            
@@ -263,7 +263,7 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
             xmlWriter.WriteStartElement("Catalog");
             xmlWriter.WriteElementString("AccountID", "ALL");
 
-            View view = this.RunSage300QueriewableView(sqlQuery);
+            View view = this.RunSage300QueryableView(sqlQuery);
             view.Browse(sqlQuery, true);
             view.InternalSet(256);
             List<XElement> listItems = new List<XElement>();
@@ -315,7 +315,7 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
             xmlWriter.WriteStartElement("ITEM_IMPORT");
             xmlWriter.WriteElementString("AccountID", "ALL");
 
-            View view = this.RunSage300QueriewableView(sqlQuery);
+            View view = this.RunSage300QueryableView(sqlQuery);
             view.Browse(sqlQuery, true);
             view.InternalSet(256);
             var listInventory = new List<XElement>();
@@ -403,7 +403,7 @@ where DPRICee.PRICELIST is not null";
 
             }
 
-            View view = this.RunSage300QueriewableView(sqlQueryPrice);
+            View view = this.RunSage300QueryableView(sqlQueryPrice);
             view.Browse(sqlQueryPrice, true);
             view.InternalSet(256);
             var listItemLocation = new List<XElement>();
@@ -435,7 +435,7 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
 from ({0}) as ITEM
 left join (select ITEMNO,UNIT,CONVERSION from ICUNIT) UNIT on ITEM.ITEMNO =UNIT.ITEMNO ", sqlQueryUnitArr);
 
-            View view = this.RunSage300QueriewableView(sqlQueryUnitArr1);
+            View view = this.RunSage300QueryableView(sqlQueryUnitArr1);
             view.Browse(sqlQueryUnitArr1, true);
             view.InternalSet(256);
             var listItemUnitArr = new List<XElement>();
@@ -468,7 +468,7 @@ SELECT  ICITMTX.ITEMNO,ICITMTX.AUTHORITY,ICITMTX.SALESTAXCL,saleClass.[DESC] as 
   left join (select AUTHORITY,CLASSTYPE,CLASSAXIS,CLASS,[DESC] from [TXCLASS] where CLASSTYPE =1 and CLASSAXIS=2 ) as saleClass on [ICITMTX].SALESTAXCL=saleClass.CLASS and ICITMTX.AUTHORITY=saleClass.AUTHORITY
   left join (select AUTHORITY,CLASSTYPE,CLASSAXIS,CLASS,[DESC] from [TXCLASS] where CLASSTYPE =2 and CLASSAXIS=2 ) as purClass on [ICITMTX].PURCHTAXCL=purClass.CLASS and ICITMTX.AUTHORITY=purClass.AUTHORITY ", sqlQueryTaxArr);
 
-            View view = this.RunSage300QueriewableView(sqlQueryTaxArr1);
+            View view = this.RunSage300QueryableView(sqlQueryTaxArr1);
             view.Browse(sqlQueryTaxArr1, true);
             view.InternalSet(256);
             var listItemTaxArr = new List<XElement>();
@@ -501,7 +501,7 @@ SELECT  ICITEMO.ITEMNO, ICITEMO.OPTFIELD as OPTFIELD,CSOPTFH.FDESC as FIELDDESC,
   left join CSOPTFH ON ICITEMO.OPTFIELD=CSOPTFH.OPTFIELD
 left join CSOPTFD ON ICITEMO.OPTFIELD=CSOPTFD.OPTFIELD and ICITEMO.VALUE=CSOPTFD.VDESC", sqlQueryItemOpts);
 
-            View view = this.RunSage300QueriewableView(sqlQueryItemOpts1);
+            View view = this.RunSage300QueryableView(sqlQueryItemOpts1);
             view.Browse(sqlQueryItemOpts1, true);
             view.InternalSet(256);
             var listItemOptionsArr = new List<XElement>();
@@ -531,7 +531,7 @@ select Parent.ITEMNO, Child.FMTITEMNO as Alternate, Child.[DESC] as AltDesc from
 inner join ICITEM Child ON Parent.ALTSET =Child.ALTSET and Parent.ITEMNO != Child.ITEMNO and Parent.ALTSET!=0
 ", sqlQueryAltItems);
 
-            View view = this.RunSage300QueriewableView(sqlQueryAltItems1);
+            View view = this.RunSage300QueryableView(sqlQueryAltItems1);
             view.Browse(sqlQueryAltItems1, true);
             view.InternalSet(256);
             var listItemAlternateArr = new List<XElement>();

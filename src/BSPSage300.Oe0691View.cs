@@ -67,7 +67,7 @@ namespace BrateVex.Platform.BSPSage300
                         if (string.IsNullOrEmpty(sItemName))
                         {
                             //NOTE: "Create" record for new ones, "Generate" for ones already in the system
-                            view.RecordCreate(0);
+                            view.RecordCreate(ViewRecordCreate.NoInsert);
                             LogTrace("RecordCreate OE0691");
                         }
                        
@@ -130,7 +130,7 @@ namespace BrateVex.Platform.BSPSage300
                         _dictItemHasBeenProcessed.TryGetValue(sItemName, out keyExists);
                         // Shipments and standard ASNs always write the fields; pick and pack
                         // writes an item only once, since its lines were already consolidated.
-                        if( _sDocumentType == "SHIPMENT" || _sDocumentType == DOCUMENTTYPE_SHIPMENT_ASN || (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && !keyExists)){
+                        if( _sDocumentType == DOCUMENTTYPE_SHIPMENT || _sDocumentType == DOCUMENTTYPE_SHIPMENT_ASN || (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && !keyExists)){
                         // for each XElement, populate the equivalent view
                         foreach (var e in element.Elements())
                         {

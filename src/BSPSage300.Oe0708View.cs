@@ -32,7 +32,7 @@ namespace BrateVex.Platform.BSPSage300
                         // the previous one.
                         view.RecordClear();
                         // To write the information into an existing line, you can call the RecordGenerate() method.There are two way to achieve this: read the record first, or clear the field by calling RecordClear
-                        view.RecordCreate(0);
+                        view.RecordCreate(ViewRecordCreate.NoInsert);
                         try
                         {
                             foreach (var e in element.Elements())

@@ -58,7 +58,7 @@ namespace BrateVex.Platform.BSPSage300
                 string sFilter = _sPartnerType.ToUpper() == PARTNERTYPE_CUSTOMER
                                      ? SetFilterCriteria(AR_PARTNER_TOKENID, SAGE300TABLE_ARCUS_AR0024_Customers)
                                      : SetFilterCriteria("VENDORID", "APVEN");
-                WriteSyncResponseData(xmlWriter, RunSage300QueriewableView(sFilter), SyncType.Partner);
+                WriteSyncResponseData(xmlWriter, RunSage300QueryableView(sFilter), SyncType.Partner);
             });
 
             LogTrace("Exit function GetPartnerList()");
@@ -80,7 +80,7 @@ namespace BrateVex.Platform.BSPSage300
                 {
                     sFilter = AddAdditionalFilters(_sItemType, _sItemValue, sFilter);
                 }
-                WriteSyncResponseData(xmlWriter, RunSage300QueriewableView(sFilter), SyncType.Item);
+                WriteSyncResponseData(xmlWriter, RunSage300QueryableView(sFilter), SyncType.Item);
             });
 
             LogTrace("Exit function GetItemList()");

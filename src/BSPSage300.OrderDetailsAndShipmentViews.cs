@@ -200,7 +200,7 @@ namespace BrateVex.Platform.BSPSage300
                     orderDetailsView.RecordClear();
 
                     // Get Order UNIQ ID
-                    sOrderUniq = orderDetailsView.Fields.FieldByName(SAGE_FILED_ORDUNIQ).Value.ToString();
+                    sOrderUniq = orderDetailsView.Fields.FieldByName(SAGE_FIELD_ORDUNIQ).Value.ToString();
 
                     orderDetailsView.Fields.FieldByName(SAGE_FIELD_LINENUM).SetValue(this.GetSage300SOLastLineNumber(sOrderUniq), false);
 
@@ -265,10 +265,10 @@ namespace BrateVex.Platform.BSPSage300
                                     break;
                                 case PRICE_VERIFICATION_USE_EDI_PRICE_WARN:
                                     orderDetailsView.Fields.FieldByName(SAGE_FIELD_PRIUNTPRC).SetValue(douValueFromDocument, true);
-                                    _sTransactionWarningList.Add(string.Format(PRICE_VERIFICATON_WARN_MSG_USE_EDI_PRICE, sItemCode, douValueFromDocument.ToString("C3"), docPriceThreshold.ToString("C3")));
+                                    _sTransactionWarningList.Add(string.Format(PRICE_VERIFICATION_WARN_MSG_USE_EDI_PRICE, sItemCode, douValueFromDocument.ToString("C3"), docPriceThreshold.ToString("C3")));
                                     break;
                                 case PRICE_VERIFICATION_ERROR_IF_DIFFERENT:
-                                    _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATON_ERR_MSG, sItemCode, douValueFromDocument.ToString("C3"), docPriceThreshold.ToString("C3")));
+                                    _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATION_ERR_MSG, sItemCode, douValueFromDocument.ToString("C3"), docPriceThreshold.ToString("C3")));
                                     break;
                             }
                         }
@@ -666,7 +666,7 @@ namespace BrateVex.Platform.BSPSage300
                         _sDocumentTranId = shipmentsView.Fields.FieldByName(SAGE_FIELD_SHINUMBER).Value.ToString();
 
                         ACCPAC.Advantage.View shipmentDetailView;
-                        if (views.TryGetValue("TH0170", out shipmentDetailView))
+                        if (views.TryGetValue(SAGE300VIEW_THSHIX_TH0170_ShipmentInfo, out shipmentDetailView))
                         {
                             InsertTH0170View(shipmentsView, shipmentDetailView);
                         }

@@ -468,7 +468,7 @@ namespace BrateVex.Platform.BSPSage300
                 string sSafeItemNo = (sItemNo ?? string.Empty).Replace("'", "''");
                 string strView2Check = "SELECT * FROM [" + sagePoporlTable + "] WHERE PORHSEQ = " + sSafePorhSeq + " and ITEMNO ='" + sSafeItemNo + "'";
 
-                View poDetails = RunSage300QueriewableView(strView2Check);
+                View poDetails = RunSage300QueryableView(strView2Check);
                 poDetails.Browse(strView2Check, true);
 
                 // InternalSet is called with a fixed argument whose meaning is not shown here.
@@ -680,7 +680,7 @@ namespace BrateVex.Platform.BSPSage300
             string f = null;
             // Nothing happens unless both this element's view and the TH0160 view are registered.
             // shipmentUpdateView is not used further.
-            if (dictView.TryGetValue(element.Name.LocalName, out curDCView) && dictView.TryGetValue("TH0160", out shipmentUpdateView))
+            if (dictView.TryGetValue(element.Name.LocalName, out curDCView) && dictView.TryGetValue(SAGE300VIEW_THORDX_TH0160_OrderInfo, out shipmentUpdateView))
             {
                 try
                 {
@@ -742,7 +742,7 @@ namespace BrateVex.Platform.BSPSage300
                 _sage300Field_PACKNO = 1; // Package 1
                 View myView;
                 View shipmentUpdateView;
-                if (view.TryGetValue(element.Name.LocalName, out myView) && view.TryGetValue("TH0170", out shipmentUpdateView))
+                if (view.TryGetValue(element.Name.LocalName, out myView) && view.TryGetValue(SAGE300VIEW_THSHIX_TH0170_ShipmentInfo, out shipmentUpdateView))
                 {
                     try
                     {
@@ -770,7 +770,7 @@ namespace BrateVex.Platform.BSPSage300
 
                             // For pick-and-pack shipments, the flag is set only when package
                             // children exist.
-                            if (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && element.Descendants("TH0140").Any())
+                            if (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && element.Descendants(SAGE300VIEW_THASNH_TH0140_ASN_Header).Any())
                             {
                                 myView.Fields.FieldByName(SAGE_FIELD_PKEXIST).SetValue("1", true);
                             }
@@ -1015,7 +1015,7 @@ namespace BrateVex.Platform.BSPSage300
                                     }
                                     else
                                     {
-                                        opFieldValType = "VALUE";
+                                        opFieldValType = SAGE_FIELD_VALUE;
                                     }
 
                                     //Set Optional Field Field Name Value

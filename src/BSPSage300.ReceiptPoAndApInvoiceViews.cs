@@ -55,11 +55,11 @@ namespace BrateVex.Platform.BSPSage300
 
                     try
                     {
-                        XElement curElement = element.Element("VDCODE");
+                        XElement curElement = element.Element(SAGE_FIELD_VDCODE);
                         if (curElement != null)
                         {
                             iVdcode = curElement.Value;
-                            rcptView.Fields.FieldByName("VDCODE").SetValue(iVdcode, true);
+                            rcptView.Fields.FieldByName(SAGE_FIELD_VDCODE).SetValue(iVdcode, true);
                         }
 
                         // PO0699 is looked up without a check. If it is not registered, the first
@@ -110,7 +110,7 @@ namespace BrateVex.Platform.BSPSage300
                             if (!childElement.HasElements)
                             {
                                 sCurFieldName = childElement.Name.LocalName;
-                                if (sCurFieldName != "VDCODE" && sCurFieldName != SAGE_FIELD_PONUMBER)
+                                if (sCurFieldName != SAGE_FIELD_VDCODE && sCurFieldName != SAGE_FIELD_PONUMBER)
                                 {
                                     oCurFieldValue = childElement.Value;
                                     // Each leaf element name is used as a field name. An element
@@ -148,7 +148,7 @@ namespace BrateVex.Platform.BSPSage300
                                                     SAGE_FIELD_ITEMNO,
                                                     SAGE_FIELD_RQRECEIVED,
                                                     SAGE300VIEW_PO0789_RECEIPTS_LOTS,
-                                                    SAGE300VIEW_PO0789_RECEIPTS_SERIALS,
+                                                    SAGE300VIEW_PO0780_RECEIPTS_SERIALS,
                                                     SAGE300VIEW_PO0717_RECEIPTS_LINE_OPTIONAL_FIELDS);
                     }
 
@@ -246,7 +246,7 @@ namespace BrateVex.Platform.BSPSage300
                             if (!childElement.HasElements)
                             {
                                 sCurFieldName = childElement.Name.LocalName;
-                                if (sCurFieldName != "VDCODE" && sCurFieldName != SAGE_FIELD_PONUMBER)
+                                if (sCurFieldName != SAGE_FIELD_VDCODE && sCurFieldName != SAGE_FIELD_PONUMBER)
                                 {
                                     oCurFieldValue = childElement.Value;
                                     poHeaderView.Fields.FieldByName(sCurFieldName).SetValue(oCurFieldValue, true);
@@ -646,10 +646,10 @@ namespace BrateVex.Platform.BSPSage300
                                         case PRICE_VERIFICATION_USE_EDI_PRICE_WARN:
                                             poDetailsView.Fields.FieldByName(SAGE_FIELD_UNITCOST).SetValue(edi_unitcost, true);
                                             _sTransactionWarningList.Add(
-                                                string.Format(PRICE_VERIFICATON_WARN_MSG_USE_EDI_PRICE, itemNumber, edi_unitcost.ToString("C3"), sage_price.ToString("C3")));
+                                                string.Format(PRICE_VERIFICATION_WARN_MSG_USE_EDI_PRICE, itemNumber, edi_unitcost.ToString("C3"), sage_price.ToString("C3")));
                                             break;
                                         case PRICE_VERIFICATION_ERROR_IF_DIFFERENT:
-                                            _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATON_ERR_MSG, itemNumber, edi_unitcost.ToString("C3"), sage_price.ToString("C3")));
+                                            _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATION_ERR_MSG, itemNumber, edi_unitcost.ToString("C3"), sage_price.ToString("C3")));
                                             break;
                                     }
                                 }

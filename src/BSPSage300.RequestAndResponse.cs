@@ -155,7 +155,7 @@ namespace BrateVex.Platform.BSPSage300
                         string sCustVendNumberVendor = "";
                         // The partner type is compared without regard to case. Any value other
                         // than CUSTOMER, including an empty one, reads the VENDORID field.
-                        if (_sPartnerType.ToUpper() == "CUSTOMER")
+                        if (_sPartnerType.ToUpper() == PARTNERTYPE_CUSTOMER)
                         {
                             sCustVendNumber = (string)view.Fields.FieldByName(AR_PARTNER_TOKENID).Value;
                             xmlWriter.WriteStartElement(XML_PARTNER);
@@ -205,7 +205,7 @@ namespace BrateVex.Platform.BSPSage300
 
             if (!_sTransactionErrorList.Any())
             {
-                xmlWriter.WriteStartElement("Status");
+                xmlWriter.WriteStartElement(STATUS_NODE);
                 xmlWriter.WriteAttributeString(STATUSCODE_ATTRIBUTE, "1");
                 xmlWriter.WriteAttributeString(STATUSSEVERITY_ATTRIBUTE, sSeverity);
                 if (!string.IsNullOrEmpty(_sDocumentTypeDisplay))
@@ -237,7 +237,7 @@ namespace BrateVex.Platform.BSPSage300
 
                 // Error statuses do not carry the transaction type attribute, whereas success and
                 // warning statuses do.
-                xmlWriter.WriteStartElement("Status");
+                xmlWriter.WriteStartElement(STATUS_NODE);
                 xmlWriter.WriteAttributeString(STATUSCODE_ATTRIBUTE, "-1");
                 xmlWriter.WriteAttributeString(STATUSSEVERITY_ATTRIBUTE, StatusSeverity.Error.ToString());
                 xmlWriter.WriteAttributeString(STATUSMESSAGE_ATTRIBUTE, sTransErr);
@@ -259,7 +259,7 @@ namespace BrateVex.Platform.BSPSage300
                 memoryStream = new MemoryStream();
                 xmlWriter = XmlWriter.Create(memoryStream);
 
-                xmlWriter.WriteStartElement("Status");
+                xmlWriter.WriteStartElement(STATUS_NODE);
                 xmlWriter.WriteAttributeString(STATUSCODE_ATTRIBUTE, "0");
                 xmlWriter.WriteAttributeString(STATUSSEVERITY_ATTRIBUTE, StatusSeverity.Warning.ToString());
                 xmlWriter.WriteAttributeString(STATUSMESSAGE_ATTRIBUTE, sTransWarn);
@@ -600,7 +600,7 @@ namespace BrateVex.Platform.BSPSage300
                         case FRAMEWORK_PARAM_DOCUMENT_STATUS:
                             _sDocumentStatus = sSubValue;
                             break;
-                        case "DAYENDPROCESSED":
+                        case FRAMEWORK_PARAM_DAY_END_PROCESSED:
                             _sDayEndProcessedStatus = sSubValue;
                             break;
                         case FRAMEWORK_PARAM_TRANSACTIONKEY:
@@ -624,7 +624,7 @@ namespace BrateVex.Platform.BSPSage300
                         case FRAMEWORK_PARAM_PARTNERTYPE:
                             _sPartnerType = sSubValue;
                             break;
-                        case "LOCATION":
+                        case FRAMEWORK_PARAM_LOCATION:
                             _sLocation = sSubValue;
                             break;
                         case FRAMEWORK_PARAM_EXPSHIP_STARTDATE:
@@ -642,16 +642,16 @@ namespace BrateVex.Platform.BSPSage300
                         case FRAMEWORK_PARAM_UPDATE_SALES_ORDER:
                             bool.TryParse(sSubValue, out _bUpdateSO);
                             break;
-                        case "LOCATION_I":  
+                        case FRAMEWORK_PARAM_LOCATION_I:
                             _sLocation_i = sSubValue;
                             break;
-                        case SAGE_FILED_CATEGORY:
+                        case SAGE_FIELD_CATEGORY:
                             _sCategory = sSubValue;
                             break;
                         case SAGE_FIELD_TYPE:
                             _sType = sSubValue;
                             break;
-                        case SAGE_FIELD_SUMQTY:
+                        case FRAMEWORK_PARAM_SUMQTY:
                             _sSumQty = sSubValue;
                             break;
                         case FRAMEWORK_PARAM_PONUMBER_CRITERIA:
@@ -666,13 +666,13 @@ namespace BrateVex.Platform.BSPSage300
                         case FRAMEWORK_PARAM_PONUMBER_ENDNUMBER:
                             _sPONumberEndNumber = sSubValue.ToUpper();
                             break;
-                        case SAGE_FIELD_PRICELISTCODE:
+                        case FRAMEWORK_PARAM_PRICELISTCODE:
                             _sPriceListCode = sSubValue;
                             break;
-                        case SAGE_FIELD_INVENTORYTYPE:
+                        case FRAMEWORK_PARAM_INVENTORYTYPE:
                             _sInventoryType = sSubValue;
                             break;
-                        case SAGE_FIELD_INTERVAL:
+                        case FRAMEWORK_PARAM_INTERVAL:
                             _sInterval = sSubValue;
                             break;
                         case DISABLE_LOGOUT:
@@ -941,8 +941,8 @@ namespace BrateVex.Platform.BSPSage300
             if (useConsolidation) 
 			{
                 //INVOICE Order Info
-                table = SAGE300TABLE_THORDX_TH160_OrderInfo;
-                view = "TH0160";
+                table = SAGE300TABLE_THORDX_TH0160_OrderInfo;
+                view = SAGE300VIEW_THORDX_TH0160_OrderInfo;
                 keyFields = new List<string> { SAGE_FIELD_ORDRNBR };
                 List<string> parentKeyFields = new List<string> { SAGE_FIELD_ORDNUMBER };
                 // The order info table is joined by matching its order number key field to a

@@ -356,7 +356,7 @@ namespace BrateVex.Platform.BSPSage300
                             // TH0160 is written only when that view is part of the composition,
                             // and only after the order exists, so that it gets the final ORDUNIQ
                             // and order number.
-                            if (views.TryGetValue("TH0160", out TH0160View))
+                            if (views.TryGetValue(SAGE300VIEW_THORDX_TH0160_OrderInfo, out TH0160View))
                             {
                                 InsertTH0160(ordersView, TH0160View);
                             }
@@ -474,11 +474,11 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace("Enter function InsertTH0160()");
             // The key fields are copied from the order just inserted, so this must run after
             // ordersView.Insert.
-            var value = ordersView.Fields.FieldByName(SAGE_FILED_ORDUNIQ).Value;
-            TH0160View.Fields.FieldByName(SAGE_FILED_ORDUNIQ).SetValue(value,false);
+            var value = ordersView.Fields.FieldByName(SAGE_FIELD_ORDUNIQ).Value;
+            TH0160View.Fields.FieldByName(SAGE_FIELD_ORDUNIQ).SetValue(value,false);
 
-            value = ordersView.Fields.FieldByName("CUSTOMER").Value;
-            TH0160View.Fields.FieldByName("CUSTOMER").SetValue(value,false);
+            value = ordersView.Fields.FieldByName(SAGE_FIELD_CUSTOMER).Value;
+            TH0160View.Fields.FieldByName(SAGE_FIELD_CUSTOMER).SetValue(value,false);
 
             value = ordersView.Fields.FieldByName(SAGE_FIELD_ORDNUMBER).Value;
             TH0160View.Fields.FieldByName(SAGE_FIELD_ORDNUMBER).SetValue(value,false);
@@ -502,13 +502,13 @@ namespace BrateVex.Platform.BSPSage300
                 value = parentView.Fields.FieldByName(SAGE_FIELD_ORDNUMBER).Value;
                 TH0170View.Fields.FieldByName(SAGE_FIELD_ORDNUMBER).SetValue(value,false);
                 LogTrace($"{SAGE_FIELD_ORDNUMBER} is {value}");
-                value = parentView.Fields.FieldByName("CUSTOMER").Value;
-                TH0170View.Fields.FieldByName("CUSTOMER").SetValue(value,false);
+                value = parentView.Fields.FieldByName(SAGE_FIELD_CUSTOMER).Value;
+                TH0170View.Fields.FieldByName(SAGE_FIELD_CUSTOMER).SetValue(value,false);
 
                 var defaultValues = new List<Sage300ViewCompositions.FieldAndDefault>();
                 // Configured defaults are applied only to TH0170 fields that are still null after
                 // the copy from the parent. Values already set are never overwritten.
-                if (Sage300ViewCompositions.DefaultViewValuesDict.TryGetValue("TH0170", out defaultValues))
+                if (Sage300ViewCompositions.DefaultViewValuesDict.TryGetValue(SAGE300VIEW_THSHIX_TH0170_ShipmentInfo, out defaultValues))
                 {                   
                     foreach (var defaultValue in defaultValues)
                     {
@@ -688,13 +688,13 @@ namespace BrateVex.Platform.BSPSage300
                                             // "C3" formats as currency with three decimals in the
                                             // current culture. For example, 12.5 prints as $12.500
                                             // under en-US.
-                                            _sTransactionWarningList.Add(string.Format(PRICE_VERIFICATON_WARN_MSG_USE_EDI_PRICE, itemNumber, theEdiPrice.ToString("C3"), sage300UnitPrice.ToString("C3")));
+                                            _sTransactionWarningList.Add(string.Format(PRICE_VERIFICATION_WARN_MSG_USE_EDI_PRICE, itemNumber, theEdiPrice.ToString("C3"), sage300UnitPrice.ToString("C3")));
                                         break;
                                     // In error mode the line is still processed and inserted
                                     // below. The mismatch only goes into _sTransactionErrorList,
                                     // which later blocks the header Insert or Update.
                                     case PRICE_VERIFICATION_ERROR_IF_DIFFERENT:
-                                        _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATON_ERR_MSG, itemNumber, theEdiPrice.ToString("C3"), sage300UnitPrice.ToString("C3")));
+                                        _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATION_ERR_MSG, itemNumber, theEdiPrice.ToString("C3"), sage300UnitPrice.ToString("C3")));
                                         break;
                                     // In the remaining mode, and for any unrecognised setting
                                     // value, the line keeps the price the view already holds.

@@ -224,7 +224,7 @@ namespace BrateVex.Platform.BSPSage300
 
             try
 			{
-                string sCustomerId = oeInvoiceXml.Descendants("CUSTOMER").First().Value;
+                string sCustomerId = oeInvoiceXml.Descendants(OE_PARTNER_TOKENID).First().Value;
                 GetPartnerLevelConfigSettings(sCustomerId, DOCUMENTTYPE_OE_INVOICE_DISPLAY);
 				sLotSerialSetting = _oConfigSettings.GetValue(FRAMEWORK_PARAM_INCLUDELOTSERIAL);
             }
@@ -250,7 +250,7 @@ namespace BrateVex.Platform.BSPSage300
 			oeCreditNoteXml.Add(TransactionViewToXml(sTransactionId, _oeCreditDebitStructure).Elements());
 			try
 			{
-                string sCustomerId = oeCreditNoteXml.Descendants("CUSTOMER").First().Value;
+                string sCustomerId = oeCreditNoteXml.Descendants(OE_PARTNER_TOKENID).First().Value;
                 GetPartnerLevelConfigSettings(sCustomerId, DOCUMENTTYPE_OE_CREDITNOTE_DISPLAY);
 				sLotSerialSetting = _oConfigSettings.GetValue(FRAMEWORK_PARAM_INCLUDELOTSERIAL);
 			}
@@ -272,7 +272,7 @@ namespace BrateVex.Platform.BSPSage300
 			oeDebitNoteXml.Add(TransactionViewToXml(sTransactionId, _oeCreditDebitStructure).Elements());
 			try
 			{
-                string sCustomerId = oeDebitNoteXml.Descendants("CUSTOMER").First().Value;
+                string sCustomerId = oeDebitNoteXml.Descendants(OE_PARTNER_TOKENID).First().Value;
                 GetPartnerLevelConfigSettings(sCustomerId, DOCUMENTTYPE_OE_DEBITNOTE_DISPLAY);
                 sLotSerialSetting = _oConfigSettings.GetValue(FRAMEWORK_PARAM_INCLUDELOTSERIAL);
 			}
@@ -294,7 +294,7 @@ namespace BrateVex.Platform.BSPSage300
 			oeSalesOrderXml.Add(TransactionViewToXml(sTransactionId, _oeSalesOrderStructure).Elements());
 			try
 			{
-                string sCustomerId = oeSalesOrderXml.Descendants("CUSTOMER").First().Value;
+                string sCustomerId = oeSalesOrderXml.Descendants(OE_PARTNER_TOKENID).First().Value;
                 GetPartnerLevelConfigSettings(sCustomerId, DOCUMENTTYPE_POACK_DISPLAY);
                 sLotSerialSetting = _oConfigSettings.GetValue(FRAMEWORK_PARAM_INCLUDELOTSERIAL);
 			}
@@ -316,7 +316,7 @@ namespace BrateVex.Platform.BSPSage300
             shippingOrderXml.Add(TransactionViewToXml(sTransactionId, _oeSalesOrderStructure).Elements());
             try
             {
-                string sCustomerId = shippingOrderXml.Descendants("CUSTOMER").First().Value;
+                string sCustomerId = shippingOrderXml.Descendants(OE_PARTNER_TOKENID).First().Value;
                 GetPartnerLevelConfigSettings(sCustomerId, DOCUMENTTYPE_WAREHOUSESHIPPINGORDER_DISPLAY);
                 sLotSerialSetting = _oConfigSettings.GetValue(FRAMEWORK_PARAM_INCLUDELOTSERIAL);
             }
@@ -338,7 +338,7 @@ namespace BrateVex.Platform.BSPSage300
 			oeShipmentXml.Add(TransactionViewToXml(sTransactionId, _oeShipmentStructure).Elements());
 			try
 			{
-				string sCustomerId = oeShipmentXml.Descendants("CUSTOMER").First().Value;
+				string sCustomerId = oeShipmentXml.Descendants(OE_PARTNER_TOKENID).First().Value;
 				GetPartnerLevelConfigSettings(sCustomerId, DOCUMENTTYPE_SHIPMENT_OE_DISPLAY);
 				sLotSerialSetting = _oConfigSettings.GetValue(FRAMEWORK_PARAM_INCLUDELOTSERIAL);
 			}
@@ -346,7 +346,7 @@ namespace BrateVex.Platform.BSPSage300
 			{
 			}
 			oeShipmentXml = IncludeComponents(oeShipmentXml, SAGE300VIEW_OE0703_Shipment_Kitting_Details);
-			_sLotSerialTransType = "SHIPMENT";
+			_sLotSerialTransType = LOT_SERIAL_SHIPMENT;
 			SelectLotSerialNodes(sLotSerialSetting, oeShipmentXml);
 
 			return oeShipmentXml;
@@ -373,14 +373,14 @@ namespace BrateVex.Platform.BSPSage300
 			oeShipmentXml.Add(_rawTxnElement.Elements());
 			try
 			{
-				string sCustomerId = oeShipmentXml.Descendants("CUSTOMER").First().Value;
+				string sCustomerId = oeShipmentXml.Descendants(OE_PARTNER_TOKENID).First().Value;
 
 				switch (sDocumentName)
 				{
 					case ASN_TYPE_STANDARD:
 						sTransactionType = DOCUMENTTYPE_ASN_STANDARD_DISPLAY;
 						break;
-					case "PickAndPack":
+					case ASN_TYPE_PICKANDPACK:
 						sTransactionType = DOCUMENTTYPE_ASN_PICKANDPACK_DISPLAY;
 						break;					
 					case ASN_TYPE_NOPACK:
@@ -403,13 +403,13 @@ namespace BrateVex.Platform.BSPSage300
 				oeShipmentXml = MoveItemNodes(oeShipmentXml);
 				oeShipmentXml = CreateSOIP(oeShipmentXml);
 			}
-			else if (sDocumentName == "PickAndPack")
+			else if (sDocumentName == ASN_TYPE_PICKANDPACK)
 			{
 				oeShipmentXml = MovePackageNodes(oeShipmentXml);
 				oeShipmentXml = CreateSOPI(oeShipmentXml);
 			}
 
-			_sLotSerialTransType = "SHIPMENT";
+			_sLotSerialTransType = LOT_SERIAL_SHIPMENT;
 			SelectLotSerialNodes(sLotSerialSetting, oeShipmentXml);
 
 			return oeShipmentXml;	
@@ -426,7 +426,7 @@ namespace BrateVex.Platform.BSPSage300
 			purchaseOrderXml.Add(TransactionViewToXml(sTransactionId, _poPurchaseOrderStructure).Elements());
 			try
 			{
-				string sVendorId = purchaseOrderXml.Descendants("VDCODE").First().Value;
+				string sVendorId = purchaseOrderXml.Descendants(PO_PARTNER_TOKENID).First().Value;
 				GetPartnerLevelConfigSettings(sVendorId, DOCUMENTTYPE_PO_PURCHASE_ORDER_DISPLAY);
 			}
 			catch
@@ -487,7 +487,7 @@ namespace BrateVex.Platform.BSPSage300
 				// Add to SQLParams
 				SQLParams sqlParams = new SQLParams(tableStructure.TableName, sTableFields, whereConditions);
 
-				view = BuildSage300QueriewableView(sqlParams);
+				view = BuildSage300QueryableView(sqlParams);
 			}
 
 			view.InternalSet(256);
@@ -545,13 +545,13 @@ namespace BrateVex.Platform.BSPSage300
                     {
                         string prevElementName = SAGE_FIELD_ORDNUMBER;
 
-                        if (childXMLvalue.Name.ToString() == "TH0140")
+                        if (childXMLvalue.Name.ToString() == SAGE300VIEW_THASNH_TH0140_ASN_Header)
                         {
                             int numberOfPackages = 0;
 
                             foreach (var descendant in childXMLvalue.Elements())
                             {
-                                if (descendant.Name.ToString() == "TH0140" && descendant.HasElements)
+                                if (descendant.Name.ToString() == SAGE300VIEW_THASNH_TH0140_ASN_Header && descendant.HasElements)
                                 {
                                     numberOfPackages++;
                                 }
@@ -605,7 +605,7 @@ left join CSOPTFD fd on ho.VALUE = fd.VALUE
 WHERE PORHSEQ = {0}";
 				query = string.Format(query, FormatConditionValue(sFieldAndValue[1]));
 
-				view = RunSage300QueriewableView(query);
+				view = RunSage300QueryableView(query);
 				view.Browse(query, true);
 			}
 			return view;
@@ -653,7 +653,7 @@ WHERE PORHSEQ = {0}";
 			// Add to SQLParams
 			SQLParams sqlParams = new SQLParams(tableStructure.TableName, sTableFields, whereConditions);
 
-			View view = BuildSage300QueriewableView(sqlParams);
+			View view = BuildSage300QueryableView(sqlParams);
 			view.InternalSet(256);
 
 			// Create a series of view which has a root. 
@@ -664,7 +664,7 @@ WHERE PORHSEQ = {0}";
 			{
 				string sType = view.Fields.FieldByName(SAGE_FIELD_TYPE).Value.ToString();
 				string sElementName = view.Fields.FieldByName(SAGE_FIELD_OPTFIELD).Value.ToString();
-				string sElementValue = view.Fields.FieldByName("VALUE").Value.ToString();
+				string sElementValue = view.Fields.FieldByName(SAGE_FIELD_VALUE).Value.ToString();
 
 				// Check whether the element name contains an invalid character for XML, and if so, prepend an underscore to bring up the conformance level 
 				try
@@ -679,7 +679,7 @@ WHERE PORHSEQ = {0}";
 					LogTrace(string.Format("Name has been changed to: {0}", sElementName));
 				}
 
-				if (sType == "3") // field is date
+				if (sType == SAGE_FIELD_OPTFIELDTYPE_DATEFORMAT) // field is date
 				{
 					try
 					{
@@ -835,7 +835,7 @@ WHERE PORHSEQ = {0}";
 				{
 					sTableName = SAGE300TABLE_OEORDH_OE0520_Orders;
 				}
-				else if (_sDocumentType == "SHIPMENT")													//Shipment
+				else if (_sDocumentType == DOCUMENTTYPE_SHIPMENT)													//Shipment
 				{
 					sTableName = SAGE300TABLE_OESHIH_OE0692_Shipments;
 				}					
@@ -844,7 +844,7 @@ WHERE PORHSEQ = {0}";
 					return isDuplicate;
 				}
 				string sql = @"SELECT * FROM [" + sTableName + "] WHERE PONUMBER = '" + EscapeSqlQuotes(sPoNum) + "' AND SHIPTO = '" + EscapeSqlQuotes(sShipToNum) + "'";
-				View viewToCheckForDuplicates = RunSage300QueriewableView(sql);
+				View viewToCheckForDuplicates = RunSage300QueryableView(sql);
 				viewToCheckForDuplicates.Browse(sql, true);
 				if (viewToCheckForDuplicates.Fetch(false))
 				{
@@ -913,8 +913,8 @@ WHERE PORHSEQ = {0}";
 		/// <returns></returns>
 		private List<XElement> MovePackageDetails(XElement txnElement)
 		{
-			List<XElement> xePackageHeaders = txnElement.Descendants("TH0140").ToList();
-			List<XElement> xePackageDetails = txnElement.Descendants("TH0141").ToList();
+			List<XElement> xePackageHeaders = txnElement.Descendants(SAGE300VIEW_THASNH_TH0140_ASN_Header).ToList();
+			List<XElement> xePackageDetails = txnElement.Descendants(SAGE300VIEW_THASND_TH0141_ASN_Details).ToList();
 
 			foreach(XElement header in xePackageHeaders)
 			{

@@ -112,7 +112,7 @@ namespace BrateVex.Platform.BSPSage300
                     lSummaryTransactions.AddRange(getPOPurchaseOrderSearchResults(DOCUMENTTYPE_PO_PURCHASE_ORDER_DISPLAY));
                     break;
                 default:
-                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_SEARCH_NOT_IMPLEMENETED, _sDocumentType));
+                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_SEARCH_NOT_IMPLEMENTED, _sDocumentType));
             }
             
             return lSummaryTransactions;
@@ -130,7 +130,7 @@ namespace BrateVex.Platform.BSPSage300
    
             _bExcludeOnHoldPO = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_EXCLUDE_ONHOLD_PURCHASEORDERS, false);
             string _sDocSeqField = SAGE_FIELD_PORHSEQ;
-            string _sVendorField = "VDCODE";
+            string _sVendorField = PO_PARTNER_TOKENID;
             string _sDocNumberField = SAGE_FIELD_PONUMBER;
             string _sAmountField = "EXTENDED";
             string _sDocDateField = "DATE";
@@ -145,19 +145,19 @@ namespace BrateVex.Platform.BSPSage300
                     whereclauseList.Add("ISCOMPLETE = 0");
                     // Each specific status adds its own filter, then falls into "ALL" so the
                     // day-end check still runs. Purchase orders only accept day-end status ALL.
-                    goto case "ALL";
+                    goto case DOCUMENTSTATUS_ALL;
                 case DOCUMENTSTATUS_PO_COMPLETE:
                     whereclauseList.Add("ISCOMPLETE = 1");
-                    goto case "ALL";
-                case "ALL":
+                    goto case DOCUMENTSTATUS_ALL;
+                case DOCUMENTSTATUS_ALL:
 
-                    if (_sDayEndProcessedStatus.Replace(" ","").ToUpper() != "ALL")
+                    if (_sDayEndProcessedStatus.Replace(" ","").ToUpper() != DAYENDPROCESSEDSTATUS_ALL)
                     {
                         throw new Sage300Exception(ERROR_MESSAGE_DAY_END_PROCESSING_NOT_APPLICABLE);
                     }
                     break;
                 default:
-                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENETED, _sDocumentType, _sDocumentStatus));
+                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED, _sDocumentType, _sDocumentStatus));
             }
             if (_sDocumentCriteria.Replace(" ", "").ToUpper() != MATCHCRITERIA_NONE)
             {
@@ -181,7 +181,7 @@ namespace BrateVex.Platform.BSPSage300
             }
 
             SQLParams view_sqlparams = new SQLParams(SAGE300TABLE_POPORH1_PO0620_PURCHASE_ORDER, selectFields, whereclauseList);
-            View v = BuildSage300QueriewableView(view_sqlparams);
+            View v = BuildSage300QueryableView(view_sqlparams);
             // Every search applies InternalSet(256) to the view before its first Fetch.
             v.InternalSet(256);
 
@@ -208,7 +208,7 @@ namespace BrateVex.Platform.BSPSage300
             List<SummaryTransaction> lSummaryTransactions = new List<SummaryTransaction>();
 
             string _sDocSeqField    = "INVUNIQ";
-            string _sVendorField    = "CUSTOMER";
+            string _sVendorField    = OE_PARTNER_TOKENID;
             string _sDocNumberField = SAGE_FIELD_INVNUMBER;
             string _sAmountField    = "INVNETWTX";
             string _sDocDateField   = "INVDATE";
@@ -217,13 +217,13 @@ namespace BrateVex.Platform.BSPSage300
 
             // O/E invoices support only status ALL. Any other value throws before the query is
             // built.
-            if (_sDocumentStatus.Replace(" ", "").ToUpper() == "ALL")
+            if (_sDocumentStatus.Replace(" ", "").ToUpper() == DOCUMENTSTATUS_ALL)
             {
                 _sFrameWorkDocumentType = DOCUMENTTYPE_OE_INVOICE_DISPLAY;
             }
             else
             {
-                throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENETED, _sDocumentType, _sDocumentStatus));
+                throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED, _sDocumentType, _sDocumentStatus));
             }
 
             // SHIUNIQ is selected but is not used when building the summary.
@@ -255,18 +255,18 @@ namespace BrateVex.Platform.BSPSage300
             // ALL instead of throwing.
             switch (_sDayEndProcessedStatus.Replace(" ", "").ToUpper())
             {
-                case "DAYENDPROCESSED":
+                case DAYENDPROCESSEDSTATUS_PROCESSED:
                     whereclauseList.Add(GetWhereClauseForDayEndProcessed(SAGE300TABLE_ARIBH_AR0032_Invoices, SAGE_FIELD_IDINVC, _sDocNumberField, true));
                     break;
                 case DAYENDPROCESSEDSTATUS_OPEN:
                     whereclauseList.Add(GetWhereClauseForDayEndProcessed(SAGE300TABLE_ARIBH_AR0032_Invoices, SAGE_FIELD_IDINVC, _sDocNumberField, false));
                     break;
-                case "ALL":
+                case DAYENDPROCESSEDSTATUS_ALL:
                     break;
             }
 
             SQLParams view_sqlparams = new SQLParams(SAGE300TABLE_OEINVH_OE0420_Invoices , selectFields, whereclauseList);
-            View v = BuildSage300QueriewableView(view_sqlparams);
+            View v = BuildSage300QueryableView(view_sqlparams);
             v.InternalSet(256);
 
             while (v.Fetch(false))
@@ -310,21 +310,21 @@ namespace BrateVex.Platform.BSPSage300
                     lsWherClauseList.Add("TEXTTRX = 1");
                     // As with purchase orders, each type filter falls through to the "ALL" check.
                     // AR documents reject any day-end status other than ALL.
-                    goto case "ALL";
+                    goto case DOCUMENTSTATUS_ALL;
                 case DOCUMENTSTATUS_AR_DEBIT_NOTE:
                     lsWherClauseList.Add("TEXTTRX = 2");
-                    goto case "ALL";
+                    goto case DOCUMENTSTATUS_ALL;
                 case DOCUMENTSTATUS_AR_CREDIT_NOTE:
                     lsWherClauseList.Add("TEXTTRX = 3");
-                    goto case "ALL";
-                case "ALL":
-                    if (_sDayEndProcessedStatus.Replace(" ", "").ToUpper() != "ALL")
+                    goto case DOCUMENTSTATUS_ALL;
+                case DOCUMENTSTATUS_ALL:
+                    if (_sDayEndProcessedStatus.Replace(" ", "").ToUpper() != DAYENDPROCESSEDSTATUS_ALL)
                     {
                         throw new Sage300Exception(ERROR_MESSAGE_DAY_END_PROCESSING_NOT_APPLICABLE);
                     }
                     break;
                 default:
-                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENETED, _sDocumentType, _sDocumentStatus));
+                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED, _sDocumentType, _sDocumentStatus));
             }
 
             lsQueryTablesList = new List<string> { _sDocSeqField, _sDocTypeField, _sVendorField, _sDocNumberField, _sAmountField, _sDocDateField, _sTypeField };
@@ -348,7 +348,7 @@ namespace BrateVex.Platform.BSPSage300
 
 
             SQLParams view_sqlparams = new SQLParams(SAGE300TABLE_ARIBH_AR0032_Invoices, lsQueryTablesList, lsWherClauseList);
-            View v = BuildSage300QueriewableView(view_sqlparams);
+            View v = BuildSage300QueryableView(view_sqlparams);
             v.InternalSet(256);
 
 
@@ -394,7 +394,7 @@ namespace BrateVex.Platform.BSPSage300
         /// <summary>
         /// Get the Summary data of orders and return them in a list of SummaryTransaction object  
         /// </summary>
-        private List<SummaryTransaction> getOEOrderSearchResults(String sDocType = "O/E Order")
+        private List<SummaryTransaction> getOEOrderSearchResults(String sDocType = DOCUMENTTYPE_ORDER_DISPLAY)
         {
             List<SummaryTransaction> lSummaryTransactions = new List<SummaryTransaction>();
 
@@ -404,8 +404,8 @@ namespace BrateVex.Platform.BSPSage300
             
             _bExcludeOnHoldSO = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_EXCLUDE_ONHOLD_SALESORDERS, false);
 
-            string _sDocSeqField = SAGE_FILED_ORDUNIQ;
-            string _sVendorField = "CUSTOMER";
+            string _sDocSeqField = SAGE_FIELD_ORDUNIQ;
+            string _sVendorField = OE_PARTNER_TOKENID;
             string _sDocNumberField = SAGE_FIELD_ORDNUMBER;
             string _sAmountField = "INVAMTDUE";
             string _sDocDateField = "ORDDATE";
@@ -413,7 +413,7 @@ namespace BrateVex.Platform.BSPSage300
 
             switch (_sDocumentStatus.Replace(" ", "").ToUpper())
             {
-                case "ALL":
+                case DOCUMENTSTATUS_ALL:
                     // "ALL" covers only COMPLETE values 1 and 2. Orders with COMPLETE 3 to 5
                     // appear only when their specific status is requested.
                     lsWherClauseList.Add("(COMPLETE = 1 OR COMPLETE = 2)");
@@ -434,11 +434,11 @@ namespace BrateVex.Platform.BSPSage300
                     lsWherClauseList.Add("COMPLETE = 5");
                     break;
                 default:
-                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENETED, _sDocumentType, _sDocumentStatus));
+                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED, _sDocumentType, _sDocumentStatus));
             }
             // Order searches accept day-end status ALL only. This check runs after the status
             // switch, so an unknown status throws NotImplementedException first.
-            if (_sDayEndProcessedStatus.Replace(" ", "").ToUpper() != "ALL")
+            if (_sDayEndProcessedStatus.Replace(" ", "").ToUpper() != DAYENDPROCESSEDSTATUS_ALL)
             {
                 throw new Sage300Exception(ERROR_MESSAGE_DAY_END_PROCESSING_NOT_APPLICABLE);
             }
@@ -487,7 +487,7 @@ namespace BrateVex.Platform.BSPSage300
             }
            
             SQLParams view_sqlparams = new SQLParams(SAGE300TABLE_OEORDH_OE0520_Orders, lsQueryTablesList, lsWherClauseList);
-            View v = BuildSage300QueriewableView(view_sqlparams);
+            View v = BuildSage300QueryableView(view_sqlparams);
             v.InternalSet(256);
 
 
@@ -528,7 +528,7 @@ namespace BrateVex.Platform.BSPSage300
             List<string> lsWherClauseList = new List<string>();
            
             string _sDocSeqField    = "CRDUNIQ";
-            string _sVendorField    = "CUSTOMER";
+            string _sVendorField    = OE_PARTNER_TOKENID;
             string _sDocNumberField = "CRDNUMBER";
             string _sAmountField    = "CRDNETWTX";
             string _sDocDateField   = "CRDDATE";
@@ -542,10 +542,10 @@ namespace BrateVex.Platform.BSPSage300
                 case DOCUMENTSTATUS_OE_DEBIT_NOTE:
                     lsWherClauseList.Add("ADJTYPE = 2");
                     break;
-                case "ALL":
+                case DOCUMENTSTATUS_ALL:
                     break;
                 default:
-                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENETED, _sDocumentType, _sDocumentStatus));
+                    throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED, _sDocumentType, _sDocumentStatus));
             }
             List<string> lsQueryTablesList = new List<string> { _sDocSeqField, _sVendorField, _sDocNumberField, _sAmountField, _sDocDateField , _sDocTypeField };
 
@@ -571,18 +571,18 @@ namespace BrateVex.Platform.BSPSage300
             // up the credit/debit number against AR invoice IDs.
             switch (_sDayEndProcessedStatus.Replace(" ", "").ToUpper()) 
             {
-                case "DAYENDPROCESSED":
+                case DAYENDPROCESSEDSTATUS_PROCESSED:
                     lsWherClauseList.Add(GetWhereClauseForDayEndProcessed(SAGE300TABLE_ARIBH_AR0032_Invoices, SAGE_FIELD_IDINVC, _sDocNumberField, true));
                     break;
                 case DAYENDPROCESSEDSTATUS_OPEN:
                     lsWherClauseList.Add(GetWhereClauseForDayEndProcessed(SAGE300TABLE_ARIBH_AR0032_Invoices, SAGE_FIELD_IDINVC, _sDocNumberField, false));
                     break;
-                case "ALL":
+                case DAYENDPROCESSEDSTATUS_ALL:
                     break;
             }
             
             SQLParams view_sqlparams = new SQLParams(SAGE300TABLE_OECRDH_OE0240_Credit_Debit_Notes , lsQueryTablesList, lsWherClauseList);
-            View v = BuildSage300QueriewableView(view_sqlparams);
+            View v = BuildSage300QueryableView(view_sqlparams);
             v.InternalSet(256);
 
 

@@ -63,7 +63,7 @@ namespace BrateVex.Platform.BSPSage300
             openedViewNames = views.Select(pair => pair.Key).ToList();
 
             // Without TH0160 the TC tables are treated as absent.
-            if (!openedViewNames.Contains("TH0160"))
+            if (!openedViewNames.Contains(SAGE300VIEW_THORDX_TH0160_OrderInfo))
             {
                 _bHasTCTables = false;
             }
@@ -316,22 +316,22 @@ namespace BrateVex.Platform.BSPSage300
             return parentNode;
         }
 
-        private View BuildSage300QueriewableView(SQLParams sqlParams)
+        private View BuildSage300QueryableView(SQLParams sqlParams)
         {
-            return RunSage300QueriewableView(sqlParams.getSQL());
+            return RunSage300QueryableView(sqlParams.getSQL());
         }
 
-        private View BuildSage300JoinedTableQueriewableView(List<SQLParams> sqlParams)
+        private View BuildSage300JoinedTableQueryableView(List<SQLParams> sqlParams)
         {
             string sSQL = string.Empty;
-            ThrowFeatureNotImplementedException("BuildSage300JoinedTableQueriewableView not yet implimented");
-            return RunSage300QueriewableView(sSQL);
+            ThrowFeatureNotImplementedException("BuildSage300JoinedTableQueryableView not yet implimented");
+            return RunSage300QueryableView(sSQL);
         }
 
         /// <summary>
         /// Run a query through the CS0120 view, qualifying the key columns of joined header tables
         /// </summary>
-        private View RunSage300QueriewableView(string sSQL)
+        private View RunSage300QueryableView(string sSQL)
         {
             // Key columns exist in both joined tables, so the header table name is added to make
             // them unambiguous.
@@ -340,7 +340,7 @@ namespace BrateVex.Platform.BSPSage300
                 if (sSQL.Contains(" OEORDH "))
                 {
                     sSQL = sSQL.Replace(" ORDUNIQ ", " OEORDH.ORDUNIQ ");
-                    sSQL = sSQL.Replace(" AS OEORDH.ORDUNIQ ", SAGE_FILED_ORDUNIQ);
+                    sSQL = sSQL.Replace(" AS OEORDH.ORDUNIQ ", SAGE_FIELD_ORDUNIQ);
                 }
                 else if (sSQL.Contains(" POPORH1 "))
                 {

@@ -83,7 +83,7 @@ namespace BrateVex.Platform.BSPSage300
         private const string FRAMEWORK_PARAM_PRICE_VERIFICATION = "PRICEVERIFICATION";
         private const string FRAMEWORK_PARAM_DAY_END_PROCESSED = "DAYENDPROCESSED";
         private const string FRAMEWORK_PARAM_CREATE_RECEIPT = "CREATERECEIPT";
-        private const string FRAMEWORK_PARAM_VALIDATE_NON_DRIPSHIP_PO = "VALINONDROPSHIPPO";
+        private const string FRAMEWORK_PARAM_VALIDATE_NON_DROPSHIP_PO = "VALINONDROPSHIPPO";
         private const string FRAMEWORK_PARAM_DUPLICATE_INV_CHK = "DUPLICATEINVCHECK";
         private const string FRAMEWORK_PARAM_UNIT_COST_VERIFICATION = "UNITCOSTVERIFICATION";
         private const string FRAMEWORK_PARAM_REMOVE_LINE_ITEM = "REMOVELINEITEM";
@@ -101,7 +101,7 @@ namespace BrateVex.Platform.BSPSage300
         /// Joins the parts of a consolidation key. Any key part that itself contains "|" cannot be
         /// split back unambiguously.
         /// </summary>
-        private const string CONSOLIDATION_DELIMINATOR = "|";
+        private const string CONSOLIDATION_DELIMITER = "|";
         /// <summary>
         /// Parameter names in mixed case, unlike the upper-case keys above. If the framework looks
         /// keys up case-sensitively, they must keep this exact casing.
@@ -208,7 +208,7 @@ namespace BrateVex.Platform.BSPSage300
         private const string DOCUMENTTYPE_PO_RECEIPT = "P/ORECEIPT";
         private const string DOCUMENTTYPE_PO_RECEIPT_SOPI = "P/ORECEIPTSOPI";
         private const string DOCUMENTTYPE_PO_INVOICE = "P/OINVOICE";
-        private const string DOCUMENTTYPE_PO_RECEIPTSNINVOICE = "P/ORECEIPT-INVOICE";
+        private const string DOCUMENTTYPE_PO_RECEIPTANDINVOICE = "P/ORECEIPT-INVOICE";
         private const string DOCUMENTTYPE_AP_INVOICE = "A/PINVOICE";
         /// <summary>
         /// ASN kind names. They differ in text from the DOCUMENTTYPE_ASN_* values and from the
@@ -536,16 +536,8 @@ namespace BrateVex.Platform.BSPSage300
         private const string SAGE300VIEW_OE0745_Shipment_Payment_Schedules = "OE0745";
         private const string SAGE300VIEW_OE0760_Ship_Via_Codes = "OE0760";
         #endregion
-        #region TH Sage Table Names
-        //TH Tables
-        private const string SAGE300VIEW_TH0160_EDI_OE_Info = "TH0160";
-        private const string SAGE300VIEW_TH0170_Shipment_EDI_Info = "TH0170";
-        private const string SAGE300VIEW_TH0140_ASN_Packages = "TH0140";
-        private const string SAGE300VIEW_TH0141_ASN_Package_Details = "TH0141";
-        #endregion
         #region PO Sage Table Names
         //PO Tables
-        private const string SAGE300VIEW_PO0620_Orders = "PO0620";
         private const string SAGE300VIEW_PO0620_PURCHASE_ORDER = "PO0620";
         private const string SAGE300VIEW_PO0630_PO_Details = "PO0630";
         private const string SAGE300VIEW_PO0610_PO_Comments = "PO0610";
@@ -555,11 +547,7 @@ namespace BrateVex.Platform.BSPSage300
         private const string SAGE300VIEW_PO0700_RECEIPTS_HEADER = "PO0700";
         private const string SAGE300VIEW_PO0710_RECEIPTS_DETAIL = "PO0710";
         private const string SAGE300VIEW_PO0789_RECEIPTS_LOTS = "PO0789";
-        /// <summary>
-        /// Serials view id, kept beside the lots view. The constant name does not match its value,
-        /// so go by the value.
-        /// </summary>
-        private const string SAGE300VIEW_PO0789_RECEIPTS_SERIALS = "PO0780";
+        private const string SAGE300VIEW_PO0780_RECEIPTS_SERIALS = "PO0780";
         private const string SAGE300VIEW_PO0717_RECEIPTS_LINE_OPTIONAL_FIELDS = "PO0717";
         private const string SAGE300VIEW_PO0696_RECEIPTS_COST_DISTRIBUTION = "PO0696";
         private const string SAGE300VIEW_PO0718_RECEIPTS_VENDORS = "PO0718";
@@ -586,7 +574,7 @@ namespace BrateVex.Platform.BSPSage300
         private const string SAGE300VIEW_AP0021_APINVOICES_HEADER = "AP0021";
         private const string SAGE300VIEW_AP0022_APINVOICES_DETAIL = "AP0022";
         private const string SAGE300VIEW_AP0023_APINVOICES_PAYMENT_SCHEDULE = "AP0023";
-        private const string SAGE300VIEW_AP0401_APINVOICES_DETIAL_OPTIONAL_FIELDS = "AP0401";
+        private const string SAGE300VIEW_AP0401_APINVOICES_DETAIL_OPTIONAL_FIELDS = "AP0401";
         private const string SAGE300VIEW_AP0402_APINVOICES_OPTIONAL_FIELDS = "AP0402";
         #endregion
         #region AR Sage Table Names
@@ -831,7 +819,7 @@ namespace BrateVex.Platform.BSPSage300
         #endregion
         #region PO Sage AP Table
         //APINVOICES Tables
-        private const string SAGE300TABLE_APIBH_AP0021_APIINVOICE = "APIBH";
+        private const string SAGE300TABLE_APIBH_AP0021_APINVOICE = "APIBH";
         #endregion
         #region AR Sage Tables
         // AR Tables.
@@ -950,15 +938,14 @@ namespace BrateVex.Platform.BSPSage300
         #endregion
         #region TH Sage Tables
         /// <summary>
-        /// TH tables with their matching view ids. The view ids duplicate the SAGE300VIEW_TH*
-        /// constants above.
+        /// TH tables with their matching view ids.
         /// </summary>
-        private const string SAGE300TABLE_THSHIX_TH0170_Order = "THSHIX";
-        private const string SAGE300TABLE_THORDX_TH160_OrderInfo = "THORDX";
+        private const string SAGE300TABLE_THSHIX_TH0170_ShipmentInfo = "THSHIX";
+        private const string SAGE300TABLE_THORDX_TH0160_OrderInfo = "THORDX";
         private const string SAGE300TABLE_THASNH_TH0140_ASN_Header = "THASNH";
         private const string SAGE300TABLE_THASND_TH0141_ASN_Details = "THASND";
-        private const string SAGE300VIEW_THSHIX_TH0170_Order = "TH0170";
-        private const string SAGE300VIEW_THORDX_TH160_OrderInfo = "TH0160";
+        private const string SAGE300VIEW_THSHIX_TH0170_ShipmentInfo = "TH0170";
+        private const string SAGE300VIEW_THORDX_TH0160_OrderInfo = "TH0160";
         private const string SAGE300VIEW_THASNH_TH0140_ASN_Header = "TH0140";
         private const string SAGE300VIEW_THASND_TH0141_ASN_Details = "TH0141";
         #endregion
@@ -1052,22 +1039,17 @@ namespace BrateVex.Platform.BSPSage300
         private const string SAGE_FIELD_IDDIST = "IDDIST";
         private const string SAGE_FIELD_SHIPTO = "SHIPTO";
         private const string SAGE_FIELD_COMPLETE = "COMPLETE";
+        private const string SAGE_FIELD_ORDUNIQ = "ORDUNIQ";
+        private const string SAGE_FIELD_CATEGORY = "CATEGORY";
         /// <summary>
-        /// These names spell "FILED", not "FIELD". Search by both spellings when looking for
-        /// field-name constants.
+        /// Parameter names of the item query filters, read into _sSumQty and the related request
+        /// values kept above.
         /// </summary>
-        private const string SAGE_FILED_ORDUNIQ = "ORDUNIQ";
-        private const string SAGE_FILED_CATEGORY = "CATEGORY";
-        /// <summary>
-        /// Field names for the item query filters. They match the _sLocation_i, _sCategory,
-        /// _sSumQty and related request values kept above.
-        /// </summary>
-        private const string SAGE_FIELD_LOCATION_I = "LOCATION_I";
-        private const string SAGE_FIELD_SUMQTY = "SUMQTY";
-        private const string SAGE_FIELD_PRICELISTCODE = "PRICELISTCODE";
-        private const string SAGE_FIELD_INVENTORYTYPE = "INVENTORYTYPE";
-        private const string SAGE_FIELD_INTERVAL = "INTERVAL";
-        private const string SAGE_FIELD_DATEOFFSET = "DATEOFFSET";
+        private const string FRAMEWORK_PARAM_SUMQTY = "SUMQTY";
+        private const string FRAMEWORK_PARAM_PRICELISTCODE = "PRICELISTCODE";
+        private const string FRAMEWORK_PARAM_INVENTORYTYPE = "INVENTORYTYPE";
+        private const string FRAMEWORK_PARAM_INTERVAL = "INTERVAL";
+        private const string FRAMEWORK_PARAM_DATEOFFSET = "DATEOFFSET";
         /// <summary>
         /// Parameter name that sets _bDisableLogout.
         /// </summary>
@@ -1103,9 +1085,9 @@ namespace BrateVex.Platform.BSPSage300
         /// {0} is the item, {1} the EDI price and {2} the Sage 300 price. Pass all three arguments
         /// in that order.
         /// </summary>
-        private const string PRICE_VERIFICATON_WARN_MSG_USE_SAGE_PRICE = "Price Difference for Item: {0} EDI price: {1} Sage 300 ERP price: {2}. Sage price has been assigned.";
-        private const string PRICE_VERIFICATON_WARN_MSG_USE_EDI_PRICE = "Price Difference for Item: {0} EDI price: {1} Sage 300 ERP price: {2}. EDI price has been assigned.";
-        private const string PRICE_VERIFICATON_ERR_MSG = "Price Difference for Item: {0} EDI price: {1} Sage 300 ERP price: {2}";
+        private const string PRICE_VERIFICATION_WARN_MSG_USE_SAGE_PRICE = "Price Difference for Item: {0} EDI price: {1} Sage 300 ERP price: {2}. Sage price has been assigned.";
+        private const string PRICE_VERIFICATION_WARN_MSG_USE_EDI_PRICE = "Price Difference for Item: {0} EDI price: {1} Sage 300 ERP price: {2}. EDI price has been assigned.";
+        private const string PRICE_VERIFICATION_ERR_MSG = "Price Difference for Item: {0} EDI price: {1} Sage 300 ERP price: {2}";
         #endregion
         #region Unit Cost Verification Constants.
         /// <summary>
@@ -1114,7 +1096,7 @@ namespace BrateVex.Platform.BSPSage300
         /// </summary>
         private const string UNITCOST_VERIFICATION_USE_SAGE_UNIT_COST = "Assign the Sage Unit Cost";
         private const string UNITCOST_VERIFICATION_UNIT_COST_ERROR = "Validate the Unit Cost (Error if different)";
-        private const string UNITCOST_VERIFICATON_ERR_MSG = "Price mismatch for {0}: Invoice Cost {1} - Purchase Order Unit Cost {2}";       
+        private const string UNITCOST_VERIFICATION_ERR_MSG = "Price mismatch for {0}: Invoice Cost {1} - Purchase Order Unit Cost {2}";       
         #endregion
         #region System Message for Task Manager - Transaction Maintenance
         /// <summary>
@@ -1128,9 +1110,9 @@ namespace BrateVex.Platform.BSPSage300
         /// {0} is the document type and {1} the requested status. The second message takes only the
         /// type.
         /// </summary>
-        private const string ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENETED
+        private const string ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED
         = "Transaction search not yet implimented for type: \"{0}\" with Status: \"{1}\"";
-        private const string ERROR_MESSAGE_TRANSACTION_SEARCH_NOT_IMPLEMENETED
+        private const string ERROR_MESSAGE_TRANSACTION_SEARCH_NOT_IMPLEMENTED
         = "Transaction search not yet implimented for type: \"{0}\"";
         /// <summary>
         /// Namespace text kept as a constant. It must be updated by hand if the namespace above is

@@ -118,8 +118,8 @@ namespace BrateVex.Platform.BSPSage300
             {
                 // This TH0160 child is keyed by order number. With the trading-partner tables the
                 // TH0160 child below stands for it.
-                tableName = SAGE300TABLE_THORDX_TH160_OrderInfo;
-                viewName = "TH0160";
+                tableName = SAGE300TABLE_THORDX_TH0160_OrderInfo;
+                viewName = SAGE300VIEW_THORDX_TH0160_OrderInfo;
                 List<string> lsPrimIndex12 = new List<string>() { SAGE_FIELD_ORDNUMBER};
                 TableStructure thOrder = new TableStructure(tableName, viewName, lsPrimIndex12, parent: _oeInvoiceStructure);
                 _oeInvoiceStructure.ChildList.Add(thOrder);
@@ -131,22 +131,22 @@ namespace BrateVex.Platform.BSPSage300
             {
                
                 //-------------------------------TH Shipment
-                tableName = SAGE300TABLE_THSHIX_TH0170_Order;
-                viewName = "TH0170";
+                tableName = SAGE300TABLE_THSHIX_TH0170_ShipmentInfo;
+                viewName = SAGE300VIEW_THSHIX_TH0170_ShipmentInfo;
                 List<string> lsPrimIndex13 = new List<string>() { SAGE_FIELD_SHIUNIQ };
                 // The trading-partner shipment child is keyed by the shipment key, not by INVUNIQ.
                 TableStructure thShip = new TableStructure(tableName, viewName, lsPrimIndex13, parent: _oeInvoiceStructure);
                 _oeInvoiceStructure.ChildList.Add(thShip);
                 //-------------------------------TH Order Mapping
-                tableName = SAGE300TABLE_THORDX_TH160_OrderInfo;
-                viewName = "TH0160";
+                tableName = SAGE300TABLE_THORDX_TH0160_OrderInfo;
+                viewName = SAGE300VIEW_THORDX_TH0160_OrderInfo;
                 List<string> lsPrimIndex14 = new List<string>() { SAGE_FIELD_ORDNUMBER };
                 TableStructure thOrder = new TableStructure(tableName, viewName, lsPrimIndex14, parent: _oeInvoiceStructure);
                 _oeInvoiceStructure.ChildList.Add(thOrder);
                 //--------------------------------------------------
                 tableName = "THCUSTM";
-                viewName = "AR0024";
-                List<string> lsPrimIndex15 = new List<string> { "CUSTOMER" };
+                viewName = SAGE300VIEW_AR0024_Customers;
+                List<string> lsPrimIndex15 = new List<string> { SAGE_FIELD_CUSTOMER };
                 List<string> lsPrimIndex15New = new List<string> { "CUST" };
                 // Customer records use two key lists: CUSTOMER for the table and CUST for the
                 // view. The two-list constructor keeps both names.
@@ -154,13 +154,13 @@ namespace BrateVex.Platform.BSPSage300
                 _oeInvoiceStructure.ChildList.Add(CustRec);
                 //----------------------------------
                 tableName = SAGE300TABLE_THASNH_TH0140_ASN_Header;
-                viewName = "TH0140";
+                viewName = SAGE300VIEW_THASNH_TH0140_ASN_Header;
                 List<string> lsPrimIndex16 = new List<string>() { SAGE_FIELD_SHIUNIQ };
                 TableStructure thAsnHead = new TableStructure(tableName, viewName, lsPrimIndex16, parent: _oeInvoiceStructure);
                 _oeInvoiceStructure.ChildList.Add(thAsnHead);
                 //--------------------------------------------------
                 tableName = SAGE300TABLE_THASND_TH0141_ASN_Details;
-                viewName = "TH0141";
+                viewName = SAGE300VIEW_THASND_TH0141_ASN_Details;
                 List<string> lsPrimIndex17 = new List<string>() { SAGE_FIELD_SHIUNIQ };
                 // The ASN detail table is added directly under the invoice header, not under the
                 // ASN header, and it uses the same single shipment key.
@@ -276,39 +276,39 @@ namespace BrateVex.Platform.BSPSage300
             //---------------------------------------------
             tableName = SAGE300TABLE_OEORDD_OE0500_Order_Details;
             viewName = SAGE300VIEW_OE0500_Order_Details;
-            List<string> lsPrimIndex0 = new List<string>() { SAGE_FILED_ORDUNIQ };
+            List<string> lsPrimIndex0 = new List<string>() { SAGE_FIELD_ORDUNIQ };
             TableStructure so_DetailRec = new TableStructure(tableName, viewName, lsPrimIndex0, parent: _oeSalesOrderStructure);
             _oeSalesOrderStructure.ChildList.Add(so_DetailRec);
             //---------------------------------------------
             tableName = SAGE300TABLE_OECOINO_OE0180_Order_Comments_Instructions;
             viewName = SAGE300VIEW_OE0180_Order_CommentsInstructions;
-            List<string> lsPrimIndex1 = new List<string>() { SAGE_FILED_ORDUNIQ };
+            List<string> lsPrimIndex1 = new List<string>() { SAGE_FIELD_ORDUNIQ };
             TableStructure so_CommInstr = new TableStructure(tableName, viewName, lsPrimIndex1, parent: _oeSalesOrderStructure);
             _oeSalesOrderStructure.ChildList.Add(so_CommInstr);
             //---------------------------------------------
             tableName = SAGE300TABLE_OETERMO_OE0740_Order_Payment_Schedules;
             viewName = SAGE300VIEW_OE0740_Order_Payment_Schedules;
-            List<string> lsPrimIndex2 = new List<string>() { SAGE_FILED_ORDUNIQ };
+            List<string> lsPrimIndex2 = new List<string>() { SAGE_FIELD_ORDUNIQ };
             TableStructure so_TermInstr = new TableStructure(tableName, viewName, lsPrimIndex2, parent: _oeSalesOrderStructure);
             _oeSalesOrderStructure.ChildList.Add(so_TermInstr);
             ////---------------------------------------------
             tableName = SAGE300TABLE_OEORDQ_OE0526_Order_from_Quotes;
             viewName = SAGE300VIEW_OE0526_Order_from_Quotes;
-            List<string> lsPrimIndex3 = new List<string>() { SAGE_FILED_ORDUNIQ };
+            List<string> lsPrimIndex3 = new List<string>() { SAGE_FIELD_ORDUNIQ };
             // Links to quotes sit at header level and are keyed only by the order key.
             TableStructure so_Quote = new TableStructure(tableName, viewName, lsPrimIndex3, parent: _oeSalesOrderStructure);
             _oeSalesOrderStructure.ChildList.Add(so_Quote);
             //---------------------------------------------
             tableName = SAGE300TABLE_OEORDHO_OE0522_Order_Optional_Fields;
             viewName = SAGE300VIEW_OE0522_Order_Optional_Fields;
-            List<string> lsPrimIndex4 = new List<string>() { SAGE_FILED_ORDUNIQ };
+            List<string> lsPrimIndex4 = new List<string>() { SAGE_FIELD_ORDUNIQ };
             TableStructure so_OptionalField = new TableStructure(tableName, viewName, lsPrimIndex4, parent: _oeSalesOrderStructure);
             _oeSalesOrderStructure.ChildList.Add(so_OptionalField);
             _lsOptionalFieldTables.Add(viewName);
             ////---------------------------------------------
             tableName = SAGE300TABLE_OEORDDO_OE0501_Order_Detail_Optional_Fields;
             viewName = SAGE300VIEW_OE0501_Order_Detail_Optional_Fields;
-            List<string> lsPrimIndex5 = new List<string>() { SAGE_FILED_ORDUNIQ, SAGE_FIELD_LINENUM };
+            List<string> lsPrimIndex5 = new List<string>() { SAGE_FIELD_ORDUNIQ, SAGE_FIELD_LINENUM };
             TableStructure so_DetOptionalField = new TableStructure(tableName, viewName, lsPrimIndex5, parent: so_DetailRec);
             so_DetailRec.ChildList.Add(so_DetOptionalField);
             // Only the order header and detail optional field views are added to the shared
@@ -317,38 +317,38 @@ namespace BrateVex.Platform.BSPSage300
             //---------------------------------------------
             tableName = SAGE300TABLE_OEORDDB_OE0503_Order_BOM_Details;
             viewName = SAGE300VIEW_OE0503_Order_BOM_Details;
-            List<string> lsPrimIndex6 = new List<string>() { SAGE_FILED_ORDUNIQ, SAGE_FIELD_LINENUM };
+            List<string> lsPrimIndex6 = new List<string>() { SAGE_FIELD_ORDUNIQ, SAGE_FIELD_LINENUM };
             TableStructure so_BomDetail = new TableStructure(tableName, viewName, lsPrimIndex6, parent: so_DetailRec);
             so_DetailRec.ChildList.Add(so_BomDetail);
             //--------------------------------------------------
             tableName = SAGE300TABLE_OEORDDD_OE0502_Order_Kitting_Details;
             viewName = SAGE300VIEW_OE0502_Order_Kitting_Details;
-            List<string> lsPrimIndex7 = new List<string>() { SAGE_FILED_ORDUNIQ, SAGE_FIELD_LINENUM };
+            List<string> lsPrimIndex7 = new List<string>() { SAGE_FIELD_ORDUNIQ, SAGE_FIELD_LINENUM };
             TableStructure so_KitDetail = new TableStructure(tableName, viewName, lsPrimIndex7, parent: so_DetailRec);
             so_DetailRec.ChildList.Add(so_KitDetail);
             //------------------------------------------------------
             tableName = SAGE300TABLE_OEORDDS_OE0508_Order_Detail_Serial_Numbers;
             viewName = SAGE300VIEW_OE0508_Order_Detail_Serial_Numbers;
-            List<string> lsPrimIndex8 = new List<string>() { SAGE_FILED_ORDUNIQ, SAGE_FIELD_LINENUM };
+            List<string> lsPrimIndex8 = new List<string>() { SAGE_FIELD_ORDUNIQ, SAGE_FIELD_LINENUM };
             TableStructure so_SerialItems = new TableStructure(tableName, viewName, lsPrimIndex8, parent: so_DetailRec);
             so_DetailRec.ChildList.Add(so_SerialItems);
             ////----------------------------------------------------
             tableName = SAGE300TABLE_OEORDDL_OE0507_Order_Detail_Lot_Numbers;
             viewName = SAGE300VIEW_OE0507_Order_Detail_Lot_Numbers;
-            List<string> lsPrimIndex9 = new List<string>() { SAGE_FILED_ORDUNIQ, SAGE_FIELD_LINENUM };
+            List<string> lsPrimIndex9 = new List<string>() { SAGE_FIELD_ORDUNIQ, SAGE_FIELD_LINENUM };
             TableStructure so_LotItems = new TableStructure(tableName, viewName, lsPrimIndex9, parent: so_DetailRec);
             so_DetailRec.ChildList.Add(so_LotItems);
             //------------------------------------------------------
             tableName = SAGE300TABLE_OEORDDDS_OE0504_Order_Kitting_Serial_Numbers;
             viewName = SAGE300VIEW_OE0504_Order_Kitting_Serial_Numbers;
-            List<string> lsPrimIndex10 = new List<string>() { SAGE_FILED_ORDUNIQ, SAGE_FIELD_LINENUM, "PRNCOMPNUM", "COMPNUM" };
+            List<string> lsPrimIndex10 = new List<string>() { SAGE_FIELD_ORDUNIQ, SAGE_FIELD_LINENUM, "PRNCOMPNUM", "COMPNUM" };
             TableStructure so_KitSerialItems = new TableStructure(tableName, viewName, lsPrimIndex10, parent: so_KitDetail);
             so_KitDetail.ChildList.Add(so_KitSerialItems);
             ////------------------------------------------------------
             tableName = SAGE300TABLE_OEORDDDL_OE0506_Order_Kitting_Detail_Lot_Numbers;
             viewName = SAGE300VIEW_OE0506_Order_Kitting_Detail_Lot_Numbers;
             // Kit lot rows need four key columns to tell apart the components of one line.
-            List<string> lsPrimIndex11 = new List<string>() { SAGE_FILED_ORDUNIQ, SAGE_FIELD_LINENUM, "PRNCOMPNUM", "COMPNUM" };
+            List<string> lsPrimIndex11 = new List<string>() { SAGE_FIELD_ORDUNIQ, SAGE_FIELD_LINENUM, "PRNCOMPNUM", "COMPNUM" };
             TableStructure so_KitLot = new TableStructure(tableName, viewName, lsPrimIndex11, parent: so_KitDetail);
             so_KitDetail.ChildList.Add(so_KitLot);
 
@@ -365,14 +365,14 @@ namespace BrateVex.Platform.BSPSage300
             }
 
             String tableName = SAGE300TABLE_POPORH1_PO0620_PURCHASE_ORDER;
-            String viewName = "PO0620";
+            String viewName = SAGE300VIEW_PO0620_PURCHASE_ORDER;
             // The root and its first child both use view PO0620, but each points at a different
             // header table.
             _poPurchaseOrderStructure = new TableStructure(tableName, viewName);
 
             //---------------------------------------------
             tableName = SAGE300TABLE_POPORH2_PO0620_PURCHASE_ORDER;
-            viewName = "PO0620";
+            viewName = SAGE300VIEW_PO0620_PURCHASE_ORDER;
             List<string> lsPrimIndex0 = new List<string>() { SAGE_FIELD_PORHSEQ };
             TableStructure po_DetailRec = new TableStructure(tableName, viewName, lsPrimIndex0, parent: _poPurchaseOrderStructure);
             _poPurchaseOrderStructure.ChildList.Add(po_DetailRec);
@@ -524,23 +524,23 @@ namespace BrateVex.Platform.BSPSage300
             {
 
                 //-------------------------------TH Shipment
-                tableName = SAGE300TABLE_THSHIX_TH0170_Order;
-                viewName = "TH0170";
+                tableName = SAGE300TABLE_THSHIX_TH0170_ShipmentInfo;
+                viewName = SAGE300VIEW_THSHIX_TH0170_ShipmentInfo;
                 List<string> lsPrimIndex13New = new List<string>() { SAGE_FIELD_SHIUNIQ };
                 TableStructure thShip = new TableStructure(tableName, viewName, lsPrimIndex13New, parent: _oeShipmentStructure);
                 _oeShipmentStructure.ChildList.Add(thShip);
                 //-------------------------------TH Order Mapping
-                tableName = SAGE300TABLE_THORDX_TH160_OrderInfo;
-                viewName = "TH0160";
+                tableName = SAGE300TABLE_THORDX_TH0160_OrderInfo;
+                viewName = SAGE300VIEW_THORDX_TH0160_OrderInfo;
                 // On shipments, the TH0160 order mapping is keyed by the order-unique field. On
                 // invoices it is keyed by order number.
-                List<string> lsPrimIndex14 = new List<string>() { SAGE_FILED_ORDUNIQ };
+                List<string> lsPrimIndex14 = new List<string>() { SAGE_FIELD_ORDUNIQ };
                 TableStructure thOrder = new TableStructure(tableName, viewName, lsPrimIndex14, parent: _oeShipmentStructure);
                 _oeShipmentStructure.ChildList.Add(thOrder);
                 //--------------------------------------------------
                 tableName = "THCUSTM";
-                viewName = "AR0024";
-                List<string> lsPrimIndex15 = new List<string> { "CUSTOMER" };
+                viewName = SAGE300VIEW_AR0024_Customers;
+                List<string> lsPrimIndex15 = new List<string> { SAGE_FIELD_CUSTOMER };
                 List<string> lsPrimIndex15New = new List<string> { "CUST" };
                 // Customer records use separate key lists for the table (CUSTOMER) and the view
                 // (CUST).
@@ -548,13 +548,13 @@ namespace BrateVex.Platform.BSPSage300
                 _oeShipmentStructure.ChildList.Add(CustRec);
                 //----------------------------------
                 tableName = SAGE300TABLE_THASNH_TH0140_ASN_Header;
-                viewName = "TH0140";
+                viewName = SAGE300VIEW_THASNH_TH0140_ASN_Header;
                 List<string> lsPrimIndex16 = new List<string>() { SAGE_FIELD_SHIUNIQ };
                 TableStructure thAsnHead = new TableStructure(tableName, viewName, lsPrimIndex16, parent: _oeShipmentStructure);
                 _oeShipmentStructure.ChildList.Add(thAsnHead);
                 //--------------------------------------------------
                 tableName = SAGE300TABLE_THASND_TH0141_ASN_Details;
-                viewName = "TH0141";
+                viewName = SAGE300VIEW_THASND_TH0141_ASN_Details;
                 List<string> lsPrimIndex17 = new List<string>() { SAGE_FIELD_SHIUNIQ };
                 TableStructure thAsnDetail = new TableStructure(tableName, viewName, lsPrimIndex17, parent: _oeShipmentStructure);
                 _oeShipmentStructure.ChildList.Add(thAsnDetail);
