@@ -369,15 +369,15 @@ namespace BrateVex.Platform.BSPSage300
                 string sItemNumber = string.Empty;
                 string sQuantityReceived = string.Empty;
                 string sInvoiceLineNumber = string.Empty;
-                decimal iQuantityReceived = 0;
+                decimal dQuantityReceived = 0;
                 string sSearchString = string.Empty;
                 double dUnitCost = 0;
                 bool bMatchingItemReceipt= false;
                 bool bFilterCondition = false;
 
                 View v;
-                bool bEnforceUnitCost = _oConfigSettings.GetBoolValue(FRAMEWORK_PARTNER_LEVEL, false);
-                string UnitCostVerificationParamVal = _oConfigSettings.GetValue(FRAMEWORK_PARAM_UNIT_COST_VERIFICATION, string.Empty, bEnforceUnitCost);
+                bool bPartnerLevel = _oConfigSettings.GetBoolValue(FRAMEWORK_PARTNER_LEVEL, false);
+                string UnitCostVerificationParamVal = _oConfigSettings.GetValue(FRAMEWORK_PARAM_UNIT_COST_VERIFICATION, string.Empty, bPartnerLevel);
 
                 if (view.TryGetValue(element.Name.LocalName, out v))
                 {
@@ -387,7 +387,7 @@ namespace BrateVex.Platform.BSPSage300
 
                         if (xmlItemNumber != null)
                         {
-                            sItemNumber = xmlItemNumber.Value.ToString();
+                            sItemNumber = xmlItemNumber.Value;
                         }
 
                         if (_bDetailedLogging)
@@ -399,8 +399,8 @@ namespace BrateVex.Platform.BSPSage300
 
                         if (xmlItemNumber != null)
                         {
-                            sQuantityReceived = xmlItemNumber.Value.ToString();
-                            iQuantityReceived = decimal.Parse(sQuantityReceived);
+                            sQuantityReceived = xmlItemNumber.Value;
+                            dQuantityReceived = decimal.Parse(sQuantityReceived);
                         }
 
                         if (_bDetailedLogging)
@@ -412,7 +412,7 @@ namespace BrateVex.Platform.BSPSage300
 
                         if (xmlItemNumber != null)
                         {
-                            dUnitCost = double.Parse(xmlItemNumber.Value.ToString());
+                            dUnitCost = double.Parse(xmlItemNumber.Value);
                         }
 
                         if (_bDetailedLogging)
@@ -447,8 +447,8 @@ namespace BrateVex.Platform.BSPSage300
                         }
 
                         
-                        decimal iMatchedsofarQtyReceived = 0;
-                        decimal iQuantityReceivedMutable = iQuantityReceived;
+                        decimal dLineQtyReceived = 0;
+                        decimal dQtyLeftToMatch = dQuantityReceived;
                         
                         while (bMoreData)
                         {
@@ -456,11 +456,11 @@ namespace BrateVex.Platform.BSPSage300
 
                             sInvoiceLineNumber = v.Fields.FieldByName("INVLREV").Value.ToString();
 
-                            iMatchedsofarQtyReceived = decimal.Parse(v.Fields.FieldByName(SAGE_FIELD_RQRECEIVED).Value.ToString());
+                            dLineQtyReceived = decimal.Parse(v.Fields.FieldByName(SAGE_FIELD_RQRECEIVED).Value.ToString());
 
                             if (!bMatchingItemReceipt)
                             {
-                                if (iMatchedsofarQtyReceived <= iQuantityReceivedMutable)
+                                if (dLineQtyReceived <= dQtyLeftToMatch)
                                 {
                                     bFilterCondition = true;
                                 }
@@ -550,9 +550,9 @@ namespace BrateVex.Platform.BSPSage300
                                 if (bFilterCondition)
                                 {
                                     bFilterCondition = false;
-                                    iQuantityReceivedMutable = iQuantityReceivedMutable - iMatchedsofarQtyReceived;
+                                    dQtyLeftToMatch = dQtyLeftToMatch - dLineQtyReceived;
                                 }
-                                if (iQuantityReceivedMutable == 0)
+                                if (dQtyLeftToMatch == 0)
                                 {
                                     bMoreData = false;
                                 }
@@ -712,8 +712,7 @@ namespace BrateVex.Platform.BSPSage300
                     XElement xmlPONumber = element.Element(SAGE_FIELD_PONUMBER);
                     if (_ReceiptNoList.Count == 0 && xmlPONumber != null && string.IsNullOrEmpty(_sCreatedReceiptNo))
                     {
-                        string pNumber = xmlPONumber.Value;         
-                        throw new Exception(string.Format(" Receipt not created for PO: {0}", pNumber));
+                        throw new Exception(string.Format(" Receipt not created for PO: {0}", xmlPONumber.Value));
                     }
 
                     // If the receiptNumber was populated by the BSP during RCP; it should still retain it when used to create Invoice.

@@ -18,13 +18,13 @@ namespace BrateVex.Platform.BSPSage300
             string sItemCode = string.Empty;
             string sLineNumber = null;
             string sOrderUniq = string.Empty;
-            double douBasePrice;
+            double douQuantity;
 
             bool bExistingItem = false;
             bool bExistingItemLineNumber = false;
             bool foundLine = false;
             bool bNeedDelete = false;
-            string sAdvextLineNumber = null;
+            string sSageLineNumber = null;
             string sCompleteStatus = null;
 
             bool bUpdateItem = false;
@@ -36,7 +36,7 @@ namespace BrateVex.Platform.BSPSage300
             temp = element.Element(SAGE_FIELD_ITEM);
             if (temp != null)
             {
-                sItemCode = temp.Value.ToString();
+                sItemCode = temp.Value;
             }
             else
             {
@@ -49,21 +49,21 @@ namespace BrateVex.Platform.BSPSage300
             temp = element.Element(SAGE_FIELD_LINENUM);
             if (temp != null)
             {
-                sLineNumber = temp.Value.ToString();
+                sLineNumber = temp.Value;
             }
 
             // reading Price
             temp = element.Element(SAGE_FIELD_PRIUNTPRC);
             if (temp != null)
             {
-                douValueFromDocument = double.Parse(temp.Value.ToString());
+                douValueFromDocument = double.Parse(temp.Value);
             }
 
             // reading Quantity
             temp = element.Element(SAGE_FIELD_QTYORDERED);
             if (temp != null)
             {
-                douBasePrice = double.Parse(temp.Value.ToString());
+                douQuantity = double.Parse(temp.Value);
             }
             else
             {
@@ -108,11 +108,11 @@ namespace BrateVex.Platform.BSPSage300
                     if (string.Equals(sLineItem.TrimEnd(), sItemCode.TrimEnd(), StringComparison.Ordinal))
                     {
                         bExistingItem = true;
-                        sAdvextLineNumber = orderDetailsView.Fields.FieldByName(SAGE_FIELD_LINENUM).Value.ToString();
+                        sSageLineNumber = orderDetailsView.Fields.FieldByName(SAGE_FIELD_LINENUM).Value.ToString();
                         sCompleteStatus = orderDetailsView.Fields.FieldByName(SAGE_FIELD_COMPLETE).Value.ToString();
                         // either a line number exists in the file, or there is only one Line Item
                         // so match the items, otherwise there could be a good chance we are modifying an ALREADY COMPLETED order, causing a mess
-                        if (!string.IsNullOrEmpty(sLineNumber) && sLineNumber == sAdvextLineNumber)
+                        if (!string.IsNullOrEmpty(sLineNumber) && sLineNumber == sSageLineNumber)
                         {
                             foundLine = true;
                             break;
@@ -127,11 +127,11 @@ namespace BrateVex.Platform.BSPSage300
                 {
                     foundLine = true;
                     // Position the view on the single line of this item
-                    orderDetailsView.Fields.FieldByName(SAGE_FIELD_LINENUM).SetValue(sAdvextLineNumber, false);
+                    orderDetailsView.Fields.FieldByName(SAGE_FIELD_LINENUM).SetValue(sSageLineNumber, false);
                     orderDetailsView.Read(false);
                 }
 
-                if (_sUpdateSoItemOption.Equals("Do Not Include Zero Qty Items") && douBasePrice == 0)
+                if (_sUpdateSoItemOption.Equals("Do Not Include Zero Qty Items") && douQuantity == 0)
                 {
                     bNeedDelete = true;
                 }
@@ -148,7 +148,7 @@ namespace BrateVex.Platform.BSPSage300
                         throw new Exception(string.Format(" Multiple Item [{0}] is found on the sales order. Please fill the line number.", sItemCode));
                     }
 
-                    LogTrace(string.Format("Line {0} item is: {1} need delete {2}", sAdvextLineNumber, sItemCode, bNeedDelete.ToString()));
+                    LogTrace(string.Format("Line {0} item is: {1} need delete {2}", sSageLineNumber, sItemCode, bNeedDelete.ToString()));
 
                     if (sCompleteStatus == "0")
                     {
@@ -188,11 +188,11 @@ namespace BrateVex.Platform.BSPSage300
                     }
                     else
                     {
-                        throw new Sage300Exception(string.Format(" Line Number [{0}] Item [{1}] is currently in “Completed” status and cannot be updated.", sAdvextLineNumber, sItemCode));
+                        throw new Sage300Exception(string.Format(" Line Number [{0}] Item [{1}] is currently in “Completed” status and cannot be updated.", sSageLineNumber, sItemCode));
                     }
 
                     // record current so item's current item line number
-                    lsLineNumbers.Add(sAdvextLineNumber);
+                    lsLineNumbers.Add(sSageLineNumber);
                 }
                 else
                 {
@@ -254,9 +254,9 @@ namespace BrateVex.Platform.BSPSage300
                     }
                     else
                     {
-                        double docPriceThreshold = double.Parse(orderDetailsView.Fields.FieldByName("PRIBASPRC").Value.ToString());
+                        double sage300UnitPrice = double.Parse(orderDetailsView.Fields.FieldByName("PRIBASPRC").Value.ToString());
                         // reading unit price to check
-                        if (docPriceThreshold != douValueFromDocument)
+                        if (sage300UnitPrice != douValueFromDocument)
                         {
                             switch (_sPriceVerification)
                             {
@@ -265,10 +265,10 @@ namespace BrateVex.Platform.BSPSage300
                                     break;
                                 case PRICE_VERIFICATION_USE_EDI_PRICE_WARN:
                                     orderDetailsView.Fields.FieldByName(SAGE_FIELD_PRIUNTPRC).SetValue(douValueFromDocument, true);
-                                    _sTransactionWarningList.Add(string.Format(PRICE_VERIFICATION_WARN_MSG_USE_EDI_PRICE, sItemCode, douValueFromDocument.ToString("C3"), docPriceThreshold.ToString("C3")));
+                                    _sTransactionWarningList.Add(string.Format(PRICE_VERIFICATION_WARN_MSG_USE_EDI_PRICE, sItemCode, douValueFromDocument.ToString("C3"), sage300UnitPrice.ToString("C3")));
                                     break;
                                 case PRICE_VERIFICATION_ERROR_IF_DIFFERENT:
-                                    _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATION_ERR_MSG, sItemCode, douValueFromDocument.ToString("C3"), docPriceThreshold.ToString("C3")));
+                                    _sTransactionErrorList.Add(string.Format(PRICE_VERIFICATION_ERR_MSG, sItemCode, douValueFromDocument.ToString("C3"), sage300UnitPrice.ToString("C3")));
                                     break;
                             }
                         }
@@ -395,9 +395,8 @@ namespace BrateVex.Platform.BSPSage300
                             LogTrace("Shipment_PickAndpack xml elements are" + element.ToString());
 
                             IEnumerable<XElement> oXElements = element.Descendants(SAGE300VIEW_OE0691_Shipment_Details);
-                            string Element = "Shipment_PickAndpack xml elements count";
                             int count = oXElements.Count();
-                            LogTrace(Element + count.ToString());
+                            LogTrace("Shipment_PickAndpack xml elements count" + count.ToString());
 
 
 
@@ -406,13 +405,11 @@ namespace BrateVex.Platform.BSPSage300
                                 // select only elements with an ITEM
                                 var elems = element.Descendants(SAGE300VIEW_OE0691_Shipment_Details)
                                                               .Where(i => i.Element(SAGE_FIELD_ITEM) != null);
-                                string xmlElements = "elems xml elements count";
                                 count = elems.Count();
-                                LogTrace(xmlElements + count.ToString());
+                                LogTrace("elems xml elements count" + count.ToString());
                                 var elemGroups = elems.GroupBy(i => i.Element(SAGE_FIELD_ITEM).Value);
-                                string sizeElements = "Size of elems groups is ";
                                 count = elemGroups.Count();
-                                LogTrace(sizeElements + count.ToString());
+                                LogTrace("Size of elems groups is " + count.ToString());
                                 // Only consolidate the groups that have shipped quantities
                                 foreach (var entMult in elemGroups)
                                 {
@@ -421,30 +418,30 @@ namespace BrateVex.Platform.BSPSage300
                                     {
                                     	LogTrace("Mult Item Group has descendants");
 
-                                        //Calc gty total item
-                                        int gtyTotal = entMult.Sum(i =>
+                                        //Calc qty total item
+                                        int qtyTotal = entMult.Sum(i =>
                                         {
-                                            XElement elemGty = i.Descendants(SAGE_FIELD_QTYSHIPPED).FirstOrDefault();
-                                            int gty = 0;
-                                            if (elemGty != null)
+                                            XElement elemQtyShipped = i.Descendants(SAGE_FIELD_QTYSHIPPED).FirstOrDefault();
+                                            int qtyShipped = 0;
+                                            if (elemQtyShipped != null)
                                             {
-                                                TryParseIntPlus(elemGty.Value, out gty);
+                                                TryParseIntPlus(elemQtyShipped.Value, out qtyShipped);
                                             }
-                                            return gty;
+                                            return qtyShipped;
                                         }
                                             );
-                                        LogTrace("gtyTotal is" + gtyTotal.ToString());
+                                        LogTrace("qtyTotal is" + qtyTotal.ToString());
                                         XElement MyItem = entMult.First();
 
-                                        //Set gty total item
+                                        //Set qty total item
                                         if (MyItem.Element(SAGE_FIELD_QTYSHIPPED) != null)
                                         {
-                                            MyItem.Element(SAGE_FIELD_QTYSHIPPED).Value = gtyTotal.ToString();
+                                            MyItem.Element(SAGE_FIELD_QTYSHIPPED).Value = qtyTotal.ToString();
                                             LogTrace("MyItem Element in else is" + MyItem.ToString());
                                         }
                                         else
                                         {
-                                            MyItem.Add(new XElement(SAGE_FIELD_QTYSHIPPED, gtyTotal));
+                                            MyItem.Add(new XElement(SAGE_FIELD_QTYSHIPPED, qtyTotal));
                                             LogTrace("MyItem Element in else is" + MyItem.ToString());
                                         }
 
@@ -665,10 +662,10 @@ namespace BrateVex.Platform.BSPSage300
                         shipmentsView.Read(false);
                         _sDocumentTranId = shipmentsView.Fields.FieldByName(SAGE_FIELD_SHINUMBER).Value.ToString();
 
-                        ACCPAC.Advantage.View shipmentDetailView;
-                        if (views.TryGetValue(SAGE300VIEW_THSHIX_TH0170_ShipmentInfo, out shipmentDetailView))
+                        ACCPAC.Advantage.View shipmentInfoView;
+                        if (views.TryGetValue(SAGE300VIEW_THSHIX_TH0170_ShipmentInfo, out shipmentInfoView))
                         {
-                            InsertTH0170View(shipmentsView, shipmentDetailView);
+                            InsertTH0170View(shipmentsView, shipmentInfoView);
                         }
                     }
 

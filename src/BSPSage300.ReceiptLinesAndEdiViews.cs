@@ -155,10 +155,10 @@ namespace BrateVex.Platform.BSPSage300
 
                                         string sCurrentQty = string.Empty;
 
-                                        var qty2NodeEle = lotcursor.Element(SAGE_FIELD_QTY);
-                                        if (qty2NodeEle != null)
+                                        var lotQtyNodeEle = lotcursor.Element(SAGE_FIELD_QTY);
+                                        if (lotQtyNodeEle != null)
                                         {
-                                            sCurrentQty = qty2NodeEle.Value;
+                                            sCurrentQty = lotQtyNodeEle.Value;
                                         }
 
                                         int iCurrentQty;
@@ -167,10 +167,9 @@ namespace BrateVex.Platform.BSPSage300
                                         //add current Lot num qty to the Lot node found on the item group
                                         iLotSum += iFirstItemLotQty + iCurrentQty;
 
-                                        var qty3NodeEle = firstItemLotGrp.Element(SAGE_FIELD_QTY);
-                                        if (qty3NodeEle != null)
+                                        if (qtyNodeEle != null)
                                         {
-                                            qty3NodeEle.SetValue(iLotSum.ToString());
+                                            qtyNodeEle.SetValue(iLotSum.ToString());
                                         }
                                     }
                                 }
@@ -293,14 +292,14 @@ namespace BrateVex.Platform.BSPSage300
                 bool dontUpdateView = false;
                 string sColumnValue = string.Empty;
                 string sItemName = string.Empty;
-                string sQtyToInvoice = "0";
+                string sQtyToReceive = "0";
                 View myView;
                 if (views.TryGetValue(element.Name.LocalName, out myView))
                 {
                     XElement ItemNoEle = element.Element(SAGE_FIELD_ITEMNO);
                     if (ItemNoEle != null)
                     {
-                        sItemName = ItemNoEle.Value.ToString();
+                        sItemName = ItemNoEle.Value;
                     }
 
                     if (_bDetailedLogging)
@@ -323,14 +322,14 @@ namespace BrateVex.Platform.BSPSage300
                                 // For receipt documents the consolidated line is used in place of
                                 // the incoming element. A line whose item was never consolidated,
                                 // having no quantity, keeps its own element.
-                                element = _lsConsolidatedItemsList.Where(itemNode => (((XElement)itemNode).Element(SAGE_FIELD_ITEMNO) != null && ((XElement)itemNode).Element(SAGE_FIELD_ITEMNO).Value == sItemName)).FirstOrDefault() ?? element;
+                                element = _lsConsolidatedItemsList.Where(itemNode => (itemNode.Element(SAGE_FIELD_ITEMNO) != null && itemNode.Element(SAGE_FIELD_ITEMNO).Value == sItemName)).FirstOrDefault() ?? element;
                             }
                             //Browse detail view with unique sItemName
                             string myViewFilter = "ITEMNO = \"" + sItemName + "\"";
                             myView.Browse(myViewFilter, true);
                             bool myViewReadStatus = myView.GoTop();
                             string PORHSEQ = string.Empty;
-                            string ProcessState = string.Empty;
+                            string sReceiptLineRev = string.Empty;
 
 
                             // No record for the item means it is not on the purchase order, and
@@ -339,34 +338,34 @@ namespace BrateVex.Platform.BSPSage300
                             {
                                 while (myViewReadStatus)
                                 {
-                                    ProcessState = myView.Fields.FieldByName(SAGE_FIELD_RCPLREV).Value.ToString();
+                                    sReceiptLineRev = myView.Fields.FieldByName(SAGE_FIELD_RCPLREV).Value.ToString();
                                     PORHSEQ =  myView.Fields.FieldByName(SAGE_FIELD_PORHSEQ).Value.ToString();
                                     // The record is read again so the fields set below start from
                                     // its stored values.
                                     myView.Read(false);
 
                                     //Get Read Invoice Value from XML File.
-                                    XElement QtyToRecieveEle = element.Element(SAGE_FIELD_RQRECEIVED);
-                                    // If the element has no received-quantity child, sQtyToInvoice
+                                    XElement QtyToReceiveEle = element.Element(SAGE_FIELD_RQRECEIVED);
+                                    // If the element has no received-quantity child, sQtyToReceive
                                     // stays 0 and the stored quantity is kept.
-                                    if (QtyToRecieveEle != null)
+                                    if (QtyToReceiveEle != null)
                                     {
-                                        sQtyToInvoice = QtyToRecieveEle.Value.ToString();
+                                        sQtyToReceive = QtyToReceiveEle.Value;
                                     }
 
                                     if (_bDetailedLogging)
                                     {
-                                        LogTrace(String.Format("Current Received Qty:{0}", sQtyToInvoice));
+                                        LogTrace(String.Format("Current Received Qty:{0}", sQtyToReceive));
                                     }
 
                                     // Compares against the quantity ordered on the same purchase
                                     // order header sequence, not against quantity already
                                     // received.
-                                    decimal iCurReceivedQty = GetCurItemReceivedQty(PORHSEQ, sItemName);
+                                    decimal dCurOrderedQty = GetCurItemOrderedQty(PORHSEQ, sItemName);
 
                                     // Going over the ordered quantity only adds a warning. The
                                     // receipt still goes ahead.
-                                    if (decimal.Parse(sQtyToInvoice) > iCurReceivedQty)
+                                    if (decimal.Parse(sQtyToReceive) > dCurOrderedQty)
                                     {
                                         AddSage300Warnings(string.Format("Item {0} Receipt quantity is greater than PO quantity.", sItemName));
                                     }
@@ -378,7 +377,7 @@ namespace BrateVex.Platform.BSPSage300
                                     LogTrace("Current value:" + beforeUpdateQty);
                                     // The received quantity adds onto the stored value instead of
                                     // replacing it. Stored 2 plus incoming 3 gives 5.
-                                    decimal sum = decimal.Parse(beforeUpdateQty) + decimal.Parse(sQtyToInvoice);
+                                    decimal sum = decimal.Parse(beforeUpdateQty) + decimal.Parse(sQtyToReceive);
 
                                     myView.Fields.FieldByName(SAGE_FIELD_RQRECEIVED).SetValue(sum.ToString(), false);
                                     if (_bDetailedLogging)
@@ -386,8 +385,8 @@ namespace BrateVex.Platform.BSPSage300
                                         LogTrace(String.Format("Field {0} updated as {1} in View {2}.", SAGE_FIELD_RQRECEIVED, sum.ToString(), element.Name.LocalName));
                                     }
 
-                                    _RcptInvLineNumberList.Add(ProcessState);
-                                    LogTrace("Line Number added: " + ProcessState);
+                                    _RcptInvLineNumberList.Add(sReceiptLineRev);
+                                    LogTrace("Line Number added: " + sReceiptLineRev);
 
                                     // Only the first matching record is updated, even if the
                                     // browse returned more lines for this item.
@@ -452,7 +451,7 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace("Exit function CheckSage300Warnings()");
         }
 
-        private decimal GetCurItemReceivedQty(string sPORHSEQ, string sItemNo)
+        private decimal GetCurItemOrderedQty(string sPORHSEQ, string sItemNo)
         {
             try
             {
@@ -466,10 +465,10 @@ namespace BrateVex.Platform.BSPSage300
                 string sSafePorhSeq = decimal.Parse(sPORHSEQ).ToString(CultureInfo.InvariantCulture);
                 // Single quotes are doubled so the item number stays inside its string literal.
                 string sSafeItemNo = (sItemNo ?? string.Empty).Replace("'", "''");
-                string strView2Check = "SELECT * FROM [" + sagePoporlTable + "] WHERE PORHSEQ = " + sSafePorhSeq + " and ITEMNO ='" + sSafeItemNo + "'";
+                string sQuery = "SELECT * FROM [" + sagePoporlTable + "] WHERE PORHSEQ = " + sSafePorhSeq + " and ITEMNO ='" + sSafeItemNo + "'";
 
-                View poDetails = RunSage300QueryableView(strView2Check);
-                poDetails.Browse(strView2Check, true);
+                View poDetails = RunSage300QueryableView(sQuery);
+                poDetails.Browse(sQuery, true);
 
                 // InternalSet is called with a fixed argument whose meaning is not shown here.
                 poDetails.InternalSet(256);
@@ -995,7 +994,7 @@ namespace BrateVex.Platform.BSPSage300
 
                                 
 
-                                string opFieldValType = string.Empty;
+                                string sValueFieldName = string.Empty;
                                 string currentField = innerNode.Name.LocalName;
                                 object sColumnValue = innerNode.Value;
 
@@ -1011,11 +1010,11 @@ namespace BrateVex.Platform.BSPSage300
                                     // VALUE.
                                     if (opFieldType.ToUpper() == "DATE")
                                     {
-                                        opFieldValType = "VALIFDATE";
+                                        sValueFieldName = "VALIFDATE";
                                     }
                                     else
                                     {
-                                        opFieldValType = SAGE_FIELD_VALUE;
+                                        sValueFieldName = SAGE_FIELD_VALUE;
                                     }
 
                                     //Set Optional Field Field Name Value
@@ -1027,7 +1026,7 @@ namespace BrateVex.Platform.BSPSage300
                                     bool bRecExists = myView.Read(false);
 
                                     //Set Value Corresponding to Optional Field Value
-                                    myView.Fields.FieldByName(opFieldValType).SetValue(sColumnValue, false);
+                                    myView.Fields.FieldByName(sValueFieldName).SetValue(sColumnValue, false);
 
                                     if (!bRecExists)
                                     {

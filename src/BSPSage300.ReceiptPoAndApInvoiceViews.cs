@@ -31,7 +31,6 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace("Enter function EnterReceiptHeaderView()");
             string sCurFieldName = null;
             object oCurFieldValue = null;
-            string iVdcode = string.Empty;
             string sPoNumber = string.Empty;
 
             // The line-number list lives only for this receipt. The finally block sets it back to
@@ -58,8 +57,7 @@ namespace BrateVex.Platform.BSPSage300
                         XElement curElement = element.Element(SAGE_FIELD_VDCODE);
                         if (curElement != null)
                         {
-                            iVdcode = curElement.Value;
-                            rcptView.Fields.FieldByName(SAGE_FIELD_VDCODE).SetValue(iVdcode, true);
+                            rcptView.Fields.FieldByName(SAGE_FIELD_VDCODE).SetValue(curElement.Value, true);
                         }
 
                         // PO0699 is looked up without a check. If it is not registered, the first
@@ -224,7 +222,7 @@ namespace BrateVex.Platform.BSPSage300
                     XElement curElement = element.Element(SAGE_FIELD_PONUMBER);
                     if (curElement != null)
                     {
-                        sPoNumber = curElement.Value.ToString();
+                        sPoNumber = curElement.Value;
                         if (_bDetailedLogging)
                             LogTrace(string.Format("Current PO is: {0}.", sPoNumber));
                     }
@@ -382,7 +380,7 @@ namespace BrateVex.Platform.BSPSage300
                 double edi_quantity = 0.0;
 
                 bool HasItem = false;
-                bool Mutliple = false;
+                bool bLineMatched = false;
                 bool completion = false;
 
                 bool bDeleteItem = false;
@@ -394,7 +392,7 @@ namespace BrateVex.Platform.BSPSage300
                     XElement curElement = element.Element(SAGE_FIELD_ITEMNO);
                     if (curElement != null)
                     {
-                        itemNumber = curElement.Value.ToString();
+                        itemNumber = curElement.Value;
                     }
                     if (_bDetailedLogging)
                         LogTrace(string.Format("Current item is: {0}.", itemNumber));
@@ -402,7 +400,7 @@ namespace BrateVex.Platform.BSPSage300
                     curElement = element.Element(SAGE_FIELD_PORLREV);
                     if (curElement != null)
                     {
-                        strLineNumber = curElement.Value.ToString();
+                        strLineNumber = curElement.Value;
                     }
 
                     curElement = element.Element(SAGE_FIELD_UNITCOST);
@@ -410,13 +408,13 @@ namespace BrateVex.Platform.BSPSage300
                     {
                         // The document writes numbers in the invariant form, such as "1.5". A
                         // malformed number throws and is wrapped below.
-                        edi_unitcost = Double.Parse(curElement.Value.ToString(), CultureInfo.InvariantCulture);
+                        edi_unitcost = Double.Parse(curElement.Value, CultureInfo.InvariantCulture);
                     }
 
                     curElement = element.Element(SAGE_FIELD_OQORDERED);
                     if (curElement != null)
                     {
-                        edi_quantity = Double.Parse(curElement.Value.ToString(), CultureInfo.InvariantCulture);
+                        edi_quantity = Double.Parse(curElement.Value, CultureInfo.InvariantCulture);
                     }
 
                     List<string> lstPOLineNumber;
@@ -466,7 +464,7 @@ namespace BrateVex.Platform.BSPSage300
 
                                     if (!string.IsNullOrEmpty(strLineNumber) && strLineNumber == strLineRev)
                                     {
-                                        Mutliple = true;
+                                        bLineMatched = true;
                                         break;
                                     }
                                     iItemCount = iItemCount + 1;
@@ -476,10 +474,10 @@ namespace BrateVex.Platform.BSPSage300
 
                                 // With no line number given, the item is accepted only when it
                                 // occurs exactly once. For example, two lines of item X with no
-                                // PORLREV leave Mutliple false, and the multiple-item error is
+                                // PORLREV leave bLineMatched false, and the multiple-item error is
                                 // thrown.
                                 if (string.IsNullOrEmpty(strLineNumber) && iItemCount == 1)
-                                    Mutliple = true;
+                                    bLineMatched = true;
                             }
 
                             // A zero acknowledged quantity means deletion only when line removal
@@ -491,7 +489,7 @@ namespace BrateVex.Platform.BSPSage300
 
                             if (HasItem)
                             {
-                                if (!Mutliple)
+                                if (!bLineMatched)
                                 {
                                     if (!string.IsNullOrEmpty(strLineNumber))
                                     {
@@ -631,8 +629,8 @@ namespace BrateVex.Platform.BSPSage300
                             else
                             {
 
-                                string strPORHSEQ = poDetailsView.Fields.FieldByName(SAGE_FIELD_PORLSEQ).Value.ToString();
-                                double sage_price = GetSage300POPrice(strPORHSEQ, itemNumber);
+                                string strPORLSEQ = poDetailsView.Fields.FieldByName(SAGE_FIELD_PORLSEQ).Value.ToString();
+                                double sage_price = GetSage300POPrice(strPORLSEQ, itemNumber);
 
                                 // Exact double comparison, so even a tiny rounding difference
                                 // counts as a mismatch.
@@ -887,7 +885,7 @@ namespace BrateVex.Platform.BSPSage300
                     XElement curElement = element.Element(SAGE_FIELD_CNTBTCH);
                     if (curElement != null)
                     {
-                        strBatch = curElement.Value.ToString();
+                        strBatch = curElement.Value;
                         if (_bDetailedLogging)
                             LogTrace(string.Format("Current Batch Number is: {0}.", strBatch));
 
@@ -952,13 +950,13 @@ namespace BrateVex.Platform.BSPSage300
                     {
                         // The vendor is set first so that the process commands below work on its
                         // defaults.
-                        apInvoiceView.Fields.FieldByName(SAGE_FIELD_IDVEND).SetValue(curElement.Value.ToString(), true);
+                        apInvoiceView.Fields.FieldByName(SAGE_FIELD_IDVEND).SetValue(curElement.Value, true);
                     }
 
                     curElement = element.Element(SAGE_FIELD_INVCDESC);
                     if (curElement != null)
                     {
-                        apInvoiceView.Fields.FieldByName(SAGE_FIELD_INVCDESC).SetValue(curElement.Value.ToString(), false);
+                        apInvoiceView.Fields.FieldByName(SAGE_FIELD_INVCDESC).SetValue(curElement.Value, false);
                     }
 
                     // Commands 7 and then 4 run in this order after the vendor and description are
@@ -1039,7 +1037,6 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace("Enter function EnterAPInvoiceDetails()");
             string sCurFieldName = null;
             object oCurFieldValue = null;
-            string iDistCode = string.Empty;
 
             try
             {
@@ -1068,8 +1065,7 @@ namespace BrateVex.Platform.BSPSage300
                         // because setting it may fill in defaults. Removing the element stops the
                         // loop from setting it a second time.
                         curElement.Remove();
-                        iDistCode = curElement.Value;
-                        apInvoiceLinesView.Fields.FieldByName(SAGE_FIELD_IDDIST).SetValue(iDistCode, true);
+                        apInvoiceLinesView.Fields.FieldByName(SAGE_FIELD_IDDIST).SetValue(curElement.Value, true);
                     }
                     else
                     {

@@ -137,10 +137,10 @@ namespace BrateVex.Platform.BSPSage300
                     while (view.Fetch(false))
                     {
                         xmlWriter.WriteStartElement(XML_ITEM);
-                        string iItemNamber = (string)view.Fields.FieldByName(SAGE_FIELD_FMTITEMNO).Value;
-                        string iItemDesc = (string)view.Fields.FieldByName("DESC").Value;
-                        xmlWriter.WriteElementString(SAGE_FIELD_ITEMNO, iItemNamber);
-                        xmlWriter.WriteElementString("DESC", iItemDesc);
+                        string sItemNumber = (string)view.Fields.FieldByName(SAGE_FIELD_FMTITEMNO).Value;
+                        string sItemDesc = (string)view.Fields.FieldByName("DESC").Value;
+                        xmlWriter.WriteElementString(SAGE_FIELD_ITEMNO, sItemNumber);
+                        xmlWriter.WriteElementString("DESC", sItemDesc);
                         xmlWriter.WriteEndElement();
                     }
                 }
@@ -701,9 +701,9 @@ namespace BrateVex.Platform.BSPSage300
             {
                 if (sAcctId != _sLastAcctId | sDocument != _sLastTxnType)
                 {
-                    string ssLocalConfigXML = RequestTransactionConfiguration(sAcctId, sDocument);
-                    LogTrace("GetPartnerLevelConfigSettings(); "+ sAcctId +";"+ sDocument+";"+ ssLocalConfigXML);
-                    _oConfigSettings.Add(ssLocalConfigXML, sAcctId, sDocument);
+                    string sLocalConfigXML = RequestTransactionConfiguration(sAcctId, sDocument);
+                    LogTrace("GetPartnerLevelConfigSettings(); "+ sAcctId +";"+ sDocument+";"+ sLocalConfigXML);
+                    _oConfigSettings.Add(sLocalConfigXML, sAcctId, sDocument);
                     _sLastAcctId = sAcctId;
                     _sLastTxnType = sDocument;
                 }
@@ -896,12 +896,12 @@ namespace BrateVex.Platform.BSPSage300
             _arInvoiceStructure.ChildList.Add(BT_Invoices_BatchHeader);
 
             //AR0033 - INVOICE-ITEM DETAILS (ARIBD)
-            //INVOICE ENTRY Middle child detial
+            //INVOICE ENTRY Middle child detail
             table = SAGE300TABLE_ARIBD_AR0033_Invoice_Details;
             view = SAGE300VIEW_AR0033_Invoice_Details;
             keyFields = new List<string>() { SAGE_FIELD_CNTBTCH, "CNTITEM" };
-            TableStructure BT_Invoices_Detial = new TableStructure(table, view, keyFields, _arInvoiceStructure);
-            _arInvoiceStructure.ChildList.Add(BT_Invoices_Detial);
+            TableStructure BT_Invoices_Detail = new TableStructure(table, view, keyFields, _arInvoiceStructure);
+            _arInvoiceStructure.ChildList.Add(BT_Invoices_Detail);
 
             //AR0034 - INVOICE PAYMENT SCHEDULES (ARIBS)
             //INVOICE ENTRY Middle child 
@@ -922,20 +922,20 @@ namespace BrateVex.Platform.BSPSage300
             // values are typed.
             _lsOptionalFieldTables.Add(view); // Flag for Optional Fields typing
 
-            //INVOICE ENTRY Middle child detial
+            //INVOICE ENTRY Middle child detail
             table = SAGE300TABLE_ARIBC_AR0031_Invoice_Batches;
             view = SAGE300VIEW_AR0031_Invoice_Batches;
             keyFields = new List<string>() { SAGE_FIELD_CNTBTCH };
             // The batch table appears twice in the tree: as a child of the header and again under
             // the details.
-            TableStructure BT_Invoices_BD = new TableStructure(table, view, keyFields, BT_Invoices_Detial);
-            BT_Invoices_Detial.ChildList.Add(BT_Invoices_BD);
+            TableStructure BT_Invoices_BD = new TableStructure(table, view, keyFields, BT_Invoices_Detail);
+            BT_Invoices_Detail.ChildList.Add(BT_Invoices_BD);
 
             table = SAGE300TABLE_ARIBDO_AR0401_Invoice_Detail_Optional_Fields;
             view = SAGE300VIEW_AR0401_Invoice_Detail_Optional_Fields;
             keyFields = new List<string>() { SAGE_FIELD_CNTBTCH, "CNTITEM", SAGE_FIELD_CNTLINE };
-            TableStructure BT_OptItemFields = new TableStructure(table, view, keyFields, BT_Invoices_Detial);
-            BT_Invoices_Detial.ChildList.Add(BT_OptItemFields);
+            TableStructure BT_OptItemFields = new TableStructure(table, view, keyFields, BT_Invoices_Detail);
+            BT_Invoices_Detail.ChildList.Add(BT_OptItemFields);
             _lsOptionalFieldTables.Add(view); //Flag for Optional Fields typing
 
             if (useConsolidation) 

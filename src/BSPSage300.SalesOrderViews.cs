@@ -283,7 +283,7 @@ namespace BrateVex.Platform.BSPSage300
         private void EnterOe0520View(Dictionary<string, View> views, XElement element, string sDocumentNumber)
         {
             LogTrace("Enter function EnterOe0520View()");
-            var curParam = (string)null;
+            string curParam = null;
             object curValue = null;
             try
             {
@@ -561,12 +561,12 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace("Exit function InsertTH0140View()");
         }
 
-        private void InsertTH0141View(View parentView, View TH0140View)
+        private void InsertTH0141View(View parentView, View TH0141View)
         {
             LogTrace("Enter function InsertTH0141View()");
             try
             {
-                TH0140View.Insert();
+                TH0141View.Insert();
                 CheckSage300Warnings("TH0140View Insert");
             }
             catch (Exception ex)
@@ -618,7 +618,7 @@ namespace BrateVex.Platform.BSPSage300
                         // does not set it a second time. PRIBASPRC, read later for price checks,
                         // then refers to this item.
                         s = element.Element(SAGE_FIELD_ITEM);
-                        var misterySku = element.Element(SAGE_FIELD_MISCCHARGE);
+                        var miscChargeElement = element.Element(SAGE_FIELD_MISCCHARGE);
 
                         if (s != null)
                         {
@@ -627,7 +627,7 @@ namespace BrateVex.Platform.BSPSage300
                             view.Fields.FieldByName(SAGE_FIELD_ITEM).SetValue(itemNumber,true);
                         }
 
-                        else if (misterySku == null)
+                        else if (miscChargeElement == null)
                         {
                             throw new Sage300Exception("An Item ID must be included to enter an item");
                         }
@@ -731,9 +731,9 @@ namespace BrateVex.Platform.BSPSage300
 
         private void SalesOrderHeaderUpdate(Dictionary<string, View> views, View ordersView, XElement element, string sDocumentNumber)
         {
-            var curParam = (string)null;
+            string curParam = null;
             object curValue = null;
-            Dictionary<String, String> ListCount = new Dictionary<string, string>();
+            Dictionary<String, String> existingLineItems = new Dictionary<string, string>();
             // Each change collects the items of its own lines.
             _dictSOItems.Clear();
             // The order is looked up by ORDNUMBER using key order 1. If no order with that number
@@ -766,21 +766,21 @@ namespace BrateVex.Platform.BSPSage300
                     }
                 }
 
-                View view_6;
-                views.TryGetValue(SAGE300VIEW_OE0500_Order_Details, out view_6);
+                View orderDetailsView;
+                views.TryGetValue(SAGE300VIEW_OE0500_Order_Details, out orderDetailsView);
                 //count and read the count
-                bool currentCount_6 = view_6.GoTop();
+                bool bHasLine = orderDetailsView.GoTop();
                 //loop to add the items to the dictionary
-                while (currentCount_6)
+                while (bHasLine)
                 {
                     // Existing lines are collected as LINENUM to ITEM before EnterViewInformation
                     // adds or changes lines. A duplicate LINENUM would make Dictionary.Add throw.
-                    string itemList = view_6.Fields.FieldByName(SAGE_FIELD_ITEM).Value.ToString();
-                    string lineNum = view_6.Fields.FieldByName(SAGE_FIELD_LINENUM).Value.ToString();
+                    string sLineItem = orderDetailsView.Fields.FieldByName(SAGE_FIELD_ITEM).Value.ToString();
+                    string lineNum = orderDetailsView.Fields.FieldByName(SAGE_FIELD_LINENUM).Value.ToString();
                     //add to the list
-                    view_6.Read(false);
-                    ListCount.Add(lineNum, itemList);
-                    currentCount_6 = view_6.GoNext();
+                    orderDetailsView.Read(false);
+                    existingLineItems.Add(lineNum, sLineItem);
+                    bHasLine = orderDetailsView.GoNext();
                 }
                 EnterViewInformation(views, element, sDocumentNumber);
                 if (_dictSOItems.Count > 0)
@@ -790,36 +790,36 @@ namespace BrateVex.Platform.BSPSage300
                     if (_sUpdateSoItemOption.Equals("Update All Items"))
                     {
                         bool executeRemoveCommand;
-                        foreach (string key in ListCount.Keys)
+                        foreach (string key in existingLineItems.Keys)
                         {                           
                             executeRemoveCommand = false;
-                            //если _dictSOItems еще не содержит этого ключа
-                            if (!_dictSOItems.Keys.Contains(ListCount[key]))
+                            //if _dictSOItems does not contain this item yet
+                            if (!_dictSOItems.Keys.Contains(existingLineItems[key]))
                             {
                                 executeRemoveCommand = true;
                             }
-                            else if (_dictSOItems.Keys.Contains(ListCount[key]) && !_dictSOItems[ListCount[key]].Contains(key))
+                            else if (_dictSOItems.Keys.Contains(existingLineItems[key]) && !_dictSOItems[existingLineItems[key]].Contains(key))
                             {
                                 //separate duplicated sku with same qty but different line number
                                 executeRemoveCommand = true;
                             }
                             if (executeRemoveCommand)
                             {
-                                var itemRecordContidions = "ITEM = \"" + ListCount[key] + "\" AND LINENUM = " + key;
+                                var itemRecordConditions = "ITEM = \"" + existingLineItems[key] + "\" AND LINENUM = " + key;
                                 // The browse narrows the details view to the single line with this
                                 // item and line number before it is deleted.
-                                view_6.Browse(itemRecordContidions, true);
-                                currentCount_6 = view_6.GoTop();
-                                if (currentCount_6)
+                                orderDetailsView.Browse(itemRecordConditions, true);
+                                bHasLine = orderDetailsView.GoTop();
+                                if (bHasLine)
                                 {
                                     // Any COMPLETE value other than "0" aborts the whole update
                                     // with an exception, so a completed line is never deleted.
-                                    if (!(view_6.Fields.FieldByName(SAGE_FIELD_COMPLETE).Value.ToString()).Equals("0"))
+                                    if (!(orderDetailsView.Fields.FieldByName(SAGE_FIELD_COMPLETE).Value.ToString()).Equals("0"))
                                     {
-                                        throw new Sage300Exception(string.Format(" Line Number [{0}] Item [{1}] is currently in “Completed” status and cannot be updated.", key, ListCount[key]));
+                                        throw new Sage300Exception(string.Format(" Line Number [{0}] Item [{1}] is currently in “Completed” status and cannot be updated.", key, existingLineItems[key]));
                                     }
-                                    view_6.Delete();
-                                    LogTrace(string.Format("Line Number:{0} Item:{1} is removed", key, ListCount[key]));
+                                    orderDetailsView.Delete();
+                                    LogTrace(string.Format("Line Number:{0} Item:{1} is removed", key, existingLineItems[key]));
                                 }
                             }
 
