@@ -66,7 +66,7 @@ namespace BrateVex.Platform.BSPSage300
 
             // Flattening to typed fields first lets the grouping below read each row without going
             // back to XML.
-            var WHArrLoop = from inv in res
+            var stockRows = from inv in res
                             select new
                             {
                                 ITEMNO = (string)inv.Element(SAGE_FIELD_ITEMNO),
@@ -104,7 +104,7 @@ namespace BrateVex.Platform.BSPSage300
             // one catalogue record. Every lookup is already grouped by item number, so each left
             // join finds at most one match and never multiplies records. An item with no prices,
             // units, taxes, options or alternates still comes through, with null in that slot.
-            var catalogArr = from inv in WHArrLoop
+            var catalogArr = from inv in stockRows
                              group inv by inv.ITEMNO into g
                              join arr in alternateArr on g.Key equals arr.ITEMNO into arrs //Left
                              from arr in arrs.DefaultIfEmpty()
@@ -158,7 +158,7 @@ namespace BrateVex.Platform.BSPSage300
             
             // ToList forces the whole join chain to run once, here, before the end trace is
             // logged.
-            List<XElement> _XItem = (from g in catalogArr
+            List<XElement> items = (from g in catalogArr
                                    select new XElement(XML_ITEM,
                                    new XElement(SAGE_FIELD_ITEMNO,             g.ITEMNO),
                                    new XElement(SAGE_FIELD_FMTITEMNO,          g.FMTITEMNO),
@@ -214,7 +214,7 @@ namespace BrateVex.Platform.BSPSage300
             LogTrace(String.Format(METHOD_END,NAMESPACE,"GroupCatalog"));
             // The list holds one element per distinct item number in res. It is empty when res is
             // empty.
-            return _XItem;
+            return items;
         }
     }
 }

@@ -13,13 +13,13 @@ namespace BrateVex.Platform.BSPSage300
         /// an A/R invoice, INVUNIQ_501 for an O/E invoice): the partner whose configuration tells
         /// how its invoices are consolidated. A key that matches no invoice is a Sage failure.
         /// </summary>
-        private string GetCompanyNameFromInvoice(string sDocumentNumber, string sDocumentType)
+        private string GetCustomerNumberFromInvoice(string sDocumentNumber, string sDocumentType)
         {
-            LogTrace("Enter function GetCompanyNameFromInvoice()");
+            LogTrace("Enter function GetCustomerNumberFromInvoice()");
 
             bool bARInvoice = sDocumentType == DOCUMENTTYPE_AR_INVOICE_DISPLAY;
             string sViewName = bARInvoice ? SAGE300VIEW_AR0032_Invoices : SAGE300VIEW_OE0420_Invoices;
-            string sCompanyName;
+            string sCustomerNumber;
             try
             {
                 var invoiceView = sage300DbLink.OpenView(sViewName);
@@ -35,15 +35,15 @@ namespace BrateVex.Platform.BSPSage300
                 {
                     throw new Exception(string.Format("{0} {1} does not exist.", sDocumentType, sDocumentNumber));
                 }
-                sCompanyName = invoiceView.Fields.FieldByName(bARInvoice ? AR_PARTNER_TOKENID : SAGE_FIELD_CUSTOMER).Value.ToString();
+                sCustomerNumber = invoiceView.Fields.FieldByName(bARInvoice ? AR_PARTNER_TOKENID : SAGE_FIELD_CUSTOMER).Value.ToString();
             }
             catch (Exception ex)
             {
                 throw new Sage300Exception(BuildSage300ExceptionString(ex), ex);
             }
 
-            LogTrace("Exit function GetCompanyNameFromInvoice()");
-            return sCompanyName;
+            LogTrace("Exit function GetCustomerNumberFromInvoice()");
+            return sCustomerNumber;
         }
 
         /// <summary>
@@ -51,11 +51,11 @@ namespace BrateVex.Platform.BSPSage300
         /// (ConsolidatedInvoices): FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC, or "" when the
         /// partner's invoices are not consolidated
         /// </summary>
-        private string GetInvoiceConsolidationSelection(string sDocumentType, string sCompanyName)
+        private string GetInvoiceConsolidationSelection(string sDocumentType, string sCustomerNumber)
         {
             LogTrace("Enter function GetInvoiceConsolidationSelection()");
 
-            GetPartnerLevelConfigSettings(sCompanyName, sDocumentType);
+            GetPartnerLevelConfigSettings(sCustomerNumber, sDocumentType);
             string sSelection = _oConfigSettings.GetValue(FRAMEWORK_PARAM_CONSOLIDATE_INVOICE).Trim();
             if (sSelection != FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC)
             {

@@ -48,7 +48,7 @@ namespace BrateVex.Platform.BSPSage300
                     throw new Exception("Order number can't be empty when need to update sales order");
                 }
 
-                string soOrderNo = listInvoicesHeader.Element(SAGE_FIELD_ORDRNBR).Value.ToString().Trim();
+                string soOrderNo = listInvoicesHeader.Element(SAGE_FIELD_ORDRNBR).Value.Trim();
                 sSoCondition = $"SELECT * FROM [{SAGE300TABLE_OEORDH_OE0520_Orders}] WHERE ORDNUMBER = '{soOrderNo.Replace("'", "''")}'";
                 if (string.IsNullOrEmpty(CheckSOExist(sSoCondition)))
                 {
@@ -78,8 +78,7 @@ namespace BrateVex.Platform.BSPSage300
             // be posted.
             listInvoices.Add(listInvoicesBatch);
             transaction.Add(listInvoices);
-            XElement appTxn = transaction;
-            CreateSage300APInvoice(appTxn, sCreatedInvoiceNo);
+            CreateSage300APInvoice(transaction, sCreatedInvoiceNo);
         }
 
         /// <summary>
@@ -209,7 +208,7 @@ namespace BrateVex.Platform.BSPSage300
             try
             {
                 string sViewName = SAGE300TABLE_PORCPH1_PO0700_PO_RECEIPT_HEADER;
-                string sRecieptNumber = string.Empty;
+                string sReceiptNumber = string.Empty;
 
                 List<string> successReceiptNo = new List<string>();
                 // Only receipts not yet complete (ISCOMPLETE <> 1) are returned, so a PO whose
@@ -225,10 +224,10 @@ namespace BrateVex.Platform.BSPSage300
 
                 while (view.Fetch(false))
                 {
-                    sRecieptNumber = view.Fields.FieldByName(SAGE_FIELD_RCPNUMBER).Value.ToString();
-                    if (!string.IsNullOrEmpty(sRecieptNumber))
+                    sReceiptNumber = view.Fields.FieldByName(SAGE_FIELD_RCPNUMBER).Value.ToString();
+                    if (!string.IsNullOrEmpty(sReceiptNumber))
                     {
-                        successReceiptNo.Add(sRecieptNumber);
+                        successReceiptNo.Add(sReceiptNumber);
                     }
                 }
 
@@ -355,7 +354,7 @@ namespace BrateVex.Platform.BSPSage300
 
             var bIsCustomerExists = this.FindExistCustomerByNumber(accID);
 
-            var autoCreateCustomerParentNode = this.GetXelementDecendantNode(txn, XML_CUSTOMER);
+            var autoCreateCustomerParentNode = this.GetXElementDescendantNode(txn, XML_CUSTOMER);
             string customerID = null;
             // A missing customer is fatal unless creation is enabled in the configuration.
             if (!bEnableCreateCustomer && !bIsCustomerExists)
@@ -371,7 +370,7 @@ namespace BrateVex.Platform.BSPSage300
                 // A customer matched by name, email or phone is reused instead of creating a
                 // duplicate.
                 customerID = FindExistCustomer(autoCreateCustomerParentNode);
-                var idcustNode = this.GetXelementDecendantNode(autoCreateCustomerParentNode, AR_PARTNER_TOKENID);
+                var idcustNode = this.GetXElementDescendantNode(autoCreateCustomerParentNode, AR_PARTNER_TOKENID);
 
                 if (customerID == null)
                 {
@@ -455,7 +454,7 @@ namespace BrateVex.Platform.BSPSage300
                 }
             }
 
-            XElement nameCustomerNode = GetXelementDecendantNode(custNode, "NAMECUST");
+            XElement nameCustomerNode = GetXElementDescendantNode(custNode, "NAMECUST");
             if (nameCustomerNode == null)
             {
                 nameCustomerNode = new XElement("NAMECUST", customerName);
@@ -489,12 +488,12 @@ namespace BrateVex.Platform.BSPSage300
             return nodeValue;
         }
 
-        private XElement GetXelementDecendantNode(XElement ele, string nodeName)
+        private XElement GetXElementDescendantNode(XElement ele, string nodeName)
         {
             return ele.Descendants().Where(childNodes => childNodes.Name.LocalName.Equals(nodeName)).FirstOrDefault();
         }
 
-        private string GetXelementDecendantValue(XElement ele, string nodeName)
+        private string GetXElementDescendantValue(XElement ele, string nodeName)
         {
             string nodeValue = null;
             XElement xNode = ele.Descendants().Where(childNodes => childNodes.Name.LocalName.Equals(nodeName)).FirstOrDefault();
@@ -545,39 +544,39 @@ namespace BrateVex.Platform.BSPSage300
             XElement customerNameNode = CombineCustomerName(custNode, custCreationVeriType);
             string sSQLStmt = "Select IDCUST,NAMECUST,EMAIL2,TEXTPHON1 From ARCUS Where NAMECUST = '{0}'";
             string message = "";
-            string cutomerName = null;
+            string customerName = null;
             string customerEmailAddr = null;
 
             switch (custCreationVeriType)
             {
                 case "Customer Name, Email":
                     LogTrace("customer criteria: Customer Name, Email");
-                    cutomerName = customerNameNode.Value;
+                    customerName = customerNameNode.Value;
 
-                    if (string.IsNullOrEmpty(cutomerName)) { message += " Customer Name"; }
-                    customerEmailAddr = GetXelementDecendantValue(custNode, "EMAIL2");
+                    if (string.IsNullOrEmpty(customerName)) { message += " Customer Name"; }
+                    customerEmailAddr = GetXElementDescendantValue(custNode, "EMAIL2");
                     if (string.IsNullOrEmpty(customerEmailAddr)) { message += " Email"; }
-                    cutomerName += " " + customerEmailAddr;
+                    customerName += " " + customerEmailAddr;
 
                     break;
 
                 case "Customer Name, Phone":
                     LogTrace("customer criteria: Customer Name, Phone");
-                    cutomerName = customerNameNode.Value;
+                    customerName = customerNameNode.Value;
 
-                    if (string.IsNullOrEmpty(cutomerName)) { message += " Customer Name"; }
-                    string customerPhoneNumber = GetXelementDecendantValue(custNode, "TEXTPHON1");
+                    if (string.IsNullOrEmpty(customerName)) { message += " Customer Name"; }
+                    string customerPhoneNumber = GetXElementDescendantValue(custNode, "TEXTPHON1");
                     if (string.IsNullOrEmpty(customerPhoneNumber)) { message += " Phone"; }
-                    cutomerName += " " + customerPhoneNumber;
+                    customerName += " " + customerPhoneNumber;
 
                     break;
 
                 case "Email":
                     LogTrace("customer criteria: Email");
-                    customerEmailAddr = GetXelementDecendantValue(custNode, "EMAIL2");
+                    customerEmailAddr = GetXElementDescendantValue(custNode, "EMAIL2");
 
                     if (string.IsNullOrEmpty(customerEmailAddr)) { message += " Email"; }
-                    cutomerName = customerEmailAddr;
+                    customerName = customerEmailAddr;
 
                     break;
 
@@ -595,10 +594,10 @@ namespace BrateVex.Platform.BSPSage300
 
             // The name node is overwritten with the combined key, so a created customer gets that
             // key as its name.
-            customerNameNode.Value = cutomerName;
+            customerNameNode.Value = customerName;
             string customerID = null;
             View view = this.sage300DbLink.OpenView("CS0120");
-            view.Browse(string.Format(sSQLStmt, cutomerName?.Replace("'", "''")), true);
+            view.Browse(string.Format(sSQLStmt, customerName?.Replace("'", "''")), true);
             view.InternalSet(256);
 
             // Every matching row is fetched and the last one wins, so with duplicate names the
@@ -629,7 +628,7 @@ namespace BrateVex.Platform.BSPSage300
             // below.
             if (saleOrderElement.Count() > 0)
             {
-                var customerNode = GetXelementDecendantNode(saleOrderElement.First(), SAGE_FIELD_CUSTOMER);
+                var customerNode = GetXElementDescendantNode(saleOrderElement.First(), SAGE_FIELD_CUSTOMER);
                 // Customer resolution runs before the lines are reversed and entered, because it
                 // removes the AR0024 block and may replace the CUSTOMER value.
                 var customerID = CreateSage300Customer(saleOrderElement.First(), customerNode == null ? null : customerNode.Value);
@@ -651,14 +650,14 @@ namespace BrateVex.Platform.BSPSage300
         /// <summary>
         /// Creates the sage300 shipment.
         /// </summary>
-        /// <param name="tnx">The TNX.</param>
+        /// <param name="txn">The TNX.</param>
         /// <param name="sDocumentNumber">The document number.</param>
-        private void CreateSage300Shipment(XElement tnx, string sDocumentNumber)
+        private void CreateSage300Shipment(XElement txn, string sDocumentNumber)
         {
             LogTrace("Enter function CreateSage300Shipment()");
             var viewDictionary = openAndComposeViews(Sage300ViewCompositions.ShipmentEntryViewDictionary);
             var shipmentElement = from childNodes
-                                  in tnx.Descendants()
+                                  in txn.Descendants()
                                   where childNodes.Name.LocalName == XML_SHIPMENT
                                   select childNodes;
 
@@ -670,14 +669,14 @@ namespace BrateVex.Platform.BSPSage300
         /// <summary>
         /// Creates the sage300 standard ASN.
         /// </summary>
-        /// <param name="tnx">The TNX.</param>
+        /// <param name="txn">The TNX.</param>
         /// <param name="sDocumentNumber">The document number.</param>
-        private void CreateSage300StandardASN(XElement tnx, string sDocumentNumber)
+        private void CreateSage300StandardASN(XElement txn, string sDocumentNumber)
         {
             LogTrace("Enter function CreateSage300StandardASN()");
             var viewDictionary = openAndComposeViews(Sage300ViewCompositions.ShipmentEntryViewDictionary);
             var standardASNElement = from childNodes
-                                     in tnx.Descendants()
+                                     in txn.Descendants()
                                      where childNodes.Name.LocalName == XML_STANDARD_ASN
                                      select childNodes;
             EnterViewInformation(viewDictionary, standardASNElement.First<XElement>(), sDocumentNumber);

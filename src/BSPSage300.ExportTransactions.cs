@@ -26,17 +26,17 @@ namespace BrateVex.Platform.BSPSage300
             string iidShipment = string.Empty;
             string sVendor = string.Empty;
             string sShipNo = string.Empty; 
-            string sLocation = string.Empty;
+            string sAmountField = string.Empty;
             string sDateShipped = string.Empty;
             iidShipment = SAGE_FIELD_SHIUNIQ;
             sVendor = OE_PARTNER_TOKENID;
             sShipNo = SAGE_FIELD_SHINUMBER;
-            sLocation = "SHINETWTX";
+            sAmountField = "SHINETWTX";
             sDateShipped = "SHIDATE";
             #endregion
 
             #region Build Where Clauses
-            List<string> SQLFields = new List<string> { iidShipment, sVendor, sShipNo, sLocation, sDateShipped };
+            List<string> SQLFields = new List<string> { iidShipment, sVendor, sShipNo, sAmountField, sDateShipped };
 
              #region Document Status Search
              // Spaces are removed and the status is upper-cased, so any spacing or case of a
@@ -116,7 +116,7 @@ namespace BrateVex.Platform.BSPSage300
                 string iid = string.Empty;
                 string vendor = string.Empty;
                 string shipNo = string.Empty;
-                string location = string.Empty;
+                string sAmount = string.Empty;
                 string dateStamp = string.Empty;
 
                 // The template "{0}_{1}" holds the unique-key field name, then the key value. With
@@ -133,14 +133,14 @@ namespace BrateVex.Platform.BSPSage300
                         break;
                 }
 
-                iid = string.Format(uniqueID, iidShipment, ((ACCPAC.Advantage.Field)oView.Fields.FieldByName(iidShipment)).Value.ToString());
-                vendor = ((ACCPAC.Advantage.Field)oView.Fields.FieldByName(sVendor)).Value.ToString();
-                shipNo = ((ACCPAC.Advantage.Field)oView.Fields.FieldByName(sShipNo)).Value.ToString();
-                location = ((ACCPAC.Advantage.Field)oView.Fields.FieldByName(sLocation)).Value.ToString();
+                iid = string.Format(uniqueID, iidShipment, oView.Fields.FieldByName(iidShipment).Value.ToString());
+                vendor = oView.Fields.FieldByName(sVendor).Value.ToString();
+                shipNo = oView.Fields.FieldByName(sShipNo).Value.ToString();
+                sAmount = oView.Fields.FieldByName(sAmountField).Value.ToString();
                 // The reformatting below needs the ship date as at least eight characters in
                 // YYYYMMDD order. A shorter value makes Substring throw
                 // ArgumentOutOfRangeException and ends the whole search.
-                dateStamp = ((ACCPAC.Advantage.Field)oView.Fields.FieldByName(sDateShipped)).Value.ToString();
+                dateStamp = oView.Fields.FieldByName(sDateShipped).Value.ToString();
 
                 //format: YYYYMMDD - YYYY-MM-DDT00:00:00
                 dateStamp = string.Format("{0}-{1}-{2}T00:00:00", 
@@ -148,7 +148,7 @@ namespace BrateVex.Platform.BSPSage300
                                    dateStamp.Substring(4, 2),
                                    dateStamp.Substring(6, 2));
 
-                SummaryTransactionList.Add(new SummaryTransaction(iid, vendor, sDocType, shipNo, location, dateStamp));
+                SummaryTransactionList.Add(new SummaryTransaction(iid, vendor, sDocType, shipNo, sAmount, dateStamp));
             } //end while
             #endregion //end Execute Query and Parse Results
 
@@ -648,8 +648,8 @@ namespace BrateVex.Platform.BSPSage300
             {
                 // The duplicate check uses the invoice number chosen above, which is the generated
                 // number when there is one.
-                bool multchkflag = this.CheckDuplicateInvoice(_sInvoiceNo);
-                if (!multchkflag)
+                bool bDuplicateInvoice = this.CheckDuplicateInvoice(_sInvoiceNo);
+                if (!bDuplicateInvoice)
                 {
                     //Create Invoices
                     CreateSage300Invoice(txn, nextDocNo);
@@ -675,7 +675,7 @@ namespace BrateVex.Platform.BSPSage300
         private void ExportPOReceiptandInvoice(XElement txn, string sTransactionType)
         {
             bool PartnerLevel = false;
-            bool PODRCrecpt = false;
+            bool bCreateReceipt = false;
             bool validateNonDrop = false;
             bool DupInvChk = false;
             _sDocumentType = DOCUMENTTYPE_PO_RECEIPTANDINVOICE;
@@ -685,7 +685,7 @@ namespace BrateVex.Platform.BSPSage300
             GetPartnerLevelConfigSettings(_sTransactionPartner, sTransactionType);
             PartnerLevel = _oConfigSettings.GetBoolValue(FRAMEWORK_PARTNER_LEVEL, false);
             _ = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_USE_NEXT_DOC_NO, true, PartnerLevel);
-            PODRCrecpt = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_CREATE_RECEIPT, true, PartnerLevel);
+            bCreateReceipt = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_CREATE_RECEIPT, true, PartnerLevel);
             validateNonDrop = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_VALIDATE_NON_DROPSHIP_PO, true, PartnerLevel);
             DupInvChk = _oConfigSettings.GetBoolValue(FRAMEWORK_PARAM_DUPLICATE_INV_CHK, true, PartnerLevel);
 
@@ -707,13 +707,13 @@ namespace BrateVex.Platform.BSPSage300
             XElement Invoicenode = Invoicenodestxn;
             //Build Receipt Transcation
 
-            IEnumerable<XElement> Invoicenodes1 = from childNodes in txn.Descendants()
+            IEnumerable<XElement> InvoiceHeaders = from childNodes in txn.Descendants()
                                                   where childNodes.Name.LocalName == SAGE300VIEW_PO0420_INVOICES_HEADER
                                                   select childNodes;
             string sPONumber = string.Empty;
-            if (Invoicenodes1 != null)
+            if (InvoiceHeaders != null)
             {
-                var InvNode = Invoicenodes1.First().Element(SAGE_FIELD_INVNUMBER);
+                var InvNode = InvoiceHeaders.First().Element(SAGE_FIELD_INVNUMBER);
                 // Two numbers are taken in turn, first for the receipt and then for the invoice.
                 // Swapping these calls swaps the numbers the two documents get.
                 Receiptnextdoc = GetNextDocNum(FRAMEWORK_PARAM_NEXT_DOC_NO, false);
@@ -730,9 +730,9 @@ namespace BrateVex.Platform.BSPSage300
                 {
                     throw new System.Exception("Invoice Number is not provided.");
                 }
-                if (Invoicenodes1.First().Element(SAGE_FIELD_PONUMBER) != null)
+                if (InvoiceHeaders.First().Element(SAGE_FIELD_PONUMBER) != null)
                 {
-                    sPONumber = Invoicenodes1.First().Element(SAGE_FIELD_PONUMBER).Value;
+                    sPONumber = InvoiceHeaders.First().Element(SAGE_FIELD_PONUMBER).Value;
                     if (!CheckPOExist(sPONumber))
                     {
                         throw new System.Exception(String.Format(ERROR_MESSAGE_PONUMBER_NOT_EXIST, sPONumber));
@@ -748,10 +748,10 @@ namespace BrateVex.Platform.BSPSage300
             _sDocumentTypeDisplay = "P/O Receipt";
             // A receipt is built only when receipt creation is enabled and no receipt already
             // exists for the PO. Otherwise only the invoice is processed.
-            if (PODRCrecpt == true && _ReceiptNoList.Count == 0)
+            if (bCreateReceipt == true && _ReceiptNoList.Count == 0)
             {
-                XElement Receiptnodetxn1 = new XElement(XML_ELEMENT_TRANSACTION);
-                XElement DataNode1 = new XElement(XML_RECEIPTINVOICE);
+                Receiptnodetxn = new XElement(XML_ELEMENT_TRANSACTION);
+                XElement ReceiptDataNode = new XElement(XML_RECEIPTINVOICE);
                 XElement ReceiptHeader = (from childNodes in txn.Descendants(SAGE300VIEW_PO0700_RECEIPTS_HEADER).ToList()
                                           select childNodes).First();
 
@@ -760,9 +760,8 @@ namespace BrateVex.Platform.BSPSage300
                 {
                     ReceiptHeader.Add(item);
                 }
-                DataNode1.Add(ReceiptHeader);
-                Receiptnodetxn1.Add(DataNode1);
-                Receiptnodetxn = Receiptnodetxn1;
+                ReceiptDataNode.Add(ReceiptHeader);
+                Receiptnodetxn.Add(ReceiptDataNode);
                 // With non-drop-ship validation on, the receipt is created only when
                 // CheckDropShipPO returns true for the PO. Otherwise no receipt is created, but
                 // the invoice still is.
@@ -783,8 +782,8 @@ namespace BrateVex.Platform.BSPSage300
             // This duplicate check follows the same rules as in ExportPOInvoice.
             if (DupInvChk)
             {
-                bool multchkflag = this.CheckDuplicateInvoice(_sInvoiceNo);
-                if (!multchkflag)
+                bool bDuplicateInvoice = this.CheckDuplicateInvoice(_sInvoiceNo);
+                if (!bDuplicateInvoice)
                 {
                     //Create Invoices
                     CreateSage300Invoice(Invoicenode, Invnextdoc);

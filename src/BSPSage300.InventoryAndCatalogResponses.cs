@@ -119,8 +119,8 @@ namespace BrateVex.Platform.BSPSage300
 
                 // The match is case-insensitive and uses the element's full text value, which here
                 // holds only the LOCATION column.
-                var foundCategory = listLocations.Where(e => e.Value.ToUpper() == code.ToUpper()).FirstOrDefault();
-                if (foundCategory == null)
+                var foundLocation = listLocations.Where(e => e.Value.ToUpper() == code.ToUpper()).FirstOrDefault();
+                if (foundLocation == null)
                 {
                     throw new Exception(string.Format("Cannot find Location {0} in Sage 300", code));
                 }
@@ -333,8 +333,7 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
             }
 
             //Price list
-            var listItemPrice = new List<XElement>();
-            listItemPrice = GetPriceArr();
+            var listItemPrice = GetPriceArr();
 
             foreach (var item in listInventory)
             {
@@ -393,10 +392,10 @@ where DPRICee.PRICELIST is not null";
                 string[] pricelists = _sPriceListCode.Split(';').Where(e => !string.IsNullOrEmpty(e.Trim())).Select(e => e.Trim()).ToArray();
                 // Single quotes are doubled before the codes are placed inside SQL string
                 // literals.
-                string pricelists1 = string.Join(",", pricelists.Select(e => e.Replace("'", "''")));
+                string escapedPriceLists = string.Join(",", pricelists.Select(e => e.Replace("'", "''")));
                 // The comma-joined list is turned into a quoted IN list, so "A,B" becomes
                 // ('A','B').
-                string plCriteria = string.Format(" and DPRICee.PRICELIST in ('{0}')", pricelists1.Replace(",", "','"));                
+                string plCriteria = string.Format(" and DPRICee.PRICELIST in ('{0}')", escapedPriceLists.Replace(",", "','"));                
                 sqlQueryPrice += plCriteria;
                 LogTrace(plCriteria);
 
@@ -406,14 +405,14 @@ where DPRICee.PRICELIST is not null";
             View view = this.RunSage300QueryableView(sqlQueryPrice);
             view.Browse(sqlQueryPrice, true);
             view.InternalSet(256);
-            var listItemLocation = new List<XElement>();
+            var listItemPrice = new List<XElement>();
             while ((view).Fetch(false))
             {
                 var xml = this.ViewToXML(view, "ItemPricing");
-                listItemLocation.Add(xml);
+                listItemPrice.Add(xml);
             }
             LogTrace(string.Format(METHOD_END, NAMESPACE, methodName));
-            return listItemLocation;
+            return listItemPrice;
         }
 
         private List<XElement> GetUnitArr()
@@ -431,12 +430,12 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
 
             // Units are left-joined, so a matching item with no ICUNIT rows still yields one row
             // with null unit columns.
-            string sqlQueryUnitArr1 = string.Format(@"select UNIT.ITEMNO, UNIT.UNIT, UNIT.CONVERSION 
+            string sqlQueryUnits = string.Format(@"select UNIT.ITEMNO, UNIT.UNIT, UNIT.CONVERSION 
 from ({0}) as ITEM
 left join (select ITEMNO,UNIT,CONVERSION from ICUNIT) UNIT on ITEM.ITEMNO =UNIT.ITEMNO ", sqlQueryUnitArr);
 
-            View view = this.RunSage300QueryableView(sqlQueryUnitArr1);
-            view.Browse(sqlQueryUnitArr1, true);
+            View view = this.RunSage300QueryableView(sqlQueryUnits);
+            view.Browse(sqlQueryUnits, true);
             view.InternalSet(256);
             var listItemUnitArr = new List<XElement>();
             while ((view).Fetch(false))
@@ -461,15 +460,15 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
 
             // Each tax authority row of an item is returned. The class descriptions are null when
             // no TXCLASS row matches the class and authority.
-            string sqlQueryTaxArr1 = string.Format(@"
+            string sqlQueryTaxes = string.Format(@"
 SELECT  ICITMTX.ITEMNO,ICITMTX.AUTHORITY,ICITMTX.SALESTAXCL,saleClass.[DESC] as SalesDesc, ICITMTX.PURCHTAXCL,purClass.[DESC] as PURDESC
   from ({0}) as ITEM
   left join [ICITMTX] on ITEM.ITEMNO=[ICITMTX].ITEMNO
   left join (select AUTHORITY,CLASSTYPE,CLASSAXIS,CLASS,[DESC] from [TXCLASS] where CLASSTYPE =1 and CLASSAXIS=2 ) as saleClass on [ICITMTX].SALESTAXCL=saleClass.CLASS and ICITMTX.AUTHORITY=saleClass.AUTHORITY
   left join (select AUTHORITY,CLASSTYPE,CLASSAXIS,CLASS,[DESC] from [TXCLASS] where CLASSTYPE =2 and CLASSAXIS=2 ) as purClass on [ICITMTX].PURCHTAXCL=purClass.CLASS and ICITMTX.AUTHORITY=purClass.AUTHORITY ", sqlQueryTaxArr);
 
-            View view = this.RunSage300QueryableView(sqlQueryTaxArr1);
-            view.Browse(sqlQueryTaxArr1, true);
+            View view = this.RunSage300QueryableView(sqlQueryTaxes);
+            view.Browse(sqlQueryTaxes, true);
             view.InternalSet(256);
             var listItemTaxArr = new List<XElement>();
             while ((view).Fetch(false))
@@ -494,15 +493,15 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
 
             // Option values are joined to their definitions. VALUE is filled only when the stored
             // value matches a defined value's VDESC.
-            string sqlQueryItemOpts1 = string.Format(@"
+            string sqlQueryItemOptions = string.Format(@"
 SELECT  ICITEMO.ITEMNO, ICITEMO.OPTFIELD as OPTFIELD,CSOPTFH.FDESC as FIELDDESC, CSOPTFD.VALUE, ICITEMO.VALUE as VALUEDESC
   from ({0}) as ITEM
   left join ICITEMO on ITEM.ITEMNO=ICITEMO.ITEMNO
   left join CSOPTFH ON ICITEMO.OPTFIELD=CSOPTFH.OPTFIELD
 left join CSOPTFD ON ICITEMO.OPTFIELD=CSOPTFD.OPTFIELD and ICITEMO.VALUE=CSOPTFD.VDESC", sqlQueryItemOpts);
 
-            View view = this.RunSage300QueryableView(sqlQueryItemOpts1);
-            view.Browse(sqlQueryItemOpts1, true);
+            View view = this.RunSage300QueryableView(sqlQueryItemOptions);
+            view.Browse(sqlQueryItemOptions, true);
             view.InternalSet(256);
             var listItemOptionsArr = new List<XElement>();
             while ((view).Fetch(false))
@@ -526,13 +525,13 @@ left join (select ITEMNO,VALUE,OPTFIELD from ICITEMO where OPTFIELD = 'ITEMTYPE'
 
             sqlQueryAltItems += this.BuildCriInventory();
 
-            string sqlQueryAltItems1 = string.Format(@"
+            string sqlQueryAlternateItems = string.Format(@"
 select Parent.ITEMNO, Child.FMTITEMNO as Alternate, Child.[DESC] as AltDesc from ({0}) as Parent
 inner join ICITEM Child ON Parent.ALTSET =Child.ALTSET and Parent.ITEMNO != Child.ITEMNO and Parent.ALTSET!=0
 ", sqlQueryAltItems);
 
-            View view = this.RunSage300QueryableView(sqlQueryAltItems1);
-            view.Browse(sqlQueryAltItems1, true);
+            View view = this.RunSage300QueryableView(sqlQueryAlternateItems);
+            view.Browse(sqlQueryAlternateItems, true);
             view.InternalSet(256);
             var listItemAlternateArr = new List<XElement>();
             while ((view).Fetch(false))

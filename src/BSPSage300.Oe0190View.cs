@@ -48,15 +48,15 @@ namespace BrateVex.Platform.BSPSage300
                         // existing one.
                         view.RecordGenerate(false);
 
-                        var element2 = element.Element(sageFieldName);
-                        if (element2 != null)
+                        var commentTypeElement = element.Element(sageFieldName);
+                        if (commentTypeElement != null)
                         {
                             // Removed from the element so the field loop below does not set
                             // COINTYPE a second time with the raw text.
-                            element2.Remove();
-                            sageFieldName = element2.Name.LocalName;
+                            commentTypeElement.Remove();
+                            sageFieldName = commentTypeElement.Name.LocalName;
 
-                            string commentType = element2.Value;
+                            string commentType = commentTypeElement.Value;
 
                             // Accepts the name or its code: COMMENT or 1 becomes 1, INSTRUCTION or
                             // 2 becomes 2; anything else aborts the line.

@@ -23,7 +23,7 @@ namespace BrateVex.Platform.BSPSage300
             try
             {
                 object obj = null;
-                bool keyExists;
+                bool bItemProcessed;
                 bool hasLotSerial = false;
                 string sageFieldName = string.Empty;
                 string sItemName = string.Empty;
@@ -39,7 +39,7 @@ namespace BrateVex.Platform.BSPSage300
 
                     if (_bDetailedLogging)
                     {
-                        LogTrace(string.Format("RecordClear View OE0691."));
+                        LogTrace("RecordClear View OE0691.");
                     }
 
                     try
@@ -50,12 +50,12 @@ namespace BrateVex.Platform.BSPSage300
                         int QtyShipped = 0;
 
                         // get the item name so we can update it, if it exists
-                        var nExtant = element.Element(SAGE_FIELD_ITEM);
+                        var itemElement = element.Element(SAGE_FIELD_ITEM);
                         // With no ITEM child the name stays empty, which selects the
                         // create-and-insert path below.
-                        if (nExtant != null)
+                        if (itemElement != null)
                         {
-                            sItemName = nExtant.Value.ToString();
+                            sItemName = itemElement.Value;
                         }
                         if (_bDetailedLogging)
                         {
@@ -109,28 +109,28 @@ namespace BrateVex.Platform.BSPSage300
                         {
                             hasLotSerial = true;
                         }
-                        var extant = element.Element(SAGE_FIELD_QTYSHIPPED);
-                        if (extant != null)
+                        var qtyElement = element.Element(SAGE_FIELD_QTYSHIPPED);
+                        if (qtyElement != null)
                         {
                             // A value that does not parse leaves QtyShipped as set by
                             // TryParseIntPlus; the result is only logged here.
-                            TryParseIntPlus(extant.Value.ToString(), out QtyShipped);
+                            TryParseIntPlus(qtyElement.Value, out QtyShipped);
                         }
                        
                         LogTrace(string.Format("Field {0} is: {1}.", SAGE_FIELD_QTYSHIPPED, QtyShipped));
 
-                        extant = element.Element(SAGE_FIELD_QTYORDERED);
-                        if (extant != null)
+                        qtyElement = element.Element(SAGE_FIELD_QTYORDERED);
+                        if (qtyElement != null)
                         {
-                            TryParseIntPlus(extant.Value.ToString(), out qtyOrdered);
+                            TryParseIntPlus(qtyElement.Value, out qtyOrdered);
                             LogTrace(string.Format("Field {0} is: {1}.", SAGE_FIELD_QTYORDERED, qtyOrdered));
                         }
-                        // keyExists stays false when the item is not in the dictionary, so the
+                        // bItemProcessed stays false when the item is not in the dictionary, so the
                         // first sighting of an item is processed and later ones are skipped.
-                        _dictItemHasBeenProcessed.TryGetValue(sItemName, out keyExists);
+                        _dictItemHasBeenProcessed.TryGetValue(sItemName, out bItemProcessed);
                         // Shipments and standard ASNs always write the fields; pick and pack
                         // writes an item only once, since its lines were already consolidated.
-                        if( _sDocumentType == DOCUMENTTYPE_SHIPMENT || _sDocumentType == DOCUMENTTYPE_SHIPMENT_ASN || (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && !keyExists)){
+                        if( _sDocumentType == DOCUMENTTYPE_SHIPMENT || _sDocumentType == DOCUMENTTYPE_SHIPMENT_ASN || (_sDocumentType == DOCUMENTTYPE_SHIPMENT_PICKANDPACK && !bItemProcessed)){
                         // for each XElement, populate the equivalent view
                         foreach (var e in element.Elements())
                         {
@@ -157,7 +157,7 @@ namespace BrateVex.Platform.BSPSage300
                                 if (!string.IsNullOrEmpty(sItemName))
                                 {
                                     view.Browse(stringfilter, true);
-                                    LogTrace(string.Format("browse OE0691"));
+                                    LogTrace("browse OE0691");
                                     gotOne = view.GoTop();
                                     LogTrace("gotone " + gotOne.ToString());
                                     LogTrace(string.Format("gotop View OE0691.", element.Name.LocalName));
@@ -254,7 +254,7 @@ namespace BrateVex.Platform.BSPSage300
 
                     // Runs the process command only for the first pass of an item that has lot or
                     // serial children.
-                    if (!keyExists)
+                    if (!bItemProcessed)
                     {
                         if (element.Descendants(SAGE300VIEW_OE0708_Shipment_Detail_Lot_Numbers).Any() || element.Descendants(SAGE300VIEW_OE0709_Shipment_Detail_Serial_Numbers).Any())
                         {
@@ -266,7 +266,7 @@ namespace BrateVex.Platform.BSPSage300
                     }
                
                     // If some transaction information exists, create the appropriate views and put the information
-                    if (!keyExists)
+                    if (!bItemProcessed)
                     {
                         // Child nodes such as lot and serial numbers are written after the line
                         // exists and has been processed.
@@ -277,7 +277,7 @@ namespace BrateVex.Platform.BSPSage300
 
                     // The shipped quantity is set again after lots and serials so the final Update
                     // stores the quantity from the XML.
-                    if (!keyExists & hasLotSerial && element.Element(SAGE_FIELD_QTYSHIPPED) != null)
+                    if (!bItemProcessed & hasLotSerial && element.Element(SAGE_FIELD_QTYSHIPPED) != null)
                     {
                         string QtyShippedTemp = element.Element(SAGE_FIELD_QTYSHIPPED).Value;
                         view.Fields.FieldByName(SAGE_FIELD_QTYSHIPPED).SetValue(QtyShippedTemp, false); //Dangerous call, Sage process SAGE_FIELD_QTYSHIPPED = ZERO during Insert but to remain transaction impotency if QtyShip={0} in processed.xml Here will be called
@@ -286,7 +286,7 @@ namespace BrateVex.Platform.BSPSage300
                     }
 
                     //but this will not need lotserial because it has already been updated previously
-                    if (!keyExists)
+                    if (!bItemProcessed)
                     {
                         // Saves the line, including the deferred shipped quantity, then rereads it
                         // so the view holds current values.

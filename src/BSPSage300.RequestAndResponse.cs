@@ -366,8 +366,8 @@ namespace BrateVex.Platform.BSPSage300
                 {
                     if (sDocumentType == DOCUMENTTYPE_AR_INVOICE_DISPLAY)
 					{
-						string companyName = GetCompanyNameFromInvoice(sDocumentNumber,DOCUMENTTYPE_AR_INVOICE_DISPLAY);
-                        string invoiceConsolidation = GetInvoiceConsolidationSelection(DOCUMENTTYPE_AR_INVOICE_DISPLAY, companyName);
+						string customerNumber = GetCustomerNumberFromInvoice(sDocumentNumber,DOCUMENTTYPE_AR_INVOICE_DISPLAY);
+                        string invoiceConsolidation = GetInvoiceConsolidationSelection(DOCUMENTTYPE_AR_INVOICE_DISPLAY, customerNumber);
 						bool useConsolidation = !String.IsNullOrWhiteSpace(invoiceConsolidation);
 
 						initializeARInvoiceImportStructure(useConsolidation);
@@ -388,8 +388,8 @@ namespace BrateVex.Platform.BSPSage300
                     }
                     else if (sDocumentType == DOCUMENTTYPE_OE_INVOICE_DISPLAY)
                     {
-						string companyName = GetCompanyNameFromInvoice(sDocumentNumber, DOCUMENTTYPE_OE_INVOICE_DISPLAY);
-						string invoiceConsolidation = GetInvoiceConsolidationSelection(DOCUMENTTYPE_OE_INVOICE_DISPLAY, companyName);
+						string customerNumber = GetCustomerNumberFromInvoice(sDocumentNumber, DOCUMENTTYPE_OE_INVOICE_DISPLAY);
+						string invoiceConsolidation = GetInvoiceConsolidationSelection(DOCUMENTTYPE_OE_INVOICE_DISPLAY, customerNumber);
 						bool useConsolidation = !String.IsNullOrWhiteSpace(invoiceConsolidation);
 
 						initializeOEInvoiceImportStructure(useConsolidation);

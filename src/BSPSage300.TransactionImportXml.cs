@@ -356,12 +356,12 @@ namespace BrateVex.Platform.BSPSage300
 		{
 			string sLotSerialSetting = string.Empty;
 			string sTransactionType = string.Empty;
-			XElement _rawTxnElement = TransactionViewToXml(sTransactionId, _oeShipmentStructure, "", true);
+			XElement rawTxnElement = TransactionViewToXml(sTransactionId, _oeShipmentStructure, "", true);
 
             // Check whether the document is of Pick and Pack
 		    try
 		    {		        
-		        sDocumentName = GetAsnType(_rawTxnElement);
+		        sDocumentName = GetAsnType(rawTxnElement);
             }
 		    catch (Exception exc)
 		    {
@@ -370,7 +370,7 @@ namespace BrateVex.Platform.BSPSage300
 
             //BEGINDOCUMENT
             XElement oeShipmentXml = new XElement(sDocumentName);
-			oeShipmentXml.Add(_rawTxnElement.Elements());
+			oeShipmentXml.Add(rawTxnElement.Elements());
 			try
 			{
 				string sCustomerId = oeShipmentXml.Descendants(OE_PARTNER_TOKENID).First().Value;
@@ -557,25 +557,25 @@ namespace BrateVex.Platform.BSPSage300
                                 }
                             }
 
-                            var NO_OF_PACKAGES = new XElement(XML_ELEMENT_NUMBEROFPACKAGES);
+                            var xeNumberOfPackages = new XElement(XML_ELEMENT_NUMBEROFPACKAGES);
 
                             if (numberOfPackages >= 1)
                             {
-                                NO_OF_PACKAGES.SetValue(numberOfPackages);
+                                xeNumberOfPackages.SetValue(numberOfPackages);
                             }
                             
                             // Place Number of Packages element after prior element
-                            List<XElement> list = oeXml.Elements().Cast<XElement>().ToList(); 
+                            List<XElement> list = oeXml.Elements().ToList(); 
                             var index = list.FindIndex(a => a.Name == prevElementName);
 
                             if (index >= 0)
                             {
-                                list.Insert(index + 1, NO_OF_PACKAGES);
+                                list.Insert(index + 1, xeNumberOfPackages);
                                 oeXml.ReplaceNodes(list);
                             }
                             else
                             {
-                                childXMLvalue.AddFirst(NO_OF_PACKAGES);                                
+                                childXMLvalue.AddFirst(xeNumberOfPackages);                                
                             }
                         }
                     }
@@ -769,7 +769,7 @@ WHERE PORHSEQ = {0}";
 
 							// replace component attribute with transaction attribute.
 							// Set element to desired Structure Element Name, e.g TH0602
-							xeLastComponentNode.Name = xeParentElement.Name.ToString();
+							xeLastComponentNode.Name = xeParentElement.Name;
 							// Insert Kit details
 							// SAGE_FIELD_COMPONENT FIELD --> SAGE_FIELD_ITEM Field
 							XElement xeChildItem = xeLastComponentNode.Element(SAGE_FIELD_COMPONENT);

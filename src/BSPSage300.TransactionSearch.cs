@@ -121,10 +121,9 @@ namespace BrateVex.Platform.BSPSage300
 
 
         /// <summary>
-        /// The parameter shadows the constant of the same name and becomes the document type
-        /// reported for every row.
+        /// The document type passed in is the one reported for every row.
         /// </summary>
-        private List<SummaryTransaction> getPOPurchaseOrderSearchResults(string DOCUMENTTYPE_PO_PURCHASE_ORDER_DISPLAY)
+        private List<SummaryTransaction> getPOPurchaseOrderSearchResults(string sDocType)
         {
             List<SummaryTransaction> lSummaryTransactions = new List<SummaryTransaction>();
    
@@ -137,7 +136,7 @@ namespace BrateVex.Platform.BSPSage300
 
             List<string> selectFields = new List<string> { _sDocSeqField, _sVendorField, _sDocNumberField, _sAmountField, _sDocDateField };
             List<string> whereclauseList = new List<string>();
-            string _sFrameWorkDocumentType = DOCUMENTTYPE_PO_PURCHASE_ORDER_DISPLAY;
+            string _sFrameWorkDocumentType = sDocType;
 
             switch (_sDocumentStatus.Replace(" ","").ToUpper())
             {
@@ -296,7 +295,7 @@ namespace BrateVex.Platform.BSPSage300
             List<string> lsWherClauseList = new List<string>( );
 
             string _sDocSeqField    = SAGE_FIELD_CNTBTCH;
-            string _sDocTypeField   = "CNTITEM";
+            string _sEntryField   = "CNTITEM";
             string _sVendorField    = AR_PARTNER_TOKENID;
             string _sDocNumberField = SAGE_FIELD_IDINVC;
             string _sAmountField    = "AMTNETTOT";
@@ -327,7 +326,7 @@ namespace BrateVex.Platform.BSPSage300
                     throw new NotImplementedException(string.Format(ERROR_MESSAGE_TRANSACTION_STATUS_SEARCH_NOT_IMPLEMENTED, _sDocumentType, _sDocumentStatus));
             }
 
-            lsQueryTablesList = new List<string> { _sDocSeqField, _sDocTypeField, _sVendorField, _sDocNumberField, _sAmountField, _sDocDateField, _sTypeField };
+            lsQueryTablesList = new List<string> { _sDocSeqField, _sEntryField, _sVendorField, _sDocNumberField, _sAmountField, _sDocDateField, _sTypeField };
 
             if (_sDocumentCriteria.Replace(" ", "").ToUpper() != MATCHCRITERIA_NONE)
             {
@@ -357,7 +356,7 @@ namespace BrateVex.Platform.BSPSage300
                 // The ID joins two key parts, the batch and the entry, with "~". For example
                 // CNTBTCH_12~CNTITEM_3. The batch number alone does not identify an AR document.
                 string _sTransID = _sDocSeqField     + "_" + v.Fields.FieldByName(_sDocSeqField).Value.ToString()
-                            + "~" + _sDocTypeField    + "_" + v.Fields.FieldByName(_sDocTypeField).Value.ToString() ;
+                            + "~" + _sEntryField    + "_" + v.Fields.FieldByName(_sEntryField).Value.ToString() ;
                 string _sPartner = v.Fields.FieldByName(_sVendorField).Value.ToString();
                 string _sDocNo = v.Fields.FieldByName(_sDocNumberField).Value.ToString();
                 string _sAmount = v.Fields.FieldByName(_sAmountField).Value.ToString();

@@ -111,7 +111,7 @@ namespace BrateVex.Platform.BSPSage300
         /// </summary>
         /// <param name="txn">An XML element for the transaction</param>
         /// <returns>The opened views, keyed by view ID</returns>
-        private Dictionary<string, View> openAndComposeViews_(XElement txn)
+        private Dictionary<string, View> openAndComposeViews(XElement txn)
         {
             var views = new Dictionary<string, View>();
             // Node names such as OE0691 are view IDs: two capital letters and four digits.

@@ -148,8 +148,8 @@ namespace BrateVex.Platform.BSPSage300
                 viewName = SAGE300VIEW_AR0024_Customers;
                 List<string> lsPrimIndex15 = new List<string> { SAGE_FIELD_CUSTOMER };
                 List<string> lsPrimIndex15New = new List<string> { "CUST" };
-                // Customer records use two key lists: CUSTOMER for the table and CUST for the
-                // view. The two-list constructor keeps both names.
+                // Customer records are keyed by the header's CUSTOMER, which THCUSTM names CUST.
+                // The two-list constructor keeps both names.
                 TableStructure CustRec = new TableStructure(tableName, viewName, lsPrimIndex15, lsPrimIndex15New, parent: _oeInvoiceStructure);
                 _oeInvoiceStructure.ChildList.Add(CustRec);
                 //----------------------------------
@@ -374,39 +374,37 @@ namespace BrateVex.Platform.BSPSage300
             tableName = SAGE300TABLE_POPORH2_PO0620_PURCHASE_ORDER;
             viewName = SAGE300VIEW_PO0620_PURCHASE_ORDER;
             List<string> lsPrimIndex0 = new List<string>() { SAGE_FIELD_PORHSEQ };
-            TableStructure po_DetailRec = new TableStructure(tableName, viewName, lsPrimIndex0, parent: _poPurchaseOrderStructure);
-            _poPurchaseOrderStructure.ChildList.Add(po_DetailRec);
+            TableStructure po_Header2Rec = new TableStructure(tableName, viewName, lsPrimIndex0, parent: _poPurchaseOrderStructure);
+            _poPurchaseOrderStructure.ChildList.Add(po_Header2Rec);
             //---------------------------------------------
             tableName = SAGE300TABLE_POPORL_PO0630_PO_DETAIL;
             viewName = SAGE300VIEW_PO0630_PO_Details;
             List<string> lsPrimIndex1 = new List<string>() { SAGE_FIELD_PORHSEQ };
-            // The detail table is added straight under the header, even though the variable name
-            // suggests comments.
-            TableStructure po_CommInstr = new TableStructure(tableName, viewName, lsPrimIndex1, parent: _poPurchaseOrderStructure);
-            _poPurchaseOrderStructure.ChildList.Add(po_CommInstr);
+            // The detail table is added straight under the header.
+            TableStructure po_DetailRec = new TableStructure(tableName, viewName, lsPrimIndex1, parent: _poPurchaseOrderStructure);
+            _poPurchaseOrderStructure.ChildList.Add(po_DetailRec);
             //---------------------------------------------
             tableName = SAGE300TABLE_POPORR_PO0632_PO_Requisitions;
             viewName = SAGE300VIEW_PO0632_PO_Requisitions;
             List<string> lsPrimIndex2 = new List<string>() { SAGE_FIELD_PORHSEQ };
-            TableStructure po_TermInstr = new TableStructure(tableName, viewName, lsPrimIndex2, parent: _poPurchaseOrderStructure);
-            _poPurchaseOrderStructure.ChildList.Add(po_TermInstr);
+            TableStructure po_Requisition = new TableStructure(tableName, viewName, lsPrimIndex2, parent: _poPurchaseOrderStructure);
+            _poPurchaseOrderStructure.ChildList.Add(po_Requisition);
             ////---------------------------------------------
             tableName = SAGE300TABLE_POPORHO_PO0623_PO_Optional_Fields;
             viewName = SAGE300VIEW_PO0623_PO_Optional_Fields;
             List<string> lsPrimIndex3 = new List<string>() { SAGE_FIELD_PORHSEQ };
-            TableStructure po_Quote = new TableStructure(tableName, viewName, lsPrimIndex3, parent: _poPurchaseOrderStructure);
-            _poPurchaseOrderStructure.ChildList.Add(po_Quote);
+            TableStructure po_OptionalField = new TableStructure(tableName, viewName, lsPrimIndex3, parent: _poPurchaseOrderStructure);
+            _poPurchaseOrderStructure.ChildList.Add(po_OptionalField);
             //---------------------------------------------
             tableName = SAGE300TABLE_POPORC_PO0610_PO_Comments;
             viewName = SAGE300VIEW_PO0610_PO_Comments;
             List<string> lsPrimIndex4 = new List<string>() { SAGE_FIELD_PORHSEQ, "PORCSEQ" };
             // The parent argument is the header, but the node is added to the detail node's
-            // ChildList. Code that walks Parent and code that walks ChildList will therefore not
-            // see the same tree for this node.
-            TableStructure po_OptionalField = new TableStructure(tableName, viewName, lsPrimIndex4, parent: _poPurchaseOrderStructure);
+            // ChildList.
+            TableStructure po_Comment = new TableStructure(tableName, viewName, lsPrimIndex4, parent: _poPurchaseOrderStructure);
             // Comments are keyed by the header sequence and the comment sequence, so one order can
             // hold several comment rows.
-            po_CommInstr.ChildList.Add(po_OptionalField);
+            po_DetailRec.ChildList.Add(po_Comment);
             ////---------------------------------------------
             tableName = SAGE300TABLE_POPORLO_PO0633_PO_Detail_Optional_Fields;
             viewName = SAGE300VIEW_PO0633_PO_Detail_Optional_Fields;
@@ -414,9 +412,9 @@ namespace BrateVex.Platform.BSPSage300
             // field.
             List<string> lsPrimIndex5 = new List<string>() { SAGE_FIELD_PORHSEQ, SAGE_FIELD_PORLREV };
             TableStructure po_DetOptionalField = new TableStructure(tableName, viewName, lsPrimIndex5, parent: _poPurchaseOrderStructure);
-            // This node also has the header as its Parent but sits in the detail node's ChildList.
+            // This node too is given the header as parent but sits in the detail node's ChildList.
             // Unlike the OE layouts, no purchase order view is added to the optional field list.
-            po_CommInstr.ChildList.Add(po_DetOptionalField);
+            po_DetailRec.ChildList.Add(po_DetOptionalField);
         }
 
         //------------------------------------------------------------------------------
@@ -542,8 +540,7 @@ namespace BrateVex.Platform.BSPSage300
                 viewName = SAGE300VIEW_AR0024_Customers;
                 List<string> lsPrimIndex15 = new List<string> { SAGE_FIELD_CUSTOMER };
                 List<string> lsPrimIndex15New = new List<string> { "CUST" };
-                // Customer records use separate key lists for the table (CUSTOMER) and the view
-                // (CUST).
+                // Customer records are keyed by the header's CUSTOMER, which THCUSTM names CUST.
                 TableStructure CustRec = new TableStructure(tableName, viewName, lsPrimIndex15, lsPrimIndex15New, parent: _oeShipmentStructure);
                 _oeShipmentStructure.ChildList.Add(CustRec);
                 //----------------------------------
