@@ -10,7 +10,7 @@ namespace BrateVex.Platform.BSPSage300
         /// <summary>
         /// Write shipment notes to the SalesOrder Views
         /// </summary>
-        /// <param name="view">A collection of ACCPAC Views</param>
+        /// <param name="views">A collection of ACCPAC Views</param>
         /// <param name="element">An XML Element containing the shipping information to write</param>
         /// <param name="sDocumentNumber">The ACCPAC document number</param>
         /// <remarks>[COINTYPE] can be “COMMENT” or “INSTRUCTION”</remarks>

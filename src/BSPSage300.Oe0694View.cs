@@ -7,7 +7,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Package (OE0694) node
+        /// Process a Multiple Orders to Shipment (OE0694) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -16,8 +16,8 @@ namespace BrateVex.Platform.BSPSage300
         {
             LogTrace("Enter function EnterOe0694View()");
             
-            // The package node has no fields of its own to set here; its content goes to the
-            // shared view writer.
+            // The multiple-orders node has no fields of its own to set here; its content goes to
+            // the shared view writer.
             EnterViewInformation(view, element, sDocumentNumber);
 
             LogTrace("Exit function EnterOe0694View()");

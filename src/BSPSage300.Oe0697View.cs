@@ -7,7 +7,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Charges (OE0697) node
+        /// Process a Shipment Day End Detail (OE0697) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -16,8 +16,8 @@ namespace BrateVex.Platform.BSPSage300
         {
             LogTrace("Enter function EnterOe0697View()");
 
-            // The charges node needs no special handling and goes straight to the shared view
-            // writer.
+            // The day-end detail node needs no special handling and goes straight to the shared
+            // view writer.
             EnterViewInformation(view, element, sDocumentNumber);
 
             LogTrace("Exit function EnterOe0697View()");

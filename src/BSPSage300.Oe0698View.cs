@@ -7,7 +7,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Order Immediate Payment (OE0698) node
+        /// Process a Shipment Day End (OE0698) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -16,7 +16,7 @@ namespace BrateVex.Platform.BSPSage300
         {
             LogTrace("Enter function EnterOe0698View()");
 
-            // The immediate payment node needs no special handling and goes to the shared view
+            // The day-end node needs no special handling and goes to the shared view
             // writer.
             EnterViewInformation(view, element, sDocumentNumber);
 

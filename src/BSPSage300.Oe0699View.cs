@@ -7,7 +7,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Trade Discount (OE0699) node
+        /// Process a Shipment Day End Detail of Detail (OE0699) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -16,8 +16,8 @@ namespace BrateVex.Platform.BSPSage300
         {
             LogTrace("Enter function EnterOe0699View()");
 
-            // The trade discount node needs no special handling and goes to the shared view
-            // writer.
+            // The day-end detail-of-detail node needs no special handling and goes to the shared
+            // view writer.
             EnterViewInformation(view, element, sDocumentNumber);
 
             LogTrace("Exit function EnterOe0699View()");

@@ -7,7 +7,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Optional Field Entry Box (OE0702) node
+        /// Process a Shipment Detail Optional Field (OE0702) node
         /// </summary>
         /// <param name="views">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>

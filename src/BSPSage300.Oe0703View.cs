@@ -7,7 +7,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Bill of Lading (OE0703) node
+        /// Process a Shipment Kitting Detail (OE0703) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -15,7 +15,7 @@ namespace BrateVex.Platform.BSPSage300
         private void EnterOe0703View(Dictionary<string, View> view, XElement element, string sDocumentNumber)
         {
             LogTrace("Enter function EnterOe0703View()");
-            // The bill of lading node needs no special handling and goes to the shared view
+            // The kitting detail node needs no special handling and goes to the shared view
             // writer.
             EnterViewInformation(view, element, sDocumentNumber);
             LogTrace("Exit function EnterOe0703View()");

@@ -8,7 +8,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Cash Receipt (OE0705) node
+        /// Process a Shipment BOM Detail (OE0705) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -16,7 +16,7 @@ namespace BrateVex.Platform.BSPSage300
         private void EnterOe0705View(Dictionary<string, View> view, XElement element, string sDocumentNumber)
         {
             LogTrace("Enter function EnterOe0705View()");
-            // The cash receipt node needs no special handling and goes to the shared view writer.
+            // The BOM detail node needs no special handling and goes to the shared view writer.
             EnterViewInformation(view, element, sDocumentNumber);
             LogTrace("Exit function EnterOe0705View()");
         }

@@ -8,7 +8,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Military (OE0706) node
+        /// Process a Shipment Kitting Serial Number (OE0706) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -16,7 +16,7 @@ namespace BrateVex.Platform.BSPSage300
         private void EnterOe0706View(Dictionary<string, View> view, XElement element, string sDocumentNumber)
         {
             LogTrace("Enter function EnterOe0706View()");
-            // The military node needs no special handling and goes to the shared view writer.
+            // The kitting serial node needs no special handling and goes to the shared view writer.
             EnterViewInformation(view, element, sDocumentNumber);
             LogTrace("Exit function EnterOe0706View()");
         }

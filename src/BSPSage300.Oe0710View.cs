@@ -8,7 +8,7 @@ namespace BrateVex.Platform.BSPSage300
     public partial class BSPSage300
     {
         /// <summary>
-        /// Process a Shipment Discrepancy (OE0710) node
+        /// Process a Shipment Prepayment (OE0710) node
         /// </summary>
         /// <param name="view">A collection of ACCPAC views</param>
         /// <param name="element">An XML element for a shipment header</param>
@@ -17,7 +17,7 @@ namespace BrateVex.Platform.BSPSage300
         {
             LogTrace("Enter function EnterOe0710View()");
 
-            // The discrepancy node needs no special handling and goes to the shared view writer.
+            // The prepayment node needs no special handling and goes to the shared view writer.
             EnterViewInformation(view, element, sDocumentNumber);
 
             LogTrace("Exit function EnterOe0710View()");

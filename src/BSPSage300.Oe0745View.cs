@@ -10,7 +10,7 @@ namespace BrateVex.Platform.BSPSage300
         /// <summary>
         /// Write shipment payment schedule information to the SalesOrder Views
         /// </summary>
-        /// <param name="view">A collection of ACCPAC Views</param>
+        /// <param name="views">A collection of ACCPAC Views</param>
         /// <param name="element">An XML Element containing the shipping information to write</param>
         /// <param name="sDocumentNumber">The ACCPAC document number</param>
         private void EnterOe0745View(Dictionary<string, View> views, XElement element, string sDocumentNumber)
