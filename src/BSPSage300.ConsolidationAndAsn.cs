@@ -48,7 +48,7 @@ namespace BrateVex.Platform.BSPSage300
 
         /// <summary>
         /// The consolidation that the partner's configuration for the document type selects
-        /// (ConsolidatedInvoices): FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC, or "" when the
+        /// (ConsolidatedInvoices): FRAMEWORK_CONSOLIDATED_INVOICE_PO_AND_DC, or "" when the
         /// partner's invoices are not consolidated
         /// </summary>
         private string GetInvoiceConsolidationSelection(string sDocumentType, string sCustomerNumber)
@@ -57,7 +57,7 @@ namespace BrateVex.Platform.BSPSage300
 
             GetPartnerLevelConfigSettings(sCustomerNumber, sDocumentType);
             string sSelection = _oConfigSettings.GetValue(FRAMEWORK_PARAM_CONSOLIDATE_INVOICE).Trim();
-            if (sSelection != FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC)
+            if (sSelection != FRAMEWORK_CONSOLIDATED_INVOICE_PO_AND_DC)
             {
                 sSelection = string.Empty;
             }
@@ -80,7 +80,7 @@ namespace BrateVex.Platform.BSPSage300
             bool bAsn = sDocumentType == DOCUMENTTYPE_ASN_DISPLAY;
             string sSelection = _oConfigSettings.GetValue(bAsn ? FRAMEWORK_PARAM_CONSOLIDATE_ASN : FRAMEWORK_PARAM_CONSOLIDATE_INVOICE).Trim();
             bool bByPO = bAsn && sSelection == FRAMEWORK_CONSOLIDATED_ASN_PO;
-            bool bByPOAndDC = bAsn ? sSelection == FRAMEWORK_CONSOLIDATED_ASN_PO_DC : sSelection == FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC;
+            bool bByPOAndDC = bAsn ? sSelection == FRAMEWORK_CONSOLIDATED_ASN_PO_DC : sSelection == FRAMEWORK_CONSOLIDATED_INVOICE_PO_AND_DC;
 
             string sPONumber = string.Empty;
             string sDCCode = string.Empty;

@@ -279,9 +279,9 @@ namespace BrateVex.Platform.BSPSage300
                     // stores the quantity from the XML.
                     if (!bItemProcessed & hasLotSerial && element.Element(SAGE_FIELD_QTYSHIPPED) != null)
                     {
-                        string QtyShippedTemp = element.Element(SAGE_FIELD_QTYSHIPPED).Value;
-                        view.Fields.FieldByName(SAGE_FIELD_QTYSHIPPED).SetValue(QtyShippedTemp, false); //Dangerous call, Sage process SAGE_FIELD_QTYSHIPPED = ZERO during Insert but to remain transaction impotency if QtyShip={0} in processed.xml Here will be called
-                        LogTrace("OE0691 SAGE_FIELD_QTYSHIPPED " + QtyShippedTemp.ToString());
+                        string sQtyShipped = element.Element(SAGE_FIELD_QTYSHIPPED).Value;
+                        view.Fields.FieldByName(SAGE_FIELD_QTYSHIPPED).SetValue(sQtyShipped, false); //Dangerous call, Sage process SAGE_FIELD_QTYSHIPPED = ZERO during Insert but to remain transaction impotency if QtyShip={0} in processed.xml Here will be called
+                        LogTrace("OE0691 SAGE_FIELD_QTYSHIPPED " + sQtyShipped);
 
                     }
 

@@ -810,7 +810,7 @@ namespace BrateVex.Platform.BSPSage300
             string f = null;
             // The package line counter restarts at 1 for each package, so TH0141 lines are
             // numbered within their package.
-            _sage300field_PKLINENO = 1; //Print line 1 
+            _sage300Field_PKLINENO = 1; //Print line 1 
             try
             {
                 View myView;
@@ -925,8 +925,8 @@ namespace BrateVex.Platform.BSPSage300
                                     }
                                 }
                             }
-                            myView.Fields.FieldByName(SAGE_FIELD_PKLINENO).SetValue(_sage300field_PKLINENO.ToString(), true);
-                            _sage300field_PKLINENO += 1;
+                            myView.Fields.FieldByName(SAGE_FIELD_PKLINENO).SetValue(_sage300Field_PKLINENO.ToString(), true);
+                            _sage300Field_PKLINENO += 1;
 
                         }
                         catch (Exception ex)

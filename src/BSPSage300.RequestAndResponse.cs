@@ -32,7 +32,7 @@ namespace BrateVex.Platform.BSPSage300
                 // falls through and is treated as an ordinary location code.
                 if (_sLocation_i == "NULL")
                 {
-                    lstFilter.Add($" LOCATION IS NULL");
+                    lstFilter.Add(" LOCATION IS NULL");
                 }
                 else
                 {
@@ -125,7 +125,7 @@ namespace BrateVex.Platform.BSPSage300
             xmlWriter.WriteAttributeString(RESPONSE_DATA_MODE_ATTRIBUTE, RESPONSE_DATA_MODE_XML);
             XmlDocument xmlBspFrameworkResponse = new XmlDocument();
 
-            if (view is null == false)
+            if (view != null)
             {
                 if (SyncPerformed == SyncType.Item)
                 {
@@ -326,7 +326,7 @@ namespace BrateVex.Platform.BSPSage300
                 View integrationView = sage300DbLink.OpenView("CS0120");
                 // The query's only purpose is to test whether the integration tables exist. Any
                 // exception from opening the view or browsing it is taken to mean they do not.
-                string sFilterTC = string.Format("Select count(1) From THSHSH ");
+                string sFilterTC = "Select count(1) From THSHSH ";
                 if (!string.IsNullOrEmpty(sFilterTC))
                 {
                     integrationView.Browse(sFilterTC, true);
@@ -460,7 +460,7 @@ namespace BrateVex.Platform.BSPSage300
 
                 // The transaction key and the drill-back ID are both the unchanged document
                 // number, which still includes any prefix.
-                if (xTransactionRoot is null == false)
+                if (xTransactionRoot != null)
                 {
                     writer.WriteStartElement(XML_ELEMENT_TRANSACTION);
                     writer.WriteAttributeString(XML_ELEMENT_TRANSACTIONKEY, sTransId);
@@ -513,7 +513,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             LogTrace(string.Format(MSG_LOG_FRAMEWORK_REQUEST, xLogRequest.OuterXml));
 
-            if (xRequest is null == false)
+            if (xRequest != null)
             {
                 XmlNode xConfig = xRequest.SelectSingleNode(".");
                 if (xConfig != null)

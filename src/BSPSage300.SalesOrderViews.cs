@@ -358,7 +358,7 @@ namespace BrateVex.Platform.BSPSage300
                             // and order number.
                             if (views.TryGetValue(SAGE300VIEW_THORDX_TH0160_OrderInfo, out TH0160View))
                             {
-                                InsertTH0160(ordersView, TH0160View);
+                                InsertTH0160View(ordersView, TH0160View);
                             }
                             
                         }
@@ -469,9 +469,9 @@ namespace BrateVex.Platform.BSPSage300
             return phone.Substring(0, 3) + "   " + phone.Substring(3);
         }
 
-        private void InsertTH0160(View ordersView, View TH0160View)
+        private void InsertTH0160View(View ordersView, View TH0160View)
         {
-            LogTrace("Enter function InsertTH0160()");
+            LogTrace("Enter function InsertTH0160View()");
             // The key fields are copied from the order just inserted, so this must run after
             // ordersView.Insert.
             var value = ordersView.Fields.FieldByName(SAGE_FIELD_ORDUNIQ).Value;
@@ -485,7 +485,7 @@ namespace BrateVex.Platform.BSPSage300
 
             TH0160View.Insert();
             CheckSage300Warnings("TH0160View Insert");
-            LogTrace("Exit function InsertTH0160()");
+            LogTrace("Exit function InsertTH0160View()");
         }
 
         private void InsertTH0170View(View parentView, View TH0170View)

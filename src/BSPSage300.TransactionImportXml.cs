@@ -384,7 +384,7 @@ namespace BrateVex.Platform.BSPSage300
 						sTransactionType = DOCUMENTTYPE_ASN_PICKANDPACK_DISPLAY;
 						break;					
 					case ASN_TYPE_NOPACK:
-						sTransactionType = DOCUMENTTYPE_ASN_NOPACKASN_DISPLAY;
+						sTransactionType = DOCUMENTTYPE_ASN_NOPACK_DISPLAY;
 						break;
 				}
 

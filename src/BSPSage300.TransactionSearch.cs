@@ -17,7 +17,7 @@ namespace BrateVex.Platform.BSPSage300
         private String _sage300Field_ORDNUMBER = String.Empty; 
         private String _sage300Field_PONUMBER = String.Empty;
         private Int32 _sage300Field_PACKNO = 1;
-        private Int32 _sage300field_PKLINENO = 1;
+        private Int32 _sage300Field_PKLINENO = 1;
 
         readonly Regex viewRegex = new Regex("^[A-Z]{2}[0-9]{4}");
         private String _password = String.Empty;
@@ -108,7 +108,7 @@ namespace BrateVex.Platform.BSPSage300
                 case DOCUMENTTYPE_ASN:
                     lSummaryTransactions.AddRange(getOEShipmentSearchResults(DOCUMENTTYPE_ASN_DISPLAY));
                     break;
-                case DOCUMENTTYPE_PURCHASE_ORDER:
+                case DOCUMENTTYPE_PO_PURCHASE_ORDER:
                     lSummaryTransactions.AddRange(getPOPurchaseOrderSearchResults(DOCUMENTTYPE_PO_PURCHASE_ORDER_DISPLAY));
                     break;
                 default:

@@ -94,7 +94,7 @@ namespace BrateVex.Platform.BSPSage300
         /// These three texts are compared with the consolidation option values. They must match the
         /// configured option text exactly, spaces and case included.
         /// </summary>
-        private const string FRAMEWORK_CONSOLIDATED_INVOICE_PO_And_DC = "PO Number and DC Code";
+        private const string FRAMEWORK_CONSOLIDATED_INVOICE_PO_AND_DC = "PO Number and DC Code";
         private const string FRAMEWORK_CONSOLIDATED_ASN_PO = "Purchase Order Number";
         private const string FRAMEWORK_CONSOLIDATED_ASN_PO_DC = "Purchase Order Number and DC Code";
         /// <summary>
@@ -199,7 +199,7 @@ namespace BrateVex.Platform.BSPSage300
         /// </summary>
         private const string DOCUMENTTYPE_WAREHOUSESHIPPINGORDER = "ORDERO/E:WAREHOUSESHIPPINGORDER";
         private const string DOCUMENTTYPE_SHIPMENT_OE = "SHIPMENTO/E:WAREHOUSESHIPPINGORDER";
-        private const string DOCUMENTTYPE_PURCHASE_ORDER = "PURCHASEORDERP/O";
+        private const string DOCUMENTTYPE_PO_PURCHASE_ORDER = "PURCHASEORDERP/O";
         private const string DOCUMENTTYPE_PURCHASEORDERACKNOWLEDGEMENT = "P/OPURCHASEORDERACK";
         private const string DOCUMENTTYPE_PURCHASEORDER_CHANGE = "PURCHASEORDERCHANGE";
         private const string DOCUMENTTYPE_SHIPMENT = "SHIPMENT";
@@ -230,7 +230,7 @@ namespace BrateVex.Platform.BSPSage300
         private const string DOCUMENTTYPE_OE_DEBITNOTE_DISPLAY = "O/E Debit Note";
         private const string DOCUMENTTYPE_PO_PURCHASE_ORDER_DISPLAY = "P/O Purchase Order";
         private const string DOCUMENTTYPE_ASN_DISPLAY = "Advance Ship Notice";
-        private const string DOCUMENTTYPE_ASN_NOPACKASN_DISPLAY = "No Pack ASN";
+        private const string DOCUMENTTYPE_ASN_NOPACK_DISPLAY = "No Pack ASN";
         private const string DOCUMENTTYPE_ASN_STANDARD_DISPLAY = "Standard ASN";
         private const string DOCUMENTTYPE_ASN_PICKANDPACK_DISPLAY = "Pick & Pack ASN";
         private const string DOCUMENTTYPE_POACK_DISPLAY = "PO Acknowledgement";
@@ -272,7 +272,7 @@ namespace BrateVex.Platform.BSPSage300
         private const string DOCUMENTSTATUS_OE_SHIPMENT_COMPLETE_INCLUDED = "SHIPMENTO/E:COMPLETE/INCLUDED";
         private const string DOCUMENTSTATUS_OE_SHIPMENT_COMPLETE_DAYENDPROCESSED = "SHIPMENTO/E:COMPLETE/DAYENDPROCESSED";
         /// <summary>
-        /// The purchase-order statuses extend DOCUMENTTYPE_PURCHASE_ORDER ("PURCHASEORDERP/O") with
+        /// The purchase-order statuses extend DOCUMENTTYPE_PO_PURCHASE_ORDER ("PURCHASEORDERP/O") with
         /// ":NOTCOMPLETE" or ":COMPLETE".
         /// </summary>
         private const string DOCUMENTSTATUS_PO_NOT_COMPLETE = "PURCHASEORDERP/O:NOTCOMPLETE";
