@@ -186,7 +186,7 @@ namespace BrateVex.Platform.BSPSage300
             }
             foreach (ErrorMessage errorMessage in _ErrorMessageList)
             {
-                xmlWriter.WriteStartElement(RESPONSE_STATUS);
+                xmlWriter.WriteStartElement(STATUS_NODE);
                 xmlWriter.WriteAttributeString(STATUSCODE_ATTRIBUTE, "-1");
                 xmlWriter.WriteAttributeString(STATUSSEVERITY_ATTRIBUTE, XML_FRAMEWORK_STATUS_SEVERITY_ERROR);
                 xmlWriter.WriteAttributeString(STATUSMESSAGE_ATTRIBUTE, errorMessage.Message);

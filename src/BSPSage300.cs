@@ -272,8 +272,8 @@ namespace BrateVex.Platform.BSPSage300
         private const string DOCUMENTSTATUS_OE_SHIPMENT_COMPLETE_INCLUDED = "SHIPMENTO/E:COMPLETE/INCLUDED";
         private const string DOCUMENTSTATUS_OE_SHIPMENT_COMPLETE_DAYENDPROCESSED = "SHIPMENTO/E:COMPLETE/DAYENDPROCESSED";
         /// <summary>
-        /// The purchase-order statuses extend DOCUMENTTYPE_PO_PURCHASE_ORDER ("PURCHASEORDERP/O") with
-        /// ":NOTCOMPLETE" or ":COMPLETE".
+        /// The purchase-order statuses extend DOCUMENTTYPE_PO_PURCHASE_ORDER ("PURCHASEORDERP/O")
+        /// with ":NOTCOMPLETE" or ":COMPLETE".
         /// </summary>
         private const string DOCUMENTSTATUS_PO_NOT_COMPLETE = "PURCHASEORDERP/O:NOTCOMPLETE";
         private const string DOCUMENTSTATUS_PO_COMPLETE = "PURCHASEORDERP/O:COMPLETE";

@@ -555,11 +555,11 @@ namespace ACCPAC.Advantage
         }
     }
 
-    public class Field
+    public class ViewField
     {
         private readonly View _view;
 
-        internal Field(View view, string name, ViewFieldType type, int keyIndex)
+        internal ViewField(View view, string name, ViewFieldType type, int keyIndex)
         {
             _view = view;
             Name = name;
@@ -601,7 +601,7 @@ namespace ACCPAC.Advantage
         /// </summary>
         public void SetValue(object value, bool verify)
         {
-            if (value is Field field)
+            if (value is ViewField field)
             {
                 value = field.Value;
             }
@@ -635,14 +635,6 @@ namespace ACCPAC.Advantage
                 default:
                     return text.Length == 0 ? 0L : (long)decimal.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
-        }
-    }
-
-    public class ViewField : Field
-    {
-        internal ViewField(View view, string name, ViewFieldType type, int keyIndex)
-            : base(view, name, type, keyIndex)
-        {
         }
     }
 }
